@@ -1,0 +1,7 @@
+/*
+ * Command result callback; the error code arrives as a plain int.
+ */
+namespace BelriZa.Command
+{
+    public delegate void FeedbackCommand(string strCommand, CommandFlag cmdFlag, int nErrCode, DALVEVIK_Command command);
+}

@@ -1,0 +1,8 @@
+/*
+ * Callback reporting a command together with its changed statuses.
+ */
+using System.Collections.Generic;
+namespace BelriZa.Command
+{
+    public delegate void FeedbackStatus(DALVEVIK_Command cmd, List<EStatus> listStatusChange);
+}

@@ -1,0 +1,7 @@
+/*
+ * Parameterless void delegate; ICytometer.OnAutoStandBy holds one.
+ */
+namespace BelriZa
+{
+    public delegate void OnAutoStandByHandle();
+}
