@@ -253,7 +253,7 @@ namespace BelriZa
                 msg = Properties.Resources.STRING_Autoloader_Disconnected;
                 return false;
             }
-            Command.DALVEVIK_Command cmd = Command.DALVEVIK_Command_Factory.CreateCommand(Command.ECommand.Cmd_Automation_Read_EEPROM);
+            Command.CTG_Command cmd = Command.CTG_Command_Factory.CreateCommand(Command.ECommand.Cmd_Automation_Read_EEPROM);
             cmd.CmdWait = true;
             cmd.ListPara.Add(addr);
             cmd.ListPara.Add(length);
@@ -286,7 +286,7 @@ namespace BelriZa
                 return false;
             }
             int length = buffer.Length;
-            Command.DALVEVIK_Command cmd = Command.DALVEVIK_Command_Factory.CreateCommand(Command.ECommand.Cmd_Automation_Write_EEPROM);
+            Command.CTG_Command cmd = Command.CTG_Command_Factory.CreateCommand(Command.ECommand.Cmd_Automation_Write_EEPROM);
             cmd.CmdWait = true;
             cmd.ListPara.Add(addr);
             cmd.ListPara.Add(length);

@@ -199,7 +199,7 @@ namespace BelriZa {
                 if (dstInfo.TriggerLogic.PrimaryChannelType != srcInfo.TriggerLogic.PrimaryChannelType) {
                     info.PrimaryChannelState = AcqSettingConfigurationImportResultInfo.ChannelState.Changed;
                 } else {
-                    if (dstInfo.TriggerLogic.PrimaryChannelType == EnumThresholdTypeDefine.ET_DownThreshold) {
+                    if (dstInfo.TriggerLogic.PrimaryChannelType == EnumThresholdTypeDefine.Height) {
                         if (dstInfo.PrimaryManuThreshold != srcInfo.PrimaryManuThreshold)
                         {
                             info.PrimaryChannelState = AcqSettingConfigurationImportResultInfo.ChannelState.Changed;
@@ -237,7 +237,7 @@ namespace BelriZa {
                     if (dstInfo.TriggerLogic.SecondChannelTpye != srcInfo.TriggerLogic.SecondChannelTpye) {
                         info.SecondaryChannelState = AcqSettingConfigurationImportResultInfo.ChannelState.Changed;
                     } else {
-                        if (dstInfo.TriggerLogic.SecondChannelTpye == EnumThresholdTypeDefine.ET_DownThreshold) {
+                        if (dstInfo.TriggerLogic.SecondChannelTpye == EnumThresholdTypeDefine.Height) {
                             if (dstInfo.SecondaryManuThreshold != srcInfo.SecondaryManuThreshold)
                             {
                                 info.SecondaryChannelState = AcqSettingConfigurationImportResultInfo.ChannelState.Changed;

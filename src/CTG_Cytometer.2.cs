@@ -352,10 +352,10 @@ namespace BelriZa
 				{
 					// Only these four carrier types are re-enabled; if none of them is in the
 					// list, the save below still runs with nothing enabled.
-					if (item.SampleCarrierType == EnumSampleCarrierType.Nb5_15mLx40Position
-						|| item.SampleCarrierType == EnumSampleCarrierType.Nb10_5mLx35Position
-						|| item.SampleCarrierType == EnumSampleCarrierType.Nb21_2mLx55Position
-						|| item.SampleCarrierType == EnumSampleCarrierType.Nb28_2pmT_75mmx100Position)
+					if (item.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL
+						|| item.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE
+						|| item.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE
+						|| item.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE)
 					{
 						// Enable original sample carriers.
 						item.Use = true;
@@ -386,11 +386,8 @@ namespace BelriZa
 		{
 			errorMsg = string.Empty;
 
-			string mainModuleFile = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-			// Example: a main module at C:\App\Main.exe gives the folder C:\App and the config
-			// folder C:\App\SampleCarrier\.
-			int index = mainModuleFile.LastIndexOf("\\", StringComparison.Ordinal);
-			string folder = mainModuleFile.Substring(0, index);
+			// Example: a program in C:\App gives the config folder C:\App\SampleCarrier\.
+			string folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
 			m_ConfigFilesFolder = folder + "\\SampleCarrier\\";
 
 			bool bResult = false;

@@ -10,16 +10,10 @@
 using CMN_Auth;
 using CMN_Checker;
 using CMN_Command;
-using BelriZa.Checker;
 using BelriZa.Command;
-using BelriZa.DataMonitor;
-using BelriZa.Features;
 using BelriZa.HardWare;
 using BelriZa.Properties;
 using CTG_Cytometer_RDC;
-using CTG_Cytometer_RDC.Delegate;
-using CTG_Cytometer_RDC.Enum;
-using CTG_Cytometer_RDC.Utility;
 using CTG_Signal_RDC;
 using System;
 using System.Collections.Generic;
@@ -534,7 +528,7 @@ namespace BelriZa
             // Only the FAS_PL and UniLoader_S3e hardware modes have carrier lists. Any other mode
             // returns false and leaves CurrentSampleCarrier unchanged.
             bool result = false;
-            if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 for (int i = 0; i < m_ListSampleCarrier.Count; i++)
                 {
@@ -550,7 +544,7 @@ namespace BelriZa
                     }
                 }
             }
-            else if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.UniLoader_S3e)
+            else if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.Automatic)
             {
                 for (int j = 0; j < m_UniLoaderSampleCarrierList.Count; j++)
                 {
@@ -627,19 +621,19 @@ namespace BelriZa
             // The stored operate is chosen by m_UsedSamplingMode: No, SAS and FAS_PL each have
             // their own, and the three FAS automation modes share one. Any other mode leaves
             // operate null, so only the indicator commands, if any, are sent.
-            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.No)
+            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStart);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStart_SAS);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStart_PL);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_P3 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_S3e || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_MXP)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStart_Automation);
             }
@@ -651,11 +645,11 @@ namespace BelriZa
             // the startup commands.
             if (!IsAutoSampleMode)
             {
-                AddIndicatorControl(oper, powerOn: true);
+                AddIndicatorControl(oper, light: true);
             }
             // The list carries SystemStartup as its status and operate type, and the sender
             // receives both with it.
-            oper.CytometerStatus = CTG_Cytometer_RDC.Enum.ECytometerStatus.SystemStartup;
+            oper.CytometerStatus = ECytometerStatus.SystemStartup;
             oper.OperateType = CTG_Cytometer_RDC.EnumOperateType.SystemStartup;
             m_CommandSend.SendCommand(oper);
             // Success is tested before disconnect, so a successful list returns 0 whatever
@@ -685,19 +679,19 @@ namespace BelriZa
             BelriZa.Command.CTG_Operate operate = null;
             // This uses the same mode mapping as StartSystemStartupProgram, with the matching stop
             // operates.
-            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.No)
+            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStop);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStop_SAS);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStop_PL);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_P3 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_S3e || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_MXP)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_SystemStartupProgramStop_Automation);
             }
@@ -709,16 +703,16 @@ namespace BelriZa
             {
                 // Outside automatic sample mode the indicator commands are added with powerOn
                 // false, the reverse of the start method.
-                AddIndicatorControl(oper, powerOn: false);
+                AddIndicatorControl(oper, light: false);
             }
             // The list carries Ready as its status and is marked as cancelling the startup.
-            oper.CytometerStatus = CTG_Cytometer_RDC.Enum.ECytometerStatus.Ready;
+            oper.CytometerStatus = ECytometerStatus.Ready;
             oper.OperateType = CTG_Cytometer_RDC.EnumOperateType.CancelSystemStartup;
             m_CommandSend.SendCommand(oper);
             // After sending, whatever the result, the auto standby timer starts and
             // m_PrepareOperate is reset to None.
             StartAutoStandByTimer();
-            m_PrepareOperate = CTG_Cytometer_RDC.Enum.ECytometerStatus.None;
+            m_PrepareOperate = ECytometerStatus.None;
             if (oper.CmdListSuccess)
             {
                 return 0;
@@ -1043,7 +1037,7 @@ namespace BelriZa
         /// </summary>
         public int StartWarmUp()
         {
-            m_CytometerStatus = CTG_Cytometer_RDC.Enum.ECytometerStatus.SystemStartup;
+            m_CytometerStatus = ECytometerStatus.SystemStartup;
             return 0;
         }
 
@@ -1057,7 +1051,7 @@ namespace BelriZa
         {
             // Only sets the status field back to Ready. No command is sent, and 0 is always
             // returned.
-            m_CytometerStatus = CTG_Cytometer_RDC.Enum.ECytometerStatus.Ready;
+            m_CytometerStatus = ECytometerStatus.Ready;
             return 0;
         }
         //
@@ -1074,7 +1068,7 @@ namespace BelriZa
         {
             // Performs the same lookup as SetSampleCarrier without selecting anything. The
             // hardware mode, not m_UsedSamplingMode, decides which list is searched.
-            if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 for (int i = 0; i < m_ListSampleCarrier.Count; i++)
                 {
@@ -1084,7 +1078,7 @@ namespace BelriZa
                     }
                 }
             }
-            else if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.UniLoader_S3e)
+            else if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.Automatic)
             {
                 for (int j = 0; j < m_UniLoaderSampleCarrierList.Count; j++)
                 {
@@ -1112,11 +1106,11 @@ namespace BelriZa
             // Only FAS_PL and the three FAS automation modes have swab-cleaning operates. In any
             // other mode the list is sent with no commands, and no indicator commands are ever
             // added.
-            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_Operate_CleanSwab_Start_FAS);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_P3 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_S3e || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_MXP)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_Operate_CleanSwab_Start_Automation);
             }
@@ -1153,11 +1147,11 @@ namespace BelriZa
             };
             BelriZa.Command.CTG_Operate operate = null;
             // This uses the same mode mapping as CleanSwab_Start, with the stop operates.
-            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_PL)
+            if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_Operate_CleanSwab_Stop_FAS);
             }
-            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_P3 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_UniLoader_S3e || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.FAS_MXP)
+            else if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(BelriZa.Command.ECommand.Cmd_Operate_CleanSwab_Stop_Automation);
             }

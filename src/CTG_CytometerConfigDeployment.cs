@@ -149,11 +149,9 @@ namespace BelriZa
         static CTG_CytometerConfigDeployment()
         {
             m_ListUltimateWDMConfigName = new List<string>();
-            // Example: an executable at C:\App\Cyt.exe gives module_dir C:\App and
-            // ConfigFilesFolder C:\App\Config\. If LastIndexOf returned -1, Substring would throw.
-            string module_path = Process.GetCurrentProcess().MainModule.FileName;
-            int index = module_path.LastIndexOf(@"\", StringComparison.Ordinal);
-            string module_dir = module_path.Substring(0, index);
+            // Example: a program in C:\App gives module_dir C:\App and ConfigFilesFolder
+            // C:\App\Config\.
+            string module_dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
             ConfigFilesFolder = module_dir + @"\" + "Config" + @"\";     
 
             // Must run after ConfigFilesFolder is set, because every path it builds starts with

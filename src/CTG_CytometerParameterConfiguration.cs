@@ -934,7 +934,7 @@ namespace BelriZa
         public bool GetWDMIDAndFilterByChannelName(string channelName, ref EnumWDM_ID wdmID, ref string filter)
         {
             var result = false;
-            wdmID = EnumWDM_ID.INVALID;
+            wdmID = EnumWDM_ID.NullWDM;
             filter = string.Empty;
             var wdmChannelReleation = this.FindWDMChannelReleationByChannelName(channelName);
             if (wdmChannelReleation != null)
@@ -948,7 +948,7 @@ namespace BelriZa
 
         public bool GetWDMNameAndFilterByChannelName(string channelName, Dictionary<EnumWDM_ID, CTG_WDM> dicWDMIDToWDMName, ref string wdmName, ref string filter)
         {
-            EnumWDM_ID wdmID = EnumWDM_ID.INVALID;
+            EnumWDM_ID wdmID = EnumWDM_ID.NullWDM;
             if (this.GetWDMIDAndFilterByChannelName(channelName, ref wdmID, ref filter))
             {
                 if (dicWDMIDToWDMName.ContainsKey(wdmID))

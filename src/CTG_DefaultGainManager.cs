@@ -159,7 +159,7 @@ namespace BelriZa
             logic.PrimaryChannelType = EnumThresholdTypeDefine.Height;
             logic.SecondChannelName = string.Empty;
             logic.SecondChannelTpye = EnumThresholdTypeDefine.Height;
-            logic.TriggerLogic = EnumTriggerLogicDefine.OnePFilter;
+            logic.TriggerLogic = EnumTriggerLogicDefine.TriggerLogic_Single;
             m_AcqSettingConfigurationInfo.TriggerLogic = logic;
             m_AcqSettingConfigurationInfo.PrimaryManuThreshold = 10000;
             m_AcqSettingConfigurationInfo.PrimaryManuThresholdUseHeight = true;

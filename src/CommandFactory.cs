@@ -13,7 +13,7 @@ namespace BelriZa
         /// <returns></returns>
         public static ICommand_SetThresholdlogic CreateSetThresholdlogic()
         {
-            return new DALVEVIK_Command_SetThresholdlogic();
+            return new CTG_Command_SetThresholdlogic();
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace BelriZa
         /// <returns></returns>
         public static ICommand_AdaptLaserPower CreateAdaptLaserPower()
         {
-            return new DALVEVIK_Command_AdaptLaserPower();
+            return new CTG_Command_AdaptLaserPower();
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace BelriZa
         /// <returns></returns>
         public static ICommand_ReadLaserPower CreateReadLaserPower()
         {
-            return new DALVEVIK_Command_ReadLaserPower();
+            return new CTG_Command_ReadLaserPower();
         }
     }
 }

@@ -1,9 +1,9 @@
 /*
  * Turns the instrument's status reports into the connection, run and fluid state fields, and sends
  * the connect, power, initialize, exit and acquisition commands. The status methods read the
- * shared status object from DALVEVIK_Command_Factory.Status, update m_CytometerConnect,
+ * shared status object from CTG_Command_Factory.Status, update m_CytometerConnect,
  * m_CytometerStatus and m_FluidStatus, and return whether anything changed. Each control method
- * builds a DALVEVIK_CommandList. It often copies in the command list of an operate that
+ * builds a CTG_CommandList. It often copies in the command list of an operate that
  * m_OperateManage picks by instrument type and sampling mode, tags the list with a target status
  * and operate type, and passes it to m_CommandSend. Most control methods stop the auto standby
  * timer first. Results come from CmdListSuccess, IsDisconnect or IsSuccess and are returned as
@@ -23,15 +23,13 @@ using CMN_Command;
 using CMN_Patterns.Observer;
 
 using BelriZa.Command;
-using BelriZa.Command.HexCommand;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Signal_RDC;
+using CTG_Cytometer_RDC;
+using CTG_Signal_RDC;
 
-using EventHandler = CMN_Patterns.Observer.EventHandler;
 
 namespace BelriZa
 {
-    internal partial class DALVEVIK_Cytometer : Subject, ICytometer
+    internal partial class CTG_Cytometer : Subject, ICytometer
     {
         #region 更新状态，判断仪器状态
 
@@ -46,7 +44,7 @@ namespace BelriZa
         /// </summary>
         private bool CalcCytometerStatus()
         {
-            IStatus status = DALVEVIK_Command_Factory.Status;
+            IStatus status = CTG_Command_Factory.Status;
             bool change = false;
             if (status.ListStatus.Contains(EStatus.Status_Disconnect))
             {
@@ -204,7 +202,7 @@ namespace BelriZa
 
             if (change)
             {
-                IStatus status = DALVEVIK_Command_Factory.Status;
+                IStatus status = CTG_Command_Factory.Status;
                 // The check is on the current full status list, not on the change list. A change
                 // from Waste_Warning back to Waste_Normal is therefore judged together with the
                 // present sheath state.
@@ -269,7 +267,7 @@ namespace BelriZa
         /// </summary>
         public bool IsConnect()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftIsConnect);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftIsConnect);
             cmd.CmdWait = true;
             m_CommandSend.SendCommand(cmd);
             if (cmd.IsSuccess() && (cmd.Result.ListResultPara.Count) > 0 && cmd.Result.ListResultPara[0] == (int)ECommandReturnCode.SCMDS_CommandOK)
@@ -290,7 +288,7 @@ namespace BelriZa
         /// </summary>
         private bool CheckConnect()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftConnect);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftConnect);
             // 如果当前连接的设备是二代仪器，通讯方式使用USB连接（传入2）。如果为一代仪器，则使用网口连接（传入1）。
             bool isCollect_ID2 = CytometerDevice.CollectBoardManage.ListData[1].Use;
             // The connection type parameter is 2 when the collect board entry at index 1 of
@@ -316,7 +314,7 @@ namespace BelriZa
         /// </summary>
         public bool IsAutomationConnected()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_IsConnect);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_IsConnect);
             cmd.CmdWait = true;
             m_CommandSend.SendCommand(cmd);
             if (cmd.IsSuccess() && cmd.Result.ListResultPara[0] == (int)ECommandReturnCode.SCMDS_CommandOK)
@@ -332,7 +330,7 @@ namespace BelriZa
         /// </summary>
         public bool ConnectAutomation()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Connect);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Connect);
             cmd.CmdWait = true;
             m_CommandSend.SendCommand(cmd);
             if (cmd.IsSuccess() && cmd.Result.ListResultPara.Count > 0 && cmd.Result.ListResultPara[0] == (int)ECommandReturnCode.SCMDS_CommandOK)
@@ -363,33 +361,33 @@ namespace BelriZa
 
             // Send order: the soft connect operate's commands first, then the device info and
             // dongle reads, then the delay, delta, high voltage and trigger logic configuration.
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Connect";
             cmdList.CmdListWait = false;
 
-            DALVEVIK_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftConnect);
+            CTG_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftConnect);
             if (operate != null)
             {
                 cmdList.Append(operate.CmdList);
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_GetDeviceInfo);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_GetDeviceInfo);
             cmdList.Add(cmd);
 
-            cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Dongle_Get);
+            cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Dongle_Get);
             cmdList.Add(cmd);
 
             // Unlike the other lists in this file, which each name the status they lead to, this
             // list is tagged with None as its target status.
             cmdList.CytometerStatus = ECytometerStatus.None;
             cmdList.OperateType = EnumOperateType.Connect;
-            DALVEVIK_Command command = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDelayConfig);
+            CTG_Command command = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelayConfig);
             cmdList.Add(command);
-            DALVEVIK_Command command1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltaConfig);
+            CTG_Command command1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltaConfig);
             cmdList.Add(command1);
-            DALVEVIK_Command command2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetHVConfig);
+            CTG_Command command2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetHVConfig);
             cmdList.Add(command2);
-            DALVEVIK_Command command3 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogicConfig);
+            CTG_Command command3 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogicConfig);
             cmdList.Add(command3);
 
             m_CommandSend.SendCommand(cmdList);
@@ -407,7 +405,7 @@ namespace BelriZa
         {
             StopAutoStandByTimer();
 
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             if (IsAutoSampleMode)
             {
                 cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_PowerOff.ToString();
@@ -419,7 +417,7 @@ namespace BelriZa
             cmdList.BeginInfo = m_ResManager.GetString("STRING_PowerOffing", m_Culture);//"正在关机...";
             cmdList.EndInfo = m_ResManager.GetString("STRING_CompletedPowerOffing", m_Culture);//"关机完成!";
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
             cmd.CmdDelay = 3000;
             cmd.ListPara.Add((int)ECytometerDevicePara.DevicePara_Off);//0：关机。
             cmdList.Add(cmd);
@@ -437,7 +435,7 @@ namespace BelriZa
         {
             StopAutoStandByTimer();
 
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             if (IsAutoSampleMode)
             {
                 cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_PowerOn.ToString();
@@ -449,7 +447,7 @@ namespace BelriZa
             cmdList.BeginInfo = m_ResManager.GetString("STRING_PowerOning", m_Culture);//"正在开机...";
             cmdList.EndInfo = m_ResManager.GetString("STRING_CompletedPowerOning", m_Culture);//"开机完成!";
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
             cmd.CmdDelay = 3000;
             cmd.ListPara.Add((int)ECytometerDevicePara.DevicePara_On);//1：开机。
             cmdList.Add(cmd);
@@ -469,18 +467,18 @@ namespace BelriZa
         {
             StopAutoStandByTimer();
 
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Initialize";
             cmdList.BeginInfo = m_ResManager.GetString("STRING_InstrumentInitializing", m_Culture);//"仪器初始化...";
             cmdList.EndInfo = m_ResManager.GetString("STRING_CompletedInitializing", m_Culture);//"初始化完成!";
             cmdList.CmdListWait = true;
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetLaserCurrentConfig);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetLaserCurrentConfig);
             cmdList.Add(cmd);
-            cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetLaserPDGainConfig);
+            cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetLaserPDGainConfig);
             cmdList.Add(cmd);
 
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
             if (IsFAPDTestMode)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStandBy);
@@ -490,26 +488,26 @@ namespace BelriZa
                 // LX instruments use the _LX operate for each sampling mode; every other
                 // instrument type uses the plain variant. If no mode matches, operate stays null
                 // and only the configuration and indicator commands are sent.
-                if (CytometerConfigurationType == CytometerType.CYTOMETER_XALL_LX)
+                if (CytometerConfigurationType == CytometerType.FlowVision)
                 {
                     if (m_UsedSamplingMode == EnumSamplingMode.Manual)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_SAS_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
                     {
                         // FAS and all three universal loader modes rename the list to the sample
                         // carrier initialize name; Manual and SAS keep "Initialize".
                         cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Initialize.ToString();
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_PL_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
                     {
                         cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Initialize.ToString();
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_Automation_LX);
@@ -521,18 +519,18 @@ namespace BelriZa
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_SAS);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
                     {
                         cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Initialize.ToString();
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_FAS);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
                     {
                         cmdList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Initialize.ToString();
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftInitialize_Automation);
@@ -546,7 +544,7 @@ namespace BelriZa
             if (operate != null)
             {
                 // 1、获取Dongle板的激光器控制命令，插入列表中；
-                List<DALVEVIK_Command> cmdLaserDongle = GetLaserControlFromDongle(operate.CmdList.ListCommand);
+                List<CTG_Command> cmdLaserDongle = GetLaserControlFromDongle(operate.CmdList.ListCommand);
 
                 // 2、从Switch板配置中获取激光器控制命令，插入列表中；
                 GetLaserControlFromSwitchConfig(cmdLaserDongle);
@@ -581,31 +579,31 @@ namespace BelriZa
         /// </summary>
         public int Exit(bool poweroffWhenExit)
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Exit";
             cmdList.CmdListWait = true;
             if (this.CytometerConnect == ECytometerConnect.Connect && m_CytometerStatus != ECytometerStatus.PowerOff)
             {
-                DALVEVIK_Operate operate = null;
+                CTG_Operate operate = null;
                 // The choice of exit operate mirrors Initialize: LX instruments use the _LX
                 // variant for each sampling mode, and others use the plain one.
-                if (CytometerConfigurationType == CytometerType.CYTOMETER_XALL_LX)
+                if (CytometerConfigurationType == CytometerType.FlowVision)
                 {
                     if (m_UsedSamplingMode == EnumSamplingMode.Manual)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_SAS_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_PL_LX);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_Automation_LX);
                     }
@@ -616,17 +614,17 @@ namespace BelriZa
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_SAS);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_FAS);
                     }
-                    else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                             m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+                    else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                             m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
                     {
                         operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftExit_Automation);
                     }
@@ -643,7 +641,7 @@ namespace BelriZa
             //退出软件之前查看是否需要进行关机操作，如果需要关机，则添加关机命令
             if (poweroffWhenExit)
             {
-                DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
+                CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerControl);
                 cmd.ListPara.Add((int)ECytometerDevicePara.DevicePara_Off);//0：关机。
                 cmdList.Add(cmd);
             }
@@ -653,7 +651,7 @@ namespace BelriZa
 
             // A separate Cmd_SoftExit command is sent and waited on after the list, whether or not
             // the instrument was connected.
-            DALVEVIK_Command command = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftExit);
+            CTG_Command command = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftExit);
             command.CmdWait = true;
             m_CommandSend.SendCommand(command);
 
@@ -686,7 +684,7 @@ namespace BelriZa
             DeviceLogic = EDeviceLogic.LogicNormal;
             PackageID = 0;
 
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Run";
             cmdList.BeginInfo = string.Empty;
             cmdList.EndInfo = string.Empty;
@@ -697,12 +695,12 @@ namespace BelriZa
             m_DataReceive.ResetEvent();
             m_DataReceive.ReceiveFlag = true;
 
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
             if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 // SAS picks one of four operates from the boost and mix switches. Example: boost
                 // on and mix off gives Cmd_SoftRunWithoutMix_SAS; both off gives
@@ -724,13 +722,13 @@ namespace BelriZa
                     operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_SAS);
                 }
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_PL);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                        m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                        m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                        m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                        m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_Automation);
             }
@@ -738,13 +736,13 @@ namespace BelriZa
             // Send order for a run: the high voltage, trigger logic, delay and delta
             // configuration; then the mode operate; then the indicator (outside auto sample mode);
             // then the acquisition start as the very last command.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetHVConfig);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetHVConfig);
             cmdList.Add(cmd);
-            DALVEVIK_Command command1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogicConfig);
+            CTG_Command command1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogicConfig);
             cmdList.Add(command1);
-            DALVEVIK_Command command2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDelayConfig);
+            CTG_Command command2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelayConfig);
             cmdList.Add(command2);
-            DALVEVIK_Command command3 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltaConfig);
+            CTG_Command command3 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltaConfig);
             cmdList.Add(command3);
 
             if (operate != null)
@@ -758,10 +756,10 @@ namespace BelriZa
             }
 
             // 添加开启采集功能
-            DALVEVIK_Command command = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftRun);
+            CTG_Command command = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftRun);
             // The start command's expected result differs by instrument: LX passes RunReTrg
             // combined with RunSucceed by bitwise OR, while other types pass RunReTrg alone.
-            if (CytometerConfigurationType == CytometerType.CYTOMETER_XALL_LX)
+            if (CytometerConfigurationType == CytometerType.FlowVision)
             {
                 command.ListPara.Add((int)ECommunicationResult.CommuRlt_RunReTrg | (int)ECommunicationResult.CommuRlt_RunSucceed);
             }
@@ -797,7 +795,7 @@ namespace BelriZa
             m_DataReceive.ReceiveFlag = false;
 
 
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Stop";
             cmdList.BeginInfo = string.Empty;
             cmdList.EndInfo = string.Empty;
@@ -805,15 +803,15 @@ namespace BelriZa
 
             // The stop command goes first, and the mode operate's commands follow it. SAS skips
             // the backflush variant only when its backflush switch is off.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftStop);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftStop);
             cmdList.Add(cmd);
 
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
             if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 if (!m_SAS_Switch_Backflush)
                 {
@@ -824,13 +822,13 @@ namespace BelriZa
                     operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_SAS);
                 }
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.FAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_PL);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithSinglePositionAutomationMode ||
-                        m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithPlatePositionAutomationMode ||
-                        m_UsedSamplingMode == EnumSamplingMode.UniversalLoaderWithCarouselPositionAutomationMode)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 ||
+                        m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 ||
+                        m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_Automation);
             }
@@ -871,15 +869,15 @@ namespace BelriZa
         /// </summary>
         public int CollectPause()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Pause";
 
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
             if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftPause);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftPause_SAS);
             }
@@ -903,15 +901,15 @@ namespace BelriZa
         /// </summary>
         public int CollectContinue()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "Continue";
 
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
             if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftContinue);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SAS)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftContinue_SAS);
             }
@@ -934,7 +932,7 @@ namespace BelriZa
         /// </summary>
         public int CollectRestart()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftRestart);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftRestart);
             cmd.CmdWait = true;
             m_CommandSend.SendCommand(cmd);
 
@@ -958,7 +956,7 @@ namespace BelriZa
         /// </summary>
         public int CollectResetPara()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftRestart);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftRestart);
             cmd.CmdWait = true;
             m_CommandSend.SendCommand(cmd);
 

@@ -1,7 +1,7 @@
 /*
  * Turns high-level instrument requests into command lists for m_CommandSend, and keeps the chosen
  * sample-loading mode, the status list and the hardware sampler type in step. Each fluidics
- * routine stops the auto-standby timer and builds a DALVEVIK_CommandList. It appends the operate
+ * routine stops the auto-standby timer and builds a CTG_CommandList. It appends the operate
  * that m_OperateManage holds for the current sampling mode and instrument type, sets the status
  * the instrument should end in, and queues the list. Setting UsedSamplingMode updates
  * m_CytometerInfo and notifies observers. Only while connected and not powered off does it also
@@ -10,12 +10,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 using CMN_Patterns.Observer;
 using BelriZa.Command;
 using RESOURCES = BelriZa.Properties.Resources;
 using BelriZa.HardWare;
-using DALVEVIK_Signal_RDC;
+using CTG_Signal_RDC;
 using System.Xml.Serialization;
 using System.Data;
 using log4net;
@@ -23,7 +23,7 @@ using CMN_Command;
 
 namespace BelriZa
 {
-    internal partial class DALVEVIK_Cytometer : Subject, ICytometer
+    internal partial class CTG_Cytometer : Subject, ICytometer
     {
         #region Status
         /// <summary>
@@ -105,7 +105,7 @@ namespace BelriZa
             }
             // The threshold command is built without parameters and sent once after every triple
             // has been applied, even when no channel matched.
-            DALVEVIK_Command cmdThreshold = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
+            CTG_Command cmdThreshold = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
             this.SendCommand(cmdThreshold);
         }
         /// <summary>
@@ -215,7 +215,7 @@ namespace BelriZa
                 {
                     if(m_UsedSamplingMode== EnumSamplingMode.Manual||m_UsedSamplingMode==EnumSamplingMode.SemiAutomatic)
                     {
-                        DALVEVIK_Command cmdNew = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Sampler_StepMotorLock);
+                        CTG_Command cmdNew = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Sampler_StepMotorLock);
                         // Sent without waiting so the setter does not block on the motor command;
                         // parameter 0 is sent for Manual and 1 for SemiAutomatic.
                         cmdNew.CmdWait = false;
@@ -279,8 +279,8 @@ namespace BelriZa
             {
                 return;
             }
-            DALVEVIK_Command cmdNew = null;
-            cmdNew = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Get);
+            CTG_Command cmdNew = null;
+            cmdNew = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Get);
             // Waits for the reply, because the decision below depends on the returned parameter.
             cmdNew.CmdWait = true;
             m_CommandSend.SendCommand(cmdNew);
@@ -326,7 +326,7 @@ namespace BelriZa
             bool bAdd = true;
             // A new command object replaces the query, so the query's result is no longer
             // reachable through cmdNew after this line.
-            cmdNew = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Set);
+            cmdNew = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Set);
             EnumSamplerMode newModel = EnumSamplerMode.Unknown;
             // Both Manual and SemiAutomatic map to device type 4, so switching between the two
             // never changes the hardware sampler type.
@@ -337,15 +337,15 @@ namespace BelriZa
             }
             else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
-                // Only a DALVEVIK_WellPlate carrier of type Carousel384, Carousel384_3_PiezoTips
+                // Only a CTG_WellPlate carrier of type Carousel384, Carousel384_3_PiezoTips
                 // or Plate384 produces parameter 1; any other carrier sends nothing, and only the
                 // well-plate case logs a warning.
-                if(CurrentSampleCarrier is DALVEVIK_WellPlate)
+                if(CurrentSampleCarrier is CTG_WellPlate)
                 {
-                    DALVEVIK_WellPlate DALVEVIK_CurrentCarousel384 = CurrentSampleCarrier as DALVEVIK_WellPlate;
-                    if (DALVEVIK_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.Carousel384
-                        || DALVEVIK_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.Carousel384_3_PiezoTips
-                        || DALVEVIK_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.Plate384)
+                    CTG_WellPlate CTG_CurrentCarousel384 = CurrentSampleCarrier as CTG_WellPlate;
+                    if (CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE
+                        || CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE
+                        || CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE)
                     {
                         cmdNew.ListPara.Add(1);
                         newModel = EnumSamplerMode.WellPlate_96;
@@ -355,7 +355,7 @@ namespace BelriZa
                         bAdd = false;
                         if(m_log.IsWarnEnabled)
                         {
-                            m_log.WarnFormat("Failed to set sampling mode. {0} is not supported.", DALVEVIK_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType.ToString());
+                            m_log.WarnFormat("Failed to set sampling mode. {0} is not supported.", CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType.ToString());
                         }
                     }
                 }
@@ -400,7 +400,7 @@ namespace BelriZa
             set { m_CommandSend.OutputDelayToFile = value; }
         }
         #endregion
-        #region DALVEVIK_ICommand
+        #region CTG_ICommand
         /// <summary>
         /// Queues the prime routine and returns 0 at once; the return value never reports the
         /// outcome.
@@ -410,11 +410,11 @@ namespace BelriZa
             // Every fluidics routine in this class stops the auto-standby timer before queuing its
             // list; Operate1 to Operate4 do not.
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Prime";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_Priming", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_CompletedPriming", m_Culture);
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftPrime);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftPrime);
             // In any automated mode the list is renamed to the carrier-operate name, so code that
             // matches on the name sees SampleCarrierOperate_Prime instead of "Prime".
             if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES || m_UsedSamplingMode == EnumSamplingMode.SipperTube_1
@@ -445,18 +445,18 @@ namespace BelriZa
         public int DoFluidicModuleSelfChecking()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Fluidic module self-checking";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_FluidicModuleSelfChecking", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_CompletedFluidicModuleSelfChecking", m_Culture);
             ECommand eCmd = ECommand.Cmd_FluidicModuleSelfChecking;
             // A LuXao laser deployment uses the _LX self-check operate; any other deployment uses
             // the default one.
-            if(m_CytometerDevice.ControlBoard.LaserDeploymentType==EnumLaser_DeploymentType.LuXao)
+            if(m_CytometerDevice.ControlBoard.LaserDeploymentType==EnumLaser_DeploymentType.LDT_Dual)
             {
                 eCmd= ECommand.Cmd_FluidicModuleSelfChecking_LX;
             }
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(eCmd);
+            CTG_Operate v = m_OperateManage.GetOperate(eCmd);
             // Uses the carrier-prime name in every automated mode, the same set of modes that
             // Prime checks explicitly.
             if (IsAutoSampleMode)
@@ -469,10 +469,10 @@ namespace BelriZa
                 // The prime-phase parameters are copied from the configured Cmd_SoftPrime operate
                 // into the self-check list, so both routines prime the same way. This is skipped
                 // when either operate is missing.
-                DALVEVIK_Operate vOperate = m_OperateManage.GetOperate(ECommand.Cmd_SoftPrime);
+                CTG_Operate vOperate = m_OperateManage.GetOperate(ECommand.Cmd_SoftPrime);
                 if (vOperate != null)
                 {
-                    DALVEVIK_CommandList_Utilities.UpdatePrimePhaseParameterInCommandFluidicModuleSelfChecking(cmdlist, vOperate.CmdList);
+                    CTG_CommandList_Utilities.UpdatePrimePhaseParameterInCommandFluidicModuleSelfChecking(cmdlist, vOperate.CmdList);
                 }
             }
             // Same rule as Prime: DeepClean becomes StandBy, any other status is kept.
@@ -491,11 +491,11 @@ namespace BelriZa
         public int Clean()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Clean";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_Backflushing", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_Backfluskcompleted", m_Culture);
-            DALVEVIK_Operate v = null;
+            CTG_Operate v = null;
             // One clean operate per sampling mode; the automated modes also rename the list to the
             // carrier-clean name. A mode matching none of these branches sends a list with no
             // commands.
@@ -534,14 +534,14 @@ namespace BelriZa
         public int StandBy()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Standby";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_Instrumentreadystandby", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_Instrumentstandby", m_Culture);
-            DALVEVIK_Operate v = null;
+            CTG_Operate v = null;
             // BD_Lx instruments use the _LX standby operates; otherwise the plain ones are used,
             // with the same branch for each sampling mode.
-            if (this.CytometerConfigurationType == CytometerType.BD_Lx)
+            if (this.CytometerConfigurationType == CytometerType.FlowVision)
             {
                 if (m_UsedSamplingMode == EnumSamplingMode.Manual)
                 {
@@ -612,12 +612,12 @@ namespace BelriZa
         public int StandBy(EnumSamplingMode samplingMode)
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Standby";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_Instrumentreadystandby", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_Instrumentstandby", m_Culture);
-            DALVEVIK_Operate v = null;
-            if (this.CytometerConfigurationType == CytometerType.BD_Lx)
+            CTG_Operate v = null;
+            if (this.CytometerConfigurationType == CytometerType.FlowVision)
             {
                 if (samplingMode == EnumSamplingMode.Manual)
                 {
@@ -688,7 +688,7 @@ namespace BelriZa
         public int VirtualStandby()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             if (IsAutoSampleMode)
             {
                 cmdlist.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Standby.ToString();
@@ -712,11 +712,11 @@ namespace BelriZa
         public int Load()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Load";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_SampleBoosting", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_SampleBoostCompleted", m_Culture);
-            DALVEVIK_Operate v = null;
+            CTG_Operate v = null;
             // Only Manual and SemiAutomatic have a load operate; in the automated modes an empty
             // list is still queued with the Load operate type.
             if (m_UsedSamplingMode == EnumSamplingMode.Manual)
@@ -740,13 +740,13 @@ namespace BelriZa
         public int WashIn()
         {
             StopAutoStandByTimer();
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "WashIn";
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_DeepCleaning", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_CompletedDeepCleaning", m_Culture);
             // Always targets DeepClean, whatever the current status, which is why Prime and
             // StandBy treat DeepClean specially.
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftWashIn);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftWashIn);
             if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES
                 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_1
                 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15
@@ -767,13 +767,13 @@ namespace BelriZa
         /// <summary>
         /// Operate1 to Operate4 only wrap the matching user-defined operate; they neither stop the
         /// auto-standby timer nor set CytometerStatus or OperateType, so those keep the
-        /// DALVEVIK_CommandList defaults.
+        /// CTG_CommandList defaults.
         /// </summary>
         public int Operate1()
         {
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Operate1";
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate1);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate1);
             if (v != null)
             {
                 cmdlist.Append(v.CmdList);
@@ -783,9 +783,9 @@ namespace BelriZa
         }
         public int Operate2()
         {
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Operate2";
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate2);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate2);
             if (v != null)
             {
                 cmdlist.Append(v.CmdList);
@@ -795,9 +795,9 @@ namespace BelriZa
         }
         public int Operate3()
         {
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Operate3";
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate3);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate3);
             if (v != null)
             {
                 cmdlist.Append(v.CmdList);
@@ -807,9 +807,9 @@ namespace BelriZa
         }
         public int Operate4()
         {
-            DALVEVIK_CommandList cmdlist = new DALVEVIK_CommandList();
+            CTG_CommandList cmdlist = new CTG_CommandList();
             cmdlist.CmdListName = "Operate4";
-            DALVEVIK_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate4);
+            CTG_Operate v = m_OperateManage.GetOperate(ECommand.Cmd_SoftOperate4);
             if (v != null)
             {
                 cmdlist.Append(v.CmdList);
@@ -822,7 +822,7 @@ namespace BelriZa
         /// A null command is ignored and 0 is returned either way, so callers cannot tell a skipped
         /// send from a queued one.
         /// </summary>
-        public int SendCommand(DALVEVIK_Command cmd)
+        public int SendCommand(CTG_Command cmd)
         {
             if (cmd != null)
             {
@@ -830,7 +830,7 @@ namespace BelriZa
             }
             return 0;
         }
-        public int SendCommandList(DALVEVIK_CommandList cmdList)
+        public int SendCommandList(CTG_CommandList cmdList)
         {
             if (cmdList != null)
             {
@@ -842,11 +842,11 @@ namespace BelriZa
         /// Wraps the operate's commands in a new list named after OperateName; no status or operate
         /// type is set on that list.
         /// </summary>
-        public int SendOperate(DALVEVIK_Operate oper)
+        public int SendOperate(CTG_Operate oper)
         {
             if (oper != null)
             {
-                DALVEVIK_CommandList CmdList = new DALVEVIK_CommandList(); ;
+                CTG_CommandList CmdList = new CTG_CommandList(); ;
                 if (oper != null)
                 {
                     CmdList.CmdListName = oper.OperateName;

@@ -15,8 +15,8 @@ using System.Linq;
 using System.Text;
 using CMN_Patterns.Observer;
 using log4net;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using BelriZa.Command;
 using BelriZa.HardWare;
 using System.Resources;
@@ -25,7 +25,7 @@ using BelriZa.Properties;
 
 namespace BelriZa
 {
-    internal partial class DALVEVIK_Cytometer : Subject, ICytometer
+    internal partial class CTG_Cytometer : Subject, ICytometer
     {
         #region ICytometer 成员
 
@@ -43,7 +43,7 @@ namespace BelriZa
                     return CytometerDevice.ControlBoard.Sampler.SamplingMode;
                 }
 
-                return EnumSamplingMode.SamplingMode_Pickup;
+                return EnumSamplingMode.Manual;
             }
         }
 
@@ -82,7 +82,7 @@ namespace BelriZa
         /// removed so they are not reported. The first status reading is treated as the baseline
         /// rather than as a press.
         /// </summary>
-        private bool CalcButtonStatus(DALVEVIK_Command cmd, List<EStatus> listStatusChange)
+        private bool CalcButtonStatus(CTG_Command cmd, List<EStatus> listStatusChange)
         {
             if (cmd.CmdType.CmdID != ECommand.Cmd_Status)
             {
@@ -113,7 +113,7 @@ namespace BelriZa
         /// Reports a sampler change whenever the change list contains Status_Sampler_Error,
         /// whatever the command was.
         /// </summary>
-        private bool CalcSamplerChange(DALVEVIK_Command cmd, List<EStatus> listStatusChange)
+        private bool CalcSamplerChange(CTG_Command cmd, List<EStatus> listStatusChange)
         {
             if (listStatusChange.Contains(EStatus.Status_Sampler_Error))
             {
@@ -133,7 +133,7 @@ namespace BelriZa
         /// </summary>
         private bool CalcAutomationConnectionStatusChange()
         {
-            IStatus status = DALVEVIK_Command_Factory.Status;
+            IStatus status = CTG_Command_Factory.Status;
             bool bChanged = false;
 
             if (status.ListStatus.Contains(EStatus.Status_Automation_Disconnect))
@@ -195,7 +195,7 @@ namespace BelriZa
         /// list that carries no target status therefore still resets the timer, but it changes no
         /// status and notifies no one.
         /// </summary>
-        public void OperateFeedback(DALVEVIK_CommandList cmdList)
+        public void OperateFeedback(CTG_CommandList cmdList)
         {
             m_PrepareOperate = ECytometerStatus.None;
 
@@ -346,16 +346,16 @@ namespace BelriZa
         /// </summary>
         public int ResetSampler()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = "ResetSampler";
             cmdList.BeginInfo = m_ResManager.GetString("STRING_ResettingSampler", m_Culture);
             cmdList.EndInfo = m_ResManager.GetString("STRING_ResetSamplerCompleted", m_Culture);
 
-            DALVEVIK_Operate operate3 = null;
+            CTG_Operate operate3 = null;
             // For the pressure pickup mode, the P2 reset variant is used when the instrument is in
             // StandBy, Disconnect or DeepClean, and the P0 variant otherwise. The chosen operate
             // is appended after the branches.
-            if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_PickupPressure)
+            if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 // 单人份模式命令
                 if (m_CytometerStatus == ECytometerStatus.StandBy || m_CytometerStatus == ECytometerStatus.Disconnect || m_CytometerStatus == ECytometerStatus.DeepClean)
@@ -367,19 +367,19 @@ namespace BelriZa
                     operate3 = m_OperateManage.GetOperate(ECommand.Cmd_Reset_P0_SAS);
                 }
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerPlate)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 //平板器模式
                 //这里的重置命令无法简单分为平板器重置、载物台重置、样本条重置判断，因此可以当作重置平板器处理
-                DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_TubePlate_Reset);
+                CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_TubePlate_Reset);
                 cmdList.Add(cmd);
-                cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_TubePlate_Status_Exec);
+                cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_TubePlate_Status_Exec);
                 // The status execution command is given a CmdDelay of 20 * 1000 = 20000 after the
                 // tube plate reset command.
                 cmd.CmdDelay = 20 * 1000;
                 cmdList.Add(cmd);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Automation || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerTube || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_WB)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 // The current sample carrier fills the list with its own reset-all commands.
                 CurrentSampleCarrier.GetResetAllCommands(cmdList);
@@ -410,7 +410,7 @@ namespace BelriZa
         public bool ReceiveWaveData(ref short[] arrData)
         {
             int iLength = 16;
-            if (CytometerConfigurationType == CytometerType.CytometerTypeUV)
+            if (CytometerConfigurationType == CytometerType.FlowVision)
             {
                 iLength = 32;
             }
@@ -426,25 +426,25 @@ namespace BelriZa
         /// </summary>
         public int FlowSpeedCheck_CollectRun()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListWait = true;
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
 
             // Each sampling mode has its own flow-speed run operate. For any other mode, operate
             // stays null and only the indicator command, if any, is sent.
-            if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Pickup)
+            if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_FlowSpeedCheck);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_PickupPressure)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_FlowSpeedCheck_SAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerPlate)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_FlowSpeedCheck_PL);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Automation || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerTube || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_WB)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftRun_FlowSpeedCheck_Automation);
             }
@@ -486,23 +486,23 @@ namespace BelriZa
         /// </summary>
         public int FlowSpeedCheck_CollectStop()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListWait = true;
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
 
-            if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Pickup)
+            if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_FlowSpeedCheck);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_PickupPressure)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_FlowSpeedCheck_SAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerPlate)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_FlowSpeedCheck_PL);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Automation || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerTube || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_WB)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftStop_FlowSpeedCheck_Automation);
             }
@@ -547,23 +547,23 @@ namespace BelriZa
         /// </summary>
         public int StartDailyClean()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListWait = true;
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
 
-            if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Pickup)
+            if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStart);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_PickupPressure)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStart_SAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerPlate)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStart_FAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Automation || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerTube || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_WB)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStart_Automation);
             }
@@ -602,23 +602,23 @@ namespace BelriZa
         /// </summary>
         public int StopDailyClean()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListWait = true;
-            DALVEVIK_Operate operate = null;
+            CTG_Operate operate = null;
 
-            if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Pickup)
+            if (m_UsedSamplingMode == EnumSamplingMode.Manual)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStop);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_PickupPressure)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStop_SAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerPlate)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStop_FAS);
             }
-            else if (m_UsedSamplingMode == EnumSamplingMode.SamplingMode_Automation || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_SamplerTube || m_UsedSamplingMode == EnumSamplingMode.SamplingMode_WB)
+            else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_50 || m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
             {
                 operate = m_OperateManage.GetOperate(ECommand.Cmd_DailyCleanStop_Automation);
             }
@@ -741,7 +741,7 @@ namespace BelriZa
         public ECommand GetLaserSwitchCmd(EnumLaser_ID laserID)
         {
             ECommand laserCmd = ECommand.Cmd_BlueLaser;
-            if (CytometerConfigurationType == CytometerType.CytometerTypeUV)
+            if (CytometerConfigurationType == CytometerType.FlowVision)
             {
                 switch (laserID)
                 {
@@ -794,16 +794,16 @@ namespace BelriZa
         /// on PD1, B on PD1 matching PD1's sequence number, and C on PD2, the result is on = [A, B]
         /// and off = [C].
         /// </summary>
-        private DALVEVIK_Laser GetSwitchListForReadLaserpower(EnumLaser_ID laserID, List<DALVEVIK_Laser> listONLasers, List<DALVEVIK_Laser> listOFFLasers)
+        private CTG_Laser GetSwitchListForReadLaserpower(EnumLaser_ID laserID, List<CTG_Laser> listONLasers, List<CTG_Laser> listOFFLasers)
         {
-            List<DALVEVIK_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
-            DALVEVIK_Laser checkLaser = null;
+            List<CTG_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
+            CTG_Laser checkLaser = null;
 
             // Groups the lasers in use by photodiode so that only the target's group needs
             // checking below.
-            Dictionary<EnumPD_ID, List<DALVEVIK_Laser>> lstPDLaser = new Dictionary<EnumPD_ID, List<DALVEVIK_Laser>>();
+            Dictionary<EnumPD_ID, List<CTG_Laser>> lstPDLaser = new Dictionary<EnumPD_ID, List<CTG_Laser>>();
 
-            foreach (DALVEVIK_Laser laser in lstLaser)
+            foreach (CTG_Laser laser in lstLaser)
             {
                 if (!laser.Use)
                 {
@@ -821,7 +821,7 @@ namespace BelriZa
 
                 if (!lstPDLaser.ContainsKey(laser.PD))
                 {
-                    lstPDLaser[laser.PD] = new List<DALVEVIK_Laser>();
+                    lstPDLaser[laser.PD] = new List<CTG_Laser>();
                 }
 
                 lstPDLaser[laser.PD].Add(laser);
@@ -829,9 +829,9 @@ namespace BelriZa
 
             // Within the target's photodiode group, the target itself and any laser whose ID
             // matches that PD's sequence number are moved from off to on.
-            foreach (DALVEVIK_Laser laser in lstPDLaser[checkLaser.PD])
+            foreach (CTG_Laser laser in lstPDLaser[checkLaser.PD])
             {
-                if (laser == checkLaser || DALVEVIK_LaserPD_Utility.IsSameSequenceNo(laser.ID, checkLaser.PD))
+                if (laser == checkLaser || CTG_LaserPD_Utility.IsSameSequenceNo(laser.ID, checkLaser.PD))
                 {
                     listONLasers.Add(laser);
                     listOFFLasers.Remove(laser);
@@ -843,11 +843,11 @@ namespace BelriZa
         /// <summary>
         /// Returns the first laser in use with this ID, or null when none is in use.
         /// </summary>
-        private DALVEVIK_Laser GetLaserByID(EnumLaser_ID laserID)
+        private CTG_Laser GetLaserByID(EnumLaser_ID laserID)
         {
-            List<DALVEVIK_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
+            List<CTG_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
 
-            foreach (DALVEVIK_Laser laser in lstLaser)
+            foreach (CTG_Laser laser in lstLaser)
             {
                 if (!laser.Use)
                 {
@@ -867,12 +867,12 @@ namespace BelriZa
         /// returns the first laser whose ID matches that photodiode's sequence number, which may be
         /// a different laser from the one asked for.
         /// </summary>
-        private DALVEVIK_Laser GetRealReadPowerLaserByID(EnumLaser_ID laserID)
+        private CTG_Laser GetRealReadPowerLaserByID(EnumLaser_ID laserID)
         {
-            List<DALVEVIK_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
+            List<CTG_Laser> lstLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
             EnumPD_ID enumPD = EnumPD_ID.EnumPD_ID_NONE;
 
-            foreach (DALVEVIK_Laser laser in lstLaser)
+            foreach (CTG_Laser laser in lstLaser)
             {
                 if (!laser.Use)
                 {
@@ -893,14 +893,14 @@ namespace BelriZa
                 return null;
             }
 
-            foreach (DALVEVIK_Laser laser in lstLaser)
+            foreach (CTG_Laser laser in lstLaser)
             {
                 if (!laser.Use)
                 {
                     continue;
                 }
 
-                if (DALVEVIK_LaserPD_Utility.IsSameSequenceNo(laser.ID, enumPD))
+                if (CTG_LaserPD_Utility.IsSameSequenceNo(laser.ID, enumPD))
                 {
                     return laser;
                 }

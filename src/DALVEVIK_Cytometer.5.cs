@@ -3,37 +3,21 @@ using System.Collections.Generic;
 using System.IO;
 using BelriZa.Command;
 using BelriZa.HardWare;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.Event;
-using DALVEVIK_Cytometer_RDC.HardWare;
-using BelriZa.Sampler;
-using BelriZa.Laser;
-using BelriZa.LiquidHandling;
-using BelriZa.EventDetection;
-using BelriZa.Transfer;
-using BelriZa.Centrifuge;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using System.Threading;
-using BelriZa.Command.PrimingWashingWell;
-using BelriZa.Command.LiquidLevelManagement;
 using System.Text;
-using BelriZa.Command.DataIdentityConfirm;
-using BelriZa.Command.AutomationBay;
 using System.Diagnostics;
-using BelriZa.ExternalControl;
 using System.Linq;
-using DALVEVIK_Signal_RDC;
-using BelriZa.WellPlateSampling;
-using BelriZa.TubePlateSampling;
+using CTG_Signal_RDC;
 using CMN_Patterns;
-using CMN_Patterns.MVP;
 using CMN_Patterns.Observer;
-using BelriZa.Tuning;
 using CMN_Command;
 using CMN_Checker;
 
 namespace BelriZa
 {
-    partial class DALVEVIK_Cytometer:Observer.Subject,ICytometer
+    partial class CTG_Cytometer:Subject,ICytometer
     {
         public bool IsMatchLoader(EnumSampleCarrierType type)
         {
@@ -42,15 +26,15 @@ namespace BelriZa
                 return true;
             if (m_automationConnect != ECytometerConnect.Connect)
                 return false;
-            var cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Bay);
+            var cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Bay);
             cmd.CmdWait = true;
             this.SendCommand(cmd);
             if(cmd.IsSuccess())
             {
                 var m0Type = cmd.Result.ListResultPara[0];
-                if (type == EnumSampleCarrierType.EppendorfRack && m0Type == 1 ||
-                    (type == EnumSampleCarrierType.WellPlate96 || type == EnumSampleCarrierType.SingalTube ||
-                     type == EnumSampleCarrierType.TubePlate12 || type == EnumSampleCarrierType.WellPlate384) &&
+                if (type == EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL && m0Type == 1 ||
+                    (type == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE || type == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE ||
+                     type == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE || type == EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE) &&
                     m0Type == 2)
                     return true;
             }
@@ -58,7 +42,7 @@ namespace BelriZa
 
         }
 
-        public List<DALVEVIK_SampleCarrierSetting> CustomerSampleCarrierSetting
+        public List<CTG_SampleCarrierSetting> CustomerSampleCarrierSetting
         {
             get { return m_CustomerSampleCarrierSetting; }
         }
@@ -122,14 +106,14 @@ namespace BelriZa
             if (bNeedCreate)
             {
                 m_CustomerSampleCarrierSetting.Clear();
-                List<DALVEVIK_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
-                foreach (DALVEVIK_SampleCarrierSetting setting in _lstSetting)
+                List<CTG_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
+                foreach (CTG_SampleCarrierSetting setting in _lstSetting)
                 {
                     if(setting.Use == false)
                     {
                         continue;
                     }
-                    DALVEVIK_SampleCarrierSetting setting_tmp = new DALVEVIK_SampleCarrierSetting();
+                    CTG_SampleCarrierSetting setting_tmp = new CTG_SampleCarrierSetting();
                     setting_tmp.Copy(setting);
                     m_CustomerSampleCarrierSetting.Add(setting_tmp);
                 }
@@ -151,10 +135,10 @@ namespace BelriZa
         public bool VersionCompatibility(out string errorMsg)
         {
             errorMsg = string.Empty;
-            List<DALVEVIK_SampleCarrierSetting> _lstSetting = new List<DALVEVIK_SampleCarrierSetting>();
-            List<DALVEVIK_SampleCarrierSetting> _lstSystem = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
+            List<CTG_SampleCarrierSetting> _lstSetting = new List<CTG_SampleCarrierSetting>();
+            List<CTG_SampleCarrierSetting> _lstSystem = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
 
-            foreach (DALVEVIK_SampleCarrierSetting setting in _lstSystem)
+            foreach (CTG_SampleCarrierSetting setting in _lstSystem)
             {
                 if (setting.Use == true)
                 {
@@ -164,11 +148,11 @@ namespace BelriZa
             }
             if (_lstSetting.Count == 0)
             {
-                foreach (DALVEVIK_SampleCarrierSetting setting in _lstSystem)
+                foreach (CTG_SampleCarrierSetting setting in _lstSystem)
                 {
-                    if ( setting.SampleCarrierType == EnumSampleCarrierType.WellPlate96 ||
-                         setting.SampleCarrierType == EnumSampleCarrierType.SingalTube ||
-                         setting.SampleCarrierType == EnumSampleCarrierType.TubePlate12
+                    if ( setting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE ||
+                         setting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE ||
+                         setting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE
                         )
                     {
                         setting.Use = true;
@@ -235,11 +219,11 @@ namespace BelriZa
         private bool SynchronizeCustomerAsSystem(out string errorMsg)
         {
             errorMsg = string.Empty;
-            List<DALVEVIK_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
-            DALVEVIK_SampleCarrierSetting system = null;
-            DALVEVIK_SampleCarrierSetting customer = null;
+            List<CTG_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
+            CTG_SampleCarrierSetting system = null;
+            CTG_SampleCarrierSetting customer = null;
 
-            List<DALVEVIK_SampleCarrierSetting> newCustomerConfig = new List<DALVEVIK_SampleCarrierSetting>();
+            List<CTG_SampleCarrierSetting> newCustomerConfig = new List<CTG_SampleCarrierSetting>();
             int count = 0;
             bool changed = false;
             for (int index = 0; index < _lstSetting.Count; index++)
@@ -256,7 +240,7 @@ namespace BelriZa
 
                     if (system.SampleCarrierType == customer.SampleCarrierType)
                     {
-                        DALVEVIK_SampleCarrierSetting setting = new DALVEVIK_SampleCarrierSetting();
+                        CTG_SampleCarrierSetting setting = new CTG_SampleCarrierSetting();
                         setting.Copy(customer);
                         if (setting.MixingPosition_Offset != system.MixingPosition_Offset)
                         {
@@ -276,7 +260,7 @@ namespace BelriZa
                 }
                 if (foundedCustomer == false)
                 {
-                    DALVEVIK_SampleCarrierSetting setting = new DALVEVIK_SampleCarrierSetting();
+                    CTG_SampleCarrierSetting setting = new CTG_SampleCarrierSetting();
                     setting.Copy(system);
                     newCustomerConfig.Add(setting);
                 }
@@ -332,9 +316,7 @@ namespace BelriZa
         {
             errorMsg = string.Empty;
             
-            string fileName = Process.GetCurrentProcess().MainModule.FileName;
-            int index = fileName.LastIndexOf(@"\", StringComparison.Ordinal);
-            string path = fileName.Substring(0, index);
+            string path = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
             m_ConfigFilesFolder = path + "\\SampleCarrier\\";
 
             bool bSuccess = false;
@@ -366,9 +348,9 @@ namespace BelriZa
         public bool SaveSystemPlateConfig(out string errorMsg)
         {
             errorMsg = string.Empty;
-            List<DALVEVIK_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
-            DALVEVIK_SampleCarrierSetting system = null;
-            DALVEVIK_SampleCarrierSetting customer = null;
+            List<CTG_SampleCarrierSetting> _lstSetting = this.CytometerDevice.ControlBoard.ListSampleCarrierSamplerSetting;
+            CTG_SampleCarrierSetting system = null;
+            CTG_SampleCarrierSetting customer = null;
 
             for (int index = 0; index < m_CustomerSampleCarrierSetting.Count; index++)
             {
@@ -412,12 +394,12 @@ namespace BelriZa
                 {
                     case 1:
                         //Reading
-                        List<DALVEVIK_SampleCarrierSetting> _lstSetting = new List<DALVEVIK_SampleCarrierSetting>();
+                        List<CTG_SampleCarrierSetting> _lstSetting = new List<CTG_SampleCarrierSetting>();
 
                         int count = (int)formatter.Deserialize(stream);
                         for (int index = 0; index < count; index++)
                         {
-                            _lstSetting.Add((DALVEVIK_SampleCarrierSetting)formatter.Deserialize(stream));
+                            _lstSetting.Add((CTG_SampleCarrierSetting)formatter.Deserialize(stream));
                         }
                         m_CustomerSampleCarrierSetting = _lstSetting;
                         bSuccess = true;
@@ -459,7 +441,7 @@ namespace BelriZa
             return bSuccess;
         }
 
-        private void PrintPlateConfig(List<DALVEVIK_SampleCarrierSetting> settingList, bool customerConfig)
+        private void PrintPlateConfig(List<CTG_SampleCarrierSetting> settingList, bool customerConfig)
         {
             if(m_log.IsDebugEnabled == false)
             {
@@ -477,7 +459,7 @@ namespace BelriZa
             }
             logMessage.AppendLine("");
 
-            DALVEVIK_SampleCarrierSetting cfg = null;
+            CTG_SampleCarrierSetting cfg = null;
 
             for (int i = 0; i < settingList.Count; i++)
             {
@@ -487,7 +469,7 @@ namespace BelriZa
                 logMessage.AppendLine("A1 X:" + cfg.TopLeft.X);
                 logMessage.AppendLine("A1 Y:" + cfg.TopLeft.Y);
                 logMessage.AppendLine("A1 Z:" + cfg.TopLeft.SamplingPosition_Z);
-                if (cfg.SampleCarrierType == EnumSampleCarrierType.WellPlate384)
+                if (cfg.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE)
                 {
                     logMessage.AppendLine("A24 X:" + cfg.TopRight.X);
                     logMessage.AppendLine("A24 Y:" + cfg.TopRight.Y);
@@ -526,7 +508,7 @@ namespace BelriZa
         }
         private EnumSamplerMode GetSamplerType()
         {
-            DALVEVIK_Command commandGetSamplerType = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Get);
+            CTG_Command commandGetSamplerType = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplerType_Get);
             commandGetSamplerType.CmdWait = true;
             m_CommandSend.SendCommand(commandGetSamplerType);
             var mode = EnumSamplerMode.Unknown;
@@ -542,7 +524,7 @@ namespace BelriZa
         private EnumSamplerMode GetSamplerTypeUsing()
         {
 
-            DALVEVIK_Command commandGetSamplerType = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplerTypeUsing_Get);
+            CTG_Command commandGetSamplerType = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplerTypeUsing_Get);
             commandGetSamplerType.CmdWait = true;
             m_CommandSend.SendCommand(commandGetSamplerType);
             var mode = EnumSamplerMode.Unknown;
@@ -563,7 +545,7 @@ namespace BelriZa
                 case EnumSamplerMode.WellPlate_96:
                 case EnumSamplerMode.TubePlate_36:
                 case EnumSamplerMode.Single:
-                    result = EnumSamplingMode.Single;
+                    result = EnumSamplingMode.SIPPER_CARRIER_TUBES;
                         break;
                 case EnumSamplerMode.Semi_Automatic:
                     result = EnumSamplingMode.SemiAutomatic;
@@ -604,9 +586,9 @@ namespace BelriZa
             return false;
         }
 
-        private void AddIndicatorControl(DALVEVIK_CommandList cmdList , bool light)
+        private void AddIndicatorControl(CTG_CommandList cmdList , bool light)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Indicator);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Indicator);
             if (light)
             {
                 cmd.ListPara.Add(1);
@@ -618,9 +600,9 @@ namespace BelriZa
             cmdList.Add(cmd);
         }
 
-        public bool ReadLaserPDGain(DALVEVIK_Laser laser, out int gain)
+        public bool ReadLaserPDGain(CTG_Laser laser, out int gain)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Get);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Get);
             cmd.CmdWait = true;
             cmd.ListPara.Add(laser.BoardNo);
             cmd.ListPara.Add(laser.SerialNo);
@@ -633,9 +615,9 @@ namespace BelriZa
             gain = 0;
             return false;
         }
-        public bool WriteLaserPDGain(DALVEVIK_Laser laser,int gain)
+        public bool WriteLaserPDGain(CTG_Laser laser,int gain)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Set);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Set);
             cmd.CmdWait = true;
             cmd.ListPara.Add(laser.BoardNo);
             cmd.ListPara.Add(laser.SerialNo);
@@ -644,9 +626,9 @@ namespace BelriZa
             return cmd.IsSuccess();
         }
 
-        public bool ReadLaserTemperature(DALVEVIK_Laser laser, out int temperature)
+        public bool ReadLaserTemperature(CTG_Laser laser, out int temperature)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Temperature);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Temperature);
             cmd.CmdWait = true;
             cmd.ListPara.Add(laser.BoardNo);
             cmd.ListPara.Add(laser.SerialNo);
@@ -665,7 +647,7 @@ namespace BelriZa
             m_CommandSend.CytometerConfigurationChanged();
         }
 
-        public float AdaptLaserPower(DALVEVIK_Laser laser, float targetPower)
+        public float AdaptLaserPower(CTG_Laser laser, float targetPower)
         {
             float resultPower = float.NaN;
             float laserPower = -1;
@@ -695,7 +677,7 @@ namespace BelriZa
             return resultPower;
         }
 
-        private float AdaptLaserPowerBinarySearch(DALVEVIK_Laser laser, float targetPower)
+        private float AdaptLaserPowerBinarySearch(CTG_Laser laser, float targetPower)
         {
             var srcLowValue = laser.LowValue;
             var laserPower = targetPower;
@@ -708,7 +690,7 @@ namespace BelriZa
             return laserPower;
         }
 
-        private float AdaptPowerIterator(int indexBegin, int indexEnd, DALVEVIK_Laser laser, float targetPower)
+        private float AdaptPowerIterator(int indexBegin, int indexEnd, CTG_Laser laser, float targetPower)
         {
             int dig = 0;
             int lowVal, highVal;
@@ -778,7 +760,7 @@ namespace BelriZa
           
         }
 
-        private bool GetLaserPowerByCurrentIndex(DALVEVIK_Laser laser, int index, out float power)
+        private bool GetLaserPowerByCurrentIndex(CTG_Laser laser, int index, out float power)
         {
             int dig = 0;
             int lowVal, highVal;
@@ -799,7 +781,7 @@ namespace BelriZa
             return true;
         }
 
-        private int FindCurrentIndex(DALVEVIK_Laser laser, int current)
+        private int FindCurrentIndex(CTG_Laser laser, int current)
         {
             int exact = 0;
             int sub = int.MaxValue;
@@ -820,7 +802,7 @@ namespace BelriZa
             return exact;
         }
 
-        private float AdaptLaserPowerSequence(DALVEVIK_Laser laser, float targetPower)
+        private float AdaptLaserPowerSequence(CTG_Laser laser, float targetPower)
         {
             var initLowValue = laser.LowValue;
             bool matchRequest = false;
@@ -935,12 +917,12 @@ namespace BelriZa
             return laserPower;         
         }
 
-        private bool SetLaserCurrent(DALVEVIK_Laser Laser, ref bool isDisconnect)
+        private bool SetLaserCurrent(CTG_Laser Laser, ref bool isDisconnect)
         {
             int retryTime = 0;
             while (retryTime < 3)
             {
-                DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Output);
+                CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Output);
                 cmd.ListPara.Add(Laser.BoardNo);
                 cmd.ListPara.Add(Laser.SerialNo);
                 cmd.ListPara.Add(Laser.HighValue); 
@@ -963,12 +945,12 @@ namespace BelriZa
 
         public bool LaserWDMCompatible()
         {
-            List<int> WDMIDs = CytometerParameter.DefaultWDMChannelRelationManage.GetRequiredWDMs();
-            List<DALVEVIK_Laser> lstLaser = GetTurnOffLaser(false);
-            List<DALVEVIK_WDM> lstWDMs = CytometerDevice.ControlBoard.GetListWDMs().FindAll(wdm => WDMIDs.Contains(wdm.ID));
-            foreach (DALVEVIK_WDM wdm in lstWDMs)
+            List<EnumWDM_ID> WDMIDs = CytometerParameter.DefaultWDMChannelRelationManage.GetRequiredWDMs();
+            List<CTG_Laser> lstLaser = GetTurnOffLaser(false);
+            List<CTG_WDM> lstWDMs = CytometerDevice.ControlBoard.GetListWDMs().FindAll(wdm => WDMIDs.Contains(wdm.ID));
+            foreach (CTG_WDM wdm in lstWDMs)
             {
-                foreach (DALVEVIK_Laser laser in lstLaser)
+                foreach (CTG_Laser laser in lstLaser)
                 {
                     if (laser.ID == wdm.Laser)
                     {

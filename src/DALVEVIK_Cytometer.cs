@@ -1,6 +1,6 @@
 /*
  * Drives a flow cytometer by wiring the command sender, data receiver, status and error objects
- * from DALVEVIK_Command_Factory together in the constructor, then turning their callbacks into
+ * from CTG_Command_Factory together in the constructor, then turning their callbacks into
  * observer notifications. The command and status feedback handlers, and the laser power checks,
  * write a message into m_strCommandFeedback and then call Notify with a numeric code, so observers
  * read the text through GetCommandFeedback while handling that code. Status feedback also updates
@@ -9,17 +9,12 @@
  * statistics into properties and returning event counts only for packages it has not seen. The
  * configuration setters forward each value to the command sender so both work on the same objects.
  */
-using CMN_DALVEVIK_AssayMgmt;
-using CMN_DALVEVIK_Firmware;
 using BelriZa.Command;
 using BelriZa.HardWare;
-using BelriZa.Signal;
 using CMN_Command;
 using CMN_Patterns.Observer;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
-using DALVEVIK_DNAAnalyticsRDC;
-using DALVEVIK_DNAAnalyticsRDC.Signal;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -32,7 +27,7 @@ using System.Threading;
 
 namespace BelriZa
 {
-    internal partial class DALVEVIK_Cytometer : Subject, ICytometer
+    internal partial class CTG_Cytometer : Subject, ICytometer
     {
         #region status info
         private bool m_SAS_Switch_Mix = true;
@@ -134,7 +129,7 @@ namespace BelriZa
         /// Carriers built from the sample carrier settings; the first InitSamplerCarrier overload
         /// clears and refills it.
         /// </summary>
-        private List<DALVEVIK_SampleCarrier> m_ListSampleCarrier = new List<DALVEVIK_SampleCarrier>();
+        private List<CTG_SampleCarrier> m_ListSampleCarrier = new List<CTG_SampleCarrier>();
 
         public int WaitMilliSecond_AfterGainChanged
         {
@@ -190,7 +185,7 @@ namespace BelriZa
         {
             get
             {
-                return DALVEVIK_CytometerBaseInfo.CytometerType;
+                return CTG_CytometerBaseInfo.CytometerType;
             }
         }
 
@@ -203,7 +198,7 @@ namespace BelriZa
         {
             get
             {
-                CytometerType type = CytometerType.VISION;
+                CytometerType type = CytometerType.Cytometer;
                 if (CytometerDevice == null)
                 {
                     throw new Exception("CytometerDevice is null!");
@@ -211,12 +206,12 @@ namespace BelriZa
 
                 switch (CytometerDevice.ControlBoard.LaserDeploymentType)
                 {
-                    case EnumLaser_DeploymentType.NotSet:
-                    case EnumLaser_DeploymentType.Horizontal:
-                        type = CytometerType.VISION;
+                    case EnumLaser_DeploymentType.LDT_Default:
+                    case EnumLaser_DeploymentType.LDT_Configurable:
+                        type = CytometerType.Cytometer;
                         break;
-                    case EnumLaser_DeploymentType.Vertical:
-                        type = CytometerType.GALDEREN;
+                    case EnumLaser_DeploymentType.LDT_Dual:
+                        type = CytometerType.FlowVision;
                         break;
                     default:
                         throw new Exception("EnumLaser_DeploymentType is null!");
@@ -281,11 +276,11 @@ namespace BelriZa
 
             }
         }
-        private DALVEVIK_CytometerInfo_Adaptor m_CytometerAdaptor;
+        private CTG_CytometerInfo_Adaptor m_CytometerAdaptor;
         /// <summary>
         /// Forwarded to the command sender when one exists, so both refer to the same adaptor.
         /// </summary>
-        public DALVEVIK_CytometerInfo_Adaptor CytometerAdaptor
+        public CTG_CytometerInfo_Adaptor CytometerAdaptor
         {
             get { return m_CytometerAdaptor; }
             set
@@ -302,9 +297,9 @@ namespace BelriZa
         /// Carriers built from the universal loader settings; kept apart from m_ListSampleCarrier
         /// and refilled by the second InitSamplerCarrier overload.
         /// </summary>
-        private List<DALVEVIK_SampleCarrier> m_UniLoaderSampleCarrierList = new List<DALVEVIK_SampleCarrier>();
+        private List<CTG_SampleCarrier> m_UniLoaderSampleCarrierList = new List<CTG_SampleCarrier>();
         
-        private DALVEVIK_CytometerDeviceConfiguration m_CytometerDevice;
+        private CTG_CytometerDeviceConfiguration m_CytometerDevice;
 
 
         private string m_SampleCarrierSettingFilePath = string.Empty;
@@ -312,19 +307,19 @@ namespace BelriZa
         private string m_SampleCarrierSettingFilePathbak = string.Empty;
         private string m_ConfigFilesFolder = string.Empty;
 
-        private List<DALVEVIK_SampleCarrierSetting> m_CustomerSampleCarrierSetting = new List<DALVEVIK_SampleCarrierSetting>();
+        private List<CTG_SampleCarrierSetting> m_CustomerSampleCarrierSetting = new List<CTG_SampleCarrierSetting>();
 
         private string m_UniLoaderCustomerCfgFilePath = string.Empty;
         private string m_UniLoaderCustomerCfgFilePathCRC = string.Empty;
         private string m_UniLoaderCustomerCfgFilePathBak = string.Empty;
 
-        private List<DALVEVIK_UniversalLoaderSetting> m_UniLoaderCustomerSettingList = new List<DALVEVIK_UniversalLoaderSetting>();
+        private List<CTG_UniversalLoaderSetting> m_UniLoaderCustomerSettingList = new List<CTG_UniversalLoaderSetting>();
         /// <summary>
         /// Besides forwarding to the command sender, this object supplies the control board used by
         /// CytometerConfigurationType and by the laser power methods, which dereference it without
         /// a null check.
         /// </summary>
-        public DALVEVIK_CytometerDeviceConfiguration CytometerDevice
+        public CTG_CytometerDeviceConfiguration CytometerDevice
         {
             get { return m_CytometerDevice; }
             set
@@ -338,11 +333,11 @@ namespace BelriZa
             }
         }
 
-        private DALVEVIK_CytometerParameterConfiguration m_CytometerParameter;
+        private CTG_CytometerParameterConfiguration m_CytometerParameter;
         /// <summary>
         /// Forwarded to the command sender when one exists.
         /// </summary>
-        public DALVEVIK_CytometerParameterConfiguration CytometerParameter
+        public CTG_CytometerParameterConfiguration CytometerParameter
         {
             get { return m_CytometerParameter; }
             set 
@@ -499,7 +494,7 @@ namespace BelriZa
         #region global variables
 
         /// <summary>
-        /// All taken from DALVEVIK_Command_Factory in the constructor. m_CommandSend is the sender
+        /// All taken from CTG_Command_Factory in the constructor. m_CommandSend is the sender
         /// that the configuration setters above forward to.
         /// </summary>
         private IOperateManage m_OperateManage;
@@ -533,39 +528,39 @@ namespace BelriZa
         /// alerter managers are created last and are given this instance, once the sender and the
         /// status objects are in place.
         /// </summary>
-        public DALVEVIK_Cytometer()
+        public CTG_Cytometer()
         {
             IsFAPDTestMode = false;
             m_CytometerInfo = new CytometerInfo();
-            m_OperateManage = DALVEVIK_Command_Factory.OperateManage;
-            m_DataReceive = DALVEVIK_Command_Factory.DataReceive;
-            m_CommandSend = DALVEVIK_Command_Factory.NewCommandSend;
-            m_WaveDataRecevice = DALVEVIK_Command_Factory.WaveDataRecevice;
+            m_OperateManage = CTG_Command_Factory.OperateManage;
+            m_DataReceive = CTG_Command_Factory.DataReceive;
+            m_CommandSend = CTG_Command_Factory.NewCommandSend;
+            m_WaveDataRecevice = CTG_Command_Factory.WaveDataRecevice;
             m_DataReceive.ResetEvent();
             m_CommandSend.ResetEvent();
             m_CommandSend.CommandFeedback = new FeedbackCommand(CommandFeedback);
             m_CommandSend.StatusFeedback = new FeedbackStatus(StatusFeedback);
-            m_Status = DALVEVIK_Command_Factory.Status;
+            m_Status = CTG_Command_Factory.Status;
             
             m_CommandSend.OperateFeedback = new FeedbackOperate(OperateFeedback);
 
-            m_ErrorCode = DALVEVIK_Command_Factory.ErrorCode;
+            m_ErrorCode = CTG_Command_Factory.ErrorCode;
 
             // The UI culture of the thread that creates the instance is captured once and used for
             // every resource lookup, so later culture changes on other threads do not affect
             // feedback messages.
             m_Culture = Thread.CurrentThread.CurrentUICulture;
-            DALVEVIK_CommandInfoDictionary.Load();
+            CTG_CommandInfoDictionary.Load();
 
-            m_CytometerAutoStandbyManage = new DALVEVIK_CytometerAutoStandbyManage(this);
+            m_CytometerAutoStandbyManage = new CTG_CytometerAutoStandbyManage(this);
 
-            m_CytometerAlerterManager = new DALVEVIK_CytometerAlerterManager(this);
+            m_CytometerAlerterManager = new CTG_CytometerAlerterManager(this);
 
         }
 
         private CultureInfo m_Culture;
 
-        private DALVEVIK_CytometerAutoStandbyManage m_CytometerAutoStandbyManage;
+        private CTG_CytometerAutoStandbyManage m_CytometerAutoStandbyManage;
         /// <summary>
         /// An idle start time of DateTime.Now starts the idle period; StopAutoStandByTimer uses
         /// DateTime.MinValue as the stopped marker.
@@ -623,7 +618,7 @@ namespace BelriZa
 
         private ECytometerStatus m_PrepareOperate;
 
-        private DALVEVIK_CytometerAlerterManager m_CytometerAlerterManager;
+        private CTG_CytometerAlerterManager m_CytometerAlerterManager;
 
         /// <summary>
         /// Only marks the cached value as stale; the next IsRestartRequired read recomputes it.
@@ -641,12 +636,12 @@ namespace BelriZa
         /// <param name="cmdFlag">The command flag.</param>
         /// <param name="nErrCode">The Error code.</param>
         /// <param name="command">The command send.</param>
-        private void CommandFeedback(string strCmdDetail, CommandFlag cmdFlag, int nErrCode, DALVEVIK_Command command)
+        private void CommandFeedback(string strCmdDetail, CommandFlag cmdFlag, int nErrCode, CTG_Command command)
         {
             
             // Start and operate end messages are stored only when the detail is non-empty. An
             // empty detail leaves the previous message in place and sends no notification.
-            if (cmdFlag == CommandFlag.Command_Start)
+            if (cmdFlag == CommandFlag.Operate_Begin)
             {
                 if (!string.IsNullOrEmpty(strCmdDetail))
                 {
@@ -695,16 +690,16 @@ namespace BelriZa
                 }
 
 
-                // All other command errors are turned into text by DALVEVIK_CommandFeedback.Error
+                // All other command errors are turned into text by CTG_CommandFeedback.Error
                 // and share notification code 2405 with the no-prestatus and timeout cases.
-                m_strCommandFeedback = DALVEVIK_CommandFeedback.Error(command, nErrCode);
+                m_strCommandFeedback = CTG_CommandFeedback.Error(command, nErrCode);
                 Notify(2405);
             }
             else if (cmdFlag == CommandFlag.Command_TimeOut)
             {
                 // Timeouts are not filtered the way errors are, so a timed-out status poll still
                 // notifies. Any other flag value is ignored.
-                m_strCommandFeedback = DALVEVIK_CommandFeedback.Timeout(command);
+                m_strCommandFeedback = CTG_CommandFeedback.Timeout(command);
                 Notify(2405);
             }
         }
@@ -718,7 +713,7 @@ namespace BelriZa
         /// from the command first, then every status category is recalculated, and observers get a
         /// single 2402 notification carrying the change list if any category changed.
         /// </summary>
-        private void StatusFeedback(DALVEVIK_Command cmd, List<EStatus> listStatusChange)
+        private void StatusFeedback(CTG_Command cmd, List<EStatus> listStatusChange)
         {
             SetLaserPowerByCommand(cmd);
 
@@ -746,7 +741,7 @@ namespace BelriZa
                     == EStatus.Status_Sampler_UniversalLoader_Carousel)
                 {
                     if (this.UsedSamplingMode
-                        == EnumSamplingMode.VELDALIA_UniversalLoader_Customized_1)
+                        == EnumSamplingMode.SipperTube_1)
                     {
                         ListStatus[(int)EStatus.Status_Sampler_UniversalLoader_Carousel]
                             = EStatus.Status_Sampler_UniversalLoader_Single;
@@ -801,16 +796,16 @@ namespace BelriZa
         /// and notifies on a change. For example, going from another status to Ready reads the old
         /// status with false and the new one with true.
         /// </summary>
-        private void SetLaserPowerByCommand(DALVEVIK_Command cmd)
+        private void SetLaserPowerByCommand(CTG_Command cmd)
         {
             if (cmd.CmdType.CmdID != ECommand.Cmd_Laser_Input)
             {
                 return;
             }
-            List<DALVEVIK_Laser> lasers = m_CytometerDevice.ControlBoard.GetListLasers(true);
+            List<CTG_Laser> lasers = m_CytometerDevice.ControlBoard.GetListLasers(true);
             int laserGroup = cmd.ListPara[(int)EnumLaser_Input.LASER_INPUT_TUBE_LOCATION];
             int laserIndex = cmd.ListPara[(int)EnumLaser_Input.LASER_INPUT_TUBE_TYPE];
-            DALVEVIK_Laser laser = m_CytometerDevice.ControlBoard.FindLaser(laserGroup, laserIndex);
+            CTG_Laser laser = m_CytometerDevice.ControlBoard.FindLaser(laserGroup, laserIndex);
             if (laser != null)
             {
                 // A laser that is not among the first three list entries keeps ON as its old
@@ -874,13 +869,13 @@ namespace BelriZa
         /// Any other laser leaves the message empty and sends no notification, and other statuses
         /// are ignored.
         /// </summary>
-        private void NotifyLaserPower(EnumLaserPowerStatus status, DALVEVIK_Laser laser)
+        private void NotifyLaserPower(EnumLaserPowerStatus status, CTG_Laser laser)
         {
             if (!CheckLaserPowerFlag)
             {
                 return;
             }
-            List<DALVEVIK_Laser> lasers = m_CytometerDevice.ControlBoard.GetListLasers(true);
+            List<CTG_Laser> lasers = m_CytometerDevice.ControlBoard.GetListLasers(true);
             if (status == EnumLaserPowerStatus.WARNING)
             {
                 m_strCommandFeedback = "";
@@ -955,15 +950,15 @@ namespace BelriZa
         /// logged at warning level and skipped. If no carrier is created, CurrentSampleCarrier
         /// keeps its previous value.
         /// </summary>
-        private void InitSamplerCarrier(List<DALVEVIK_SampleCarrierSetting> sampleCarrierSettingList)
+        private void InitSamplerCarrier(List<CTG_SampleCarrierSetting> sampleCarrierSettingList)
         {
             m_ListSampleCarrier.Clear();
 
-            DALVEVIK_SampleCarrier sampleCarrier = null;
+            CTG_SampleCarrier sampleCarrier = null;
             for (int i = 0; i < sampleCarrierSettingList.Count; i++)
             {
                 sampleCarrier =
-                    DALVEVIK_SamplerCarrier_Factory
+                    CTG_SamplerCarrier_Factory
                     .CreateSamplerCarrier(sampleCarrierSettingList[i]);
                 if (sampleCarrier != null)
                 {
@@ -993,17 +988,17 @@ namespace BelriZa
         /// thrown before the list is cleared, which leaves the previous universal loader carriers
         /// in place.
         /// </summary>
-        private void InitSamplerCarrier(List<DALVEVIK_UniversalLoaderSetting> 
+        private void InitSamplerCarrier(List<CTG_UniversalLoaderSetting> 
             universalLoaderSettingList)
         {
             CalculateBayStatusPosition(universalLoaderSettingList);
             m_UniLoaderSampleCarrierList.Clear();
 
-            DALVEVIK_SampleCarrier sampleCarrier = null;
+            CTG_SampleCarrier sampleCarrier = null;
             for (int i = 0; i < universalLoaderSettingList.Count; i++)
             {
                 sampleCarrier =
-                    DALVEVIK_SamplerCarrier_Factory
+                    CTG_SamplerCarrier_Factory
                     .CreateSamplerCarrier(universalLoaderSettingList[i]);
                 if (sampleCarrier != null)
                 {
@@ -1033,33 +1028,33 @@ namespace BelriZa
         /// of CircleStep; for example, barcode position 1000 with CircleStep 4000 gives 2000. Plate
         /// settings also receive the carousel X and barcode positions.
         /// </summary>
-        private void CalculateBayStatusPosition(List<DALVEVIK_UniversalLoaderSetting> 
+        private void CalculateBayStatusPosition(List<CTG_UniversalLoaderSetting> 
             universalLoaderSettingList)
         {
-            DALVEVIK_UniversalLoaderSetting carousel = universalLoaderSettingList
+            CTG_UniversalLoaderSetting carousel = universalLoaderSettingList
                 .FirstOrDefault(item => item.SampleCarrierType ==
-                EnumSampleCarrierType.UniversalLoader_Carousel);
+                EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL);
             if (carousel == null)
             {
                 throw new ArgumentException("Carousel is needed when using AutoLoader.");
             }
             else
             {
-                DALVEVIK_UniversalLoaderCarouselSetting carouselSetting 
-                    = carousel as DALVEVIK_UniversalLoaderCarouselSetting;
+                CTG_UniversalLoaderCarouselSetting carouselSetting 
+                    = carousel as CTG_UniversalLoaderCarouselSetting;
 
                 int xPos = carouselSetting.OriginalPosition_X;
                 int barcodePos = carouselSetting.BarCodePosition_Carousel;
-                foreach (DALVEVIK_UniversalLoaderSetting sampleCarrierSetting
+                foreach (CTG_UniversalLoaderSetting sampleCarrierSetting
                     in universalLoaderSettingList)
                 {
                     sampleCarrierSetting.MoveToBayStatus_X = carouselSetting.OriginalPosition_X;
                     sampleCarrierSetting.MoveToBayStatus_Position =
                         carouselSetting.BarCodePosition_Carousel
-                        + (carouselSetting as DALVEVIK_UniversalLoaderCarouselSetting).CircleStep / 4;
+                        + (carouselSetting as CTG_UniversalLoaderCarouselSetting).CircleStep / 4;
 
-                    DALVEVIK_UniversalLoaderPlateSetting universalLoaderPlateCarrier =
-                        sampleCarrierSetting as DALVEVIK_UniversalLoaderPlateSetting;
+                    CTG_UniversalLoaderPlateSetting universalLoaderPlateCarrier =
+                        sampleCarrierSetting as CTG_UniversalLoaderPlateSetting;
                     if (universalLoaderPlateCarrier != null)
                     {
                         universalLoaderPlateCarrier.CarouselXPos = xPos;
@@ -1089,7 +1084,7 @@ namespace BelriZa
         /// </summary>
         public long CollectEvent(ref int[] arrEventData)
         {
-            DALVEVIK_DataType temp = m_DataReceive.ReceiveData(ref arrEventData);
+            CTG_DataType temp = m_DataReceive.ReceiveData(ref arrEventData);
             if (temp != null)
             {
                 if (temp.Type == EDataType.Type_Rateinfo)
@@ -1108,7 +1103,7 @@ namespace BelriZa
                     // The flow statuses are written to the status object fetched from the factory
                     // at call time. They are copied only when the packet carries more than three
                     // entries, with entry 0 used for primer, 1 for sheath and 2 for sample.
-                    IStatus status = DALVEVIK_Command_Factory.Status;
+                    IStatus status = CTG_Command_Factory.Status;
                     if (temp.ListStatusPara.Count > 3)
                     {
                         status.ListStatus[(int)EStatus.Status_Primer_Flow] = (EStatus)temp.ListStatusPara[0];

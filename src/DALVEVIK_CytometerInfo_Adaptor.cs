@@ -20,9 +20,9 @@ using log4net;
 
 using BelriZa.HardWare;
 
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
-using DALVEVIK_Signal_RDC;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
+using CTG_Signal_RDC;
 
 #endregion
 
@@ -31,7 +31,7 @@ namespace BelriZa
 {
     #region 类CTG_CytometerInfo_Adaptor定义
 
-    public class DALVEVIK_CytometerInfo_Adaptor
+    public class CTG_CytometerInfo_Adaptor
     {
         /// <summary>
         /// Manual threshold given to every generated channel's user rising and falling thresholds.
@@ -48,34 +48,34 @@ namespace BelriZa
         /// <summary>
         /// Process-wide instance slot; nothing in this class sets it.
         /// </summary>
-        public static DALVEVIK_CytometerInfo_Adaptor Current_CytometerInfo_Adaptor { get; set; }
-        public DALVEVIK_CytometerParameterConfiguration SoftWareSetup { get; set; }
+        public static CTG_CytometerInfo_Adaptor Current_CytometerInfo_Adaptor { get; set; }
+        public CTG_CytometerParameterConfiguration SoftWareSetup { get; set; }
 
-        public DALVEVIK_CytometerDeviceConfiguration HardWareSetup { get; set; }
+        public CTG_CytometerDeviceConfiguration HardWareSetup { get; set; }
 
         #endregion
 
-        public DALVEVIK_CytometerInfo_Adaptor()
+        public CTG_CytometerInfo_Adaptor()
         {
             // The software setup gets a back-reference before any load, so its loading code can
             // reach this adaptor.
-            SoftWareSetup = new DALVEVIK_CytometerParameterConfiguration();
+            SoftWareSetup = new CTG_CytometerParameterConfiguration();
             SoftWareSetup.CytometerInfo_Adaptor = this;
-            HardWareSetup = new DALVEVIK_CytometerDeviceConfiguration();
+            HardWareSetup = new CTG_CytometerDeviceConfiguration();
             // Static hook: the relation manager asks this instance for gains by HID. Constructing
             // another adaptor rebinds it to that newer instance.
-            DALVEVIK_WDMChannelRelationManage.GetRecommendationGain = GetRecommendationGainByHID;
+            CTG_WDMChannelRelationManage.GetRecommendationGain = GetRecommendationGainByHID;
             // Runs only after both setups exist, because LoadDefaultConfig reads the hardware file
             // before the software defaults.
             LoadDefaultConfig();
         }
 
-        public DALVEVIK_CytometerInfo_Adaptor(bool bLoadDefaultAll)
+        public CTG_CytometerInfo_Adaptor(bool bLoadDefaultAll)
         {
-            SoftWareSetup = new DALVEVIK_CytometerParameterConfiguration();
+            SoftWareSetup = new CTG_CytometerParameterConfiguration();
             SoftWareSetup.CytometerInfo_Adaptor = this;
-            HardWareSetup = new DALVEVIK_CytometerDeviceConfiguration();
-            DALVEVIK_WDMChannelRelationManage.GetRecommendationGain = GetRecommendationGainByHID;
+            HardWareSetup = new CTG_CytometerDeviceConfiguration();
+            CTG_WDMChannelRelationManage.GetRecommendationGain = GetRecommendationGainByHID;
             // True loads every software configuration; false loads only the default one.
             if (bLoadDefaultAll)
                 LoadDefaultAllConfigs();
@@ -95,7 +95,7 @@ namespace BelriZa
             {
                 return gain;
             }
-            DALVEVIK_APDGain apdGain = FindAPDGain(channelName);
+            CTG_APDGain apdGain = FindAPDGain(channelName);
             if (apdGain != null)
             {
                 gain = apdGain.RecommendationGain;
@@ -109,7 +109,7 @@ namespace BelriZa
         /// </summary>
         public void SetRecommendationGain(string channelName, int gain)
         {
-            DALVEVIK_APDGain apdGain = FindAPDGain(channelName);
+            CTG_APDGain apdGain = FindAPDGain(channelName);
             if (apdGain != null)
             {
                 apdGain.RecommendationGain = gain;
@@ -123,7 +123,7 @@ namespace BelriZa
         public int GetRecommendationGainByHID(int nHID)
         {
             int gain = 1;
-            DALVEVIK_APDGain apdGain = FindAPDGain(nHID);
+            CTG_APDGain apdGain = FindAPDGain(nHID);
             if (apdGain != null)
             {
                 gain = apdGain.RecommendationGain;
@@ -149,12 +149,12 @@ namespace BelriZa
         /// lookup. With no default relation or no match, it returns a new, unattached gain object
         /// instead of null.
         /// </summary>
-        public DALVEVIK_APDGain FindAPDGain(string name)
+        public CTG_APDGain FindAPDGain(string name)
         {
-            DALVEVIK_WDMChannelRelationManage relationManage = SoftWareSetup.DefaultWDMChannelRelationManage;
+            CTG_WDMChannelRelationManage relationManage = SoftWareSetup.DefaultWDMChannelRelationManage;
             if (relationManage != null)
             {
-                List<DALVEVIK_WDMChannelReleation> channels = relationManage.ListData_Setted;
+                List<CTG_WDMChannelReleation> channels = relationManage.ListData_Setted;
                 for (int i = 0; i < channels.Count; i++)
                 {
                     if (IsSameChannelName(name, channels[i]))
@@ -163,10 +163,10 @@ namespace BelriZa
                     }
                 }
             }
-            return new DALVEVIK_APDGain();
+            return new CTG_APDGain();
         }
 
-        public DALVEVIK_APDGain FindAPDGain(int nHID)
+        public CTG_APDGain FindAPDGain(int nHID)
         {
             // Exceptions from the control board lookup are logged at fatal level and swallowed,
             // and the caller gets a new gain object.
@@ -179,15 +179,15 @@ namespace BelriZa
                 if (m_log.IsFatalEnabled)
                     m_log.Fatal(ex);
             }
-            return new DALVEVIK_APDGain();
+            return new CTG_APDGain();
         }
 
         public int FindDefaultGainByChannelName(string channelName)
         {
             // Rebinds the static fallback on each call, so the default gain manager consults this
             // instance for names without a saved default.
-            DALVEVIK_DefaultGainManager.GetRecommendationGainByChannelName = GetRecommendationGainByName;
-            return DALVEVIK_DefaultGainManager.FindGainByChannelName(channelName);
+            CTG_DefaultGainManager.GetRecommendationGainByChannelName = GetRecommendationGainByName;
+            return CTG_DefaultGainManager.FindGainByChannelName(channelName);
         }
 
         /// <summary>
@@ -196,16 +196,16 @@ namespace BelriZa
         /// </summary>
         public void SaveDefaultGain(List<string> listChannelNames, List<int> listGain)
         {
-            List<DALVEVIK_ChannelNameGainInfo> listInfo = new List<DALVEVIK_ChannelNameGainInfo>();
+            List<CTG_ChannelNameGainInfo> listInfo = new List<CTG_ChannelNameGainInfo>();
 
             for (int i = 0; i < listChannelNames.Count; i++)
             {
-                DALVEVIK_ChannelNameGainInfo info = new DALVEVIK_ChannelNameGainInfo();
+                CTG_ChannelNameGainInfo info = new CTG_ChannelNameGainInfo();
                 info.ChannelName = listChannelNames[i];
                 info.Gain = listGain[i];
                 listInfo.Add(info);
             }
-            DALVEVIK_DefaultGainManager.SaveDefaultGains(listInfo);
+            CTG_DefaultGainManager.SaveDefaultGains(listInfo);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace BelriZa
             if (!m_bLoadSuccess)
                 return false;
 
-            DALVEVIK_WDMChannelRelationManage relationManage = null;
+            CTG_WDMChannelRelationManage relationManage = null;
             // An empty name selects the default relation; otherwise the first relation whose name
             // matches exactly (ordinal, case-sensitive) is used, and no match returns false.
             if (string.IsNullOrEmpty(WDMName))
@@ -301,7 +301,7 @@ namespace BelriZa
             }
             else
             {
-                List<DALVEVIK_WDMChannelRelationManage> tmpWDMChannelRelationManages =
+                List<CTG_WDMChannelRelationManage> tmpWDMChannelRelationManages =
                     SoftWareSetup.ListAllWDMChannelRelationManage;
                 for (int i=0;i< tmpWDMChannelRelationManages.Count; i++)
                 {
@@ -315,7 +315,7 @@ namespace BelriZa
             if (relationManage == null)
                 return false;
 
-            List<DALVEVIK_WDMChannelReleation> channels = relationManage.ListData_Setted;
+            List<CTG_WDMChannelReleation> channels = relationManage.ListData_Setted;
             // Every info channel is compared with every relation it matches by name. Example: info
             // channel with AD_ID 2 whose matching relation points to hardware ADID 5 returns true
             // at once.
@@ -325,7 +325,7 @@ namespace BelriZa
                 {
                     if (!IsSameChannelName(info.ListChannels[i], channels[j])) continue;
 
-                    DALVEVIK_WDMChannel hardwareChannel = HardWareSetup.ControlBoard.FindChannelByID(channels[j].HID);
+                    CTG_WDMChannel hardwareChannel = HardWareSetup.ControlBoard.FindChannelByID(channels[j].HID);
                     if (info.ListChannels[i].AD_ID != hardwareChannel.ADID
                         || info.ListChannels[i].DA_ID != hardwareChannel.DAID)
                         return true;
@@ -347,7 +347,7 @@ namespace BelriZa
                 return;
             if (!m_bLoadSuccess)
                 return;
-            DALVEVIK_WDMChannelRelationManage relationManage = null;
+            CTG_WDMChannelRelationManage relationManage = null;
             // Selects the relation the same way IsNeedUpdateCytometerInfoHardwareConfig does, so
             // both methods judge the same channel set.
             if (string.IsNullOrEmpty(WDMName))
@@ -356,7 +356,7 @@ namespace BelriZa
             }
             else
             {
-                List<DALVEVIK_WDMChannelRelationManage> tmpWDMChannelRelationManages =
+                List<CTG_WDMChannelRelationManage> tmpWDMChannelRelationManages =
                     SoftWareSetup.ListAllWDMChannelRelationManage;
                 for (int i = 0; i < tmpWDMChannelRelationManages.Count; i++)
                 {
@@ -369,7 +369,7 @@ namespace BelriZa
             }
             if (relationManage == null)
                 return;
-            List<DALVEVIK_WDMChannelReleation> channels = relationManage.ListData_Setted;
+            List<CTG_WDMChannelReleation> channels = relationManage.ListData_Setted;
             for (int i = 0; i < (info.ListChannels.Count); i++)
             {
                 for (int j = 0; j < channels.Count; j++)
@@ -378,7 +378,7 @@ namespace BelriZa
                     // path below ends in break.
                     if (!IsSameChannelName(info.ListChannels[i], channels[j])) continue;
 
-                    DALVEVIK_WDMChannel hardwareChannel = HardWareSetup.ControlBoard.FindChannelByID(channels[j].HID);
+                    CTG_WDMChannel hardwareChannel = HardWareSetup.ControlBoard.FindChannelByID(channels[j].HID);
                     info.ListChannels[i].AAutoFluo = hardwareChannel.AAutoFluo;
                     info.ListChannels[i].AD_ID = hardwareChannel.ADID;
                     info.ListChannels[i].AreaScaling = hardwareChannel.AScaling;
@@ -424,10 +424,10 @@ namespace BelriZa
                 return null;
             // Bound before the loop, so the default gain lookups below fall back to this
             // instance's recommended gains.
-            DALVEVIK_DefaultGainManager.GetRecommendationGainByChannelName = GetRecommendationGainByName;
+            CTG_DefaultGainManager.GetRecommendationGainByChannelName = GetRecommendationGainByName;
             if (SoftWareSetup.DefaultWDMChannelRelationManage != null)
             {
-                DALVEVIK_WDMChannelRelationManage relationManage = null;
+                CTG_WDMChannelRelationManage relationManage = null;
                 if (string.IsNullOrEmpty(WDMSettingName))
                 {
                     relationManage = SoftWareSetup.DefaultWDMChannelRelationManage;
@@ -444,8 +444,8 @@ namespace BelriZa
                 CytometerInfo info = new CytometerInfo
                 {
                     CytometerType = CytometerType.Unknown,
-                    CytometerTypeName = DALVEVIK_CytometerBaseInfo.Model,
-                    SerialNO = DALVEVIK_CytometerBaseInfo.SerialNo,
+                    CytometerTypeName = CTG_CytometerBaseInfo.Model,
+                    SerialNO = CTG_CytometerBaseInfo.SerialNo,
                     CytometerTriggerLogic = new CytometerTriggerLogic
                     {
                         PrimaryChannelName = "FSC",
@@ -456,7 +456,7 @@ namespace BelriZa
                     },
                     WidthChannelName = "FSC",
                 };
-                List<DALVEVIK_WDMChannelReleation> wdmChannelReleations = relationManage.ListData_Setted;
+                List<CTG_WDMChannelReleation> wdmChannelReleations = relationManage.ListData_Setted;
 
                 //荧光通道编号从3开始依次递增
                 int APDFluoChannelSeqID = 3;
@@ -465,17 +465,17 @@ namespace BelriZa
                 // NullWDM is always allowed; real WDMs are allowed only when marked Use. A
                 // relation whose hardware channel is unused or sits on a disallowed WDM is
                 // skipped.
-                List<DALVEVIK_WDM> wdms = HardWareSetup.ControlBoard.GetListWDMs();
+                List<CTG_WDM> wdms = HardWareSetup.ControlBoard.GetListWDMs();
                 List<EnumWDM_ID> ids = new List<EnumWDM_ID>();
                 ids.Add(EnumWDM_ID.NullWDM);
-                foreach (DALVEVIK_WDM wdm in wdms)
+                foreach (CTG_WDM wdm in wdms)
                 {
                     if (wdm.Use)
                         ids.Add(wdm.ID);
                 }
-                foreach (DALVEVIK_WDMChannelReleation channelItem in wdmChannelReleations)
+                foreach (CTG_WDMChannelReleation channelItem in wdmChannelReleations)
                 {
-                    DALVEVIK_WDMChannel channel = HardWareSetup.ControlBoard.FindChannelByID(channelItem.HID);
+                    CTG_WDMChannel channel = HardWareSetup.ControlBoard.FindChannelByID(channelItem.HID);
                     if (channel.Use == false || ids.Contains(channel.WDM_ID) == false)
                         continue;
                     CytometerChannel cytometerChannel = new CytometerChannel { UseFluorescence = false };
@@ -490,7 +490,7 @@ namespace BelriZa
                         tmp.ChannelID = EnumChannelDefine.Channel_FSC;
                     else if (string.Equals(tmpchannelName,"SSC",StringComparison.Ordinal))
                         tmp.ChannelID = EnumChannelDefine.Channel_SSC;
-                    else if(DALVEVIK_WDMChannel.IsSSCChannelName(tmpchannelName))
+                    else if(CTG_WDMChannel.IsSSCChannelName(tmpchannelName))
                     {
                         tmp.ChannelID = (EnumChannelDefine)(EnumChannelDefine.Channel_SSC1 + SSCChannelSeqID);
                         SSCChannelSeqID++;
@@ -509,7 +509,7 @@ namespace BelriZa
                     cytometerChannel.Delta = channel.Delta;
                     // Uses the saved default gain for the name, falling back through the delegate
                     // bound above.
-                    cytometerChannel.Gain = DALVEVIK_DefaultGainManager.FindGainByChannelName(tmpchannelName);
+                    cytometerChannel.Gain = CTG_DefaultGainManager.FindGainByChannelName(tmpchannelName);
                     cytometerChannel.Label = string.Empty;
                     cytometerChannel.HeightScaling = channel.HScaling;
                     cytometerChannel.AreaScaling = channel.AScaling;
@@ -618,7 +618,7 @@ namespace BelriZa
             return null;
         }
 
-        private bool IsSameChannelName(CytometerChannel channel, DALVEVIK_WDMChannelReleation relation)
+        private bool IsSameChannelName(CytometerChannel channel, CTG_WDMChannelReleation relation)
         {
             // Null relation, channel or name counts as no match before the static overload is
             // reached.
@@ -634,7 +634,7 @@ namespace BelriZa
         /// <param name="channelNameParam">通道名称</param>
         /// <param name="relation">WDM直角荧光</param>
         /// <returns></returns>
-        public static bool IsSameChannelName(string channelNameParam, DALVEVIK_WDMChannelReleation relation)
+        public static bool IsSameChannelName(string channelNameParam, CTG_WDMChannelReleation relation)
         {
             // Only a null name is checked; a null relation is dereferenced. Lowercasing does not
             // change the result, because both comparisons ignore case ordinally.
@@ -718,8 +718,8 @@ namespace BelriZa
         {
             // The static flag is cleared before loading and stays false for configurations created
             // later. The result only reports whether the file loaded.
-            DALVEVIK_CytometerDeviceConfiguration.NeedCreateDefaultConfiguration = false;
-            DALVEVIK_CytometerDeviceConfiguration deviceConfiguration = new DALVEVIK_CytometerDeviceConfiguration();
+            CTG_CytometerDeviceConfiguration.NeedCreateDefaultConfiguration = false;
+            CTG_CytometerDeviceConfiguration deviceConfiguration = new CTG_CytometerDeviceConfiguration();
             deviceConfiguration.LoadConfigFile();
             return deviceConfiguration.IsLoadSuccessed;
         }

@@ -9,8 +9,8 @@
 using System;
 using System.Collections.Generic;
 using BelriZa.HardWare;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 
 
 namespace BelriZa
@@ -19,7 +19,7 @@ namespace BelriZa
     /// 仪器硬件限制的接口实现，该类管理仪器能选择的硬件 ---- 当该仪器存在多个型号时，可以实现该接口管理相关能使用的部分
     /// 目前使用该接口的原因是由于该仪器类型为ALPS1，并且有ALPS1_MU_1 和 ALPS1_MU_2两种配置型号
     /// </summary>
-    class DALVEVIK_CytometerRestriction : ICytometerRestriction
+    class CTG_CytometerRestriction : ICytometerRestriction
     {
         #region 成员属性
 
@@ -40,14 +40,14 @@ namespace BelriZa
         /// <summary>
         /// 仪器硬件设备配置信息类的实例化对象
         /// </summary>
-        public DALVEVIK_CytometerDeviceConfiguration CytometerDeviceConfiguration { get; set; }
+        public CTG_CytometerDeviceConfiguration CytometerDeviceConfiguration { get; set; }
 
         #endregion
 
         /// <summary>
         /// 构造函数
         /// </summary>
-        public DALVEVIK_CytometerRestriction()
+        public CTG_CytometerRestriction()
         {
         }
 
@@ -87,7 +87,7 @@ namespace BelriZa
                 // Each laser takes 7 consecutive bits: its own flag, then 6 channel flags. So
                 // laser k's flag is bit 7k and its channel j is bit 7k+1+j.
                 int nIndex = 0;
-                for (int i = 0; i <= ((int)EnumLaser_ID.ALPS1_Laser_RedSSC); i++)
+                for (int i = 0; i <= ((int)EnumLaser_ID.EnumLaser_ID_6); i++)
                 {
                     m_DicLaserAvailable[(EnumLaser_ID) i] = bools[nIndex];
                     nIndex++;

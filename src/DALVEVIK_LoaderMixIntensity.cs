@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace BelriZa
 {
-    public static class DALVEVIK_LoaderMixIntensity
+    public static class CTG_LoaderMixIntensity
     {
         public const int SHOWING_INTENSITY_MINVALUE = 2;
         public const int SHOWING_INTENSITY_MAXVALUE = 5;

@@ -7,7 +7,7 @@ using System;
 namespace BelriZa
 {
     [Serializable]
-    public class DALVEVIK_OperateManagerVersion
+    public class CTG_OperateManagerVersion
     {
         public UInt32 OperateVersion { get; set; }
         public UInt32 CommandVersion { get; set; }
@@ -23,7 +23,7 @@ namespace BelriZa
         public override bool Equals(object obj)
         {
             // Using as lets subclasses match and turns null or other types into false.
-            DALVEVIK_OperateManagerVersion opV = obj as DALVEVIK_OperateManagerVersion;
+            CTG_OperateManagerVersion opV = obj as CTG_OperateManagerVersion;
             if (opV == null)
             {
                 return false;

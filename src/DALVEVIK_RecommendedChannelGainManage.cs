@@ -3,18 +3,18 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 
 namespace BelriZa
 {
-    internal class DALVEVIK_RecommendedChannelGainManage
+    internal class CTG_RecommendedChannelGainManage
     {
         public String DetectorConfigurationName { get; set; }
-        private List<DALVEVIK_RecommendedChannelGainInfo> m_ListRecommendedChannelGainInfo = null;
+        private List<CTG_RecommendedChannelGainInfo> m_ListRecommendedChannelGainInfo = null;
         private DateTime m_FileModifyTime = new DateTime();
-        public DALVEVIK_RecommendedChannelGainManage()
+        public CTG_RecommendedChannelGainManage()
         {
-            this.m_ListRecommendedChannelGainInfo = new List<DALVEVIK_RecommendedChannelGainInfo>();
+            this.m_ListRecommendedChannelGainInfo = new List<CTG_RecommendedChannelGainInfo>();
             this.DetectorConfigurationName = String.Empty;
         }
 
@@ -22,7 +22,7 @@ namespace BelriZa
         {
             try
             {
-                String filePath = DALVEVIK_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
+                String filePath = CTG_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
                 if( File.Exists(filePath) )
                 {
                     File.SetAttributes(filePath, FileAttributes.Normal);
@@ -44,7 +44,7 @@ namespace BelriZa
         {
             try
             {
-                string filePath = DALVEVIK_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
+                string filePath = CTG_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
                 if (File.Exists(filePath))
                 {
                     if (File.GetLastWriteTime(filePath).ToBinary() == this.m_FileModifyTime.ToBinary())
@@ -62,18 +62,18 @@ namespace BelriZa
                 }
                 else
                 {
-                    this.m_ListRecommendedChannelGainInfo = new List<DALVEVIK_RecommendedChannelGainInfo>();
+                    this.m_ListRecommendedChannelGainInfo = new List<CTG_RecommendedChannelGainInfo>();
                 }
             }
             catch (Exception)
             {
-                this.m_ListRecommendedChannelGainInfo = new List<DALVEVIK_RecommendedChannelGainInfo>();
+                this.m_ListRecommendedChannelGainInfo = new List<CTG_RecommendedChannelGainInfo>();
             }
         }
 
         public void Delete()
         {
-            String filePath = DALVEVIK_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
+            String filePath = CTG_CytometerConfigDeployment.GetQCGainCfgFilePath(DetectorConfigurationName);
             if ( File.Exists(filePath) )
             {
                 File.Delete(filePath);
@@ -82,7 +82,7 @@ namespace BelriZa
 
         public Boolean GetGain(String wdmName, String filter, ref Int32 gain)
         {
-            foreach (DALVEVIK_RecommendedChannelGainInfo info in this.m_ListRecommendedChannelGainInfo)
+            foreach (CTG_RecommendedChannelGainInfo info in this.m_ListRecommendedChannelGainInfo)
             {
                 if ( String.Equals(info.Filter, filter, StringComparison.Ordinal) &&
                     String.Equals(info.WDMName, wdmName, StringComparison.Ordinal))
@@ -96,7 +96,7 @@ namespace BelriZa
 
         public void SetGain(String wdmName, String filter, Int32 gain)
         {
-            foreach (DALVEVIK_RecommendedChannelGainInfo info in this.m_ListRecommendedChannelGainInfo)
+            foreach (CTG_RecommendedChannelGainInfo info in this.m_ListRecommendedChannelGainInfo)
             {
                 if (String.Equals(info.Filter, filter, StringComparison.Ordinal) &&
                     String.Equals(info.WDMName, wdmName, StringComparison.Ordinal))
@@ -105,7 +105,7 @@ namespace BelriZa
                     return;
                 }
             }
-            DALVEVIK_RecommendedChannelGainInfo newInfo = new DALVEVIK_RecommendedChannelGainInfo();
+            CTG_RecommendedChannelGainInfo newInfo = new CTG_RecommendedChannelGainInfo();
             newInfo.WDMName = wdmName;
             newInfo.Filter = filter;
             newInfo.Gain = gain;
@@ -127,7 +127,7 @@ namespace BelriZa
             {
                 case 1:
                     {
-                        this.m_ListRecommendedChannelGainInfo = (List<DALVEVIK_RecommendedChannelGainInfo>)formatter.Deserialize(stream);
+                        this.m_ListRecommendedChannelGainInfo = (List<CTG_RecommendedChannelGainInfo>)formatter.Deserialize(stream);
                         return;
                     }
             }

@@ -1,6 +1,6 @@
 /*
  * Turns each requested sample loader operation into a named command list and passes it to the
- * command sender. Each public operation builds a new DALVEVIK_CommandList and names it after the
+ * command sender. Each public operation builds a new CTG_CommandList and names it after the
  * matching EnumSampleCarrierOperate member. It assigns the cytometer's current status to the list,
  * lets a protected virtual AddCommandList_ hook append model-specific commands, and sends the
  * list. Most operations call the virtual Status method first, so an override runs before every
@@ -10,7 +10,7 @@
 using CMN_Command;
 using CMN_Patterns;
 using BelriZa.Command;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 using log4net;
 using System.Reflection;
 
@@ -21,7 +21,7 @@ namespace BelriZa
   /// virtual properties. Unless a hook is overridden, the base sends a list that carries only its
   /// name and status.
   /// </summary>
-  internal class DALVEVIK_SampleCarrier : ISampleCarrierOperate
+  internal class CTG_SampleCarrier : ISampleCarrierOperate
   {
     /// <summary>
     /// Holds 20000 milliseconds, which is 20 seconds. The field is protected, so subclasses can
@@ -32,7 +32,7 @@ namespace BelriZa
     /// Created once with each instance. SampleCarrierSetting exposes it without a setter, so only
     /// this class and its subclasses can reassign the field.
     /// </summary>
-    protected DALVEVIK_SampleCarrierSetting m_SampleCarrierSetting = new DALVEVIK_SampleCarrierSetting();
+    protected CTG_SampleCarrierSetting m_SampleCarrierSetting = new CTG_SampleCarrierSetting();
 
     /// <summary>
     /// Supplies CytometerStatus for every list. If it is null, every operation throws
@@ -46,7 +46,7 @@ namespace BelriZa
     /// </summary>
     public ICommandSend CommandSend { get; set; }
 
-    public DALVEVIK_SampleCarrierSetting SampleCarrierSetting => this.m_SampleCarrierSetting;
+    public CTG_SampleCarrierSetting SampleCarrierSetting => this.m_SampleCarrierSetting;
 
     /// <summary>
     /// Base default is always EJECT; only an override reports another gate state.
@@ -73,7 +73,7 @@ namespace BelriZa
       // Runs before the list exists, so anything an override does happens before the status is
       // read for this list. Its return value is ignored.
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       // The name comes from the enum member name; for example, this line sets
       // "SampleCarrierOperate_MoveX".
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveX.ToString();
@@ -90,7 +90,7 @@ namespace BelriZa
     public int MoveY(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveY.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveY(dalvevikCommandList, step);
@@ -101,7 +101,7 @@ namespace BelriZa
     public int MoveZ(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveZ.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveZ(dalvevikCommandList, step);
@@ -116,7 +116,7 @@ namespace BelriZa
     public int MoveXTo(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveXTo.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveXTo(dalvevikCommandList, step);
@@ -127,7 +127,7 @@ namespace BelriZa
     public int MoveYTo(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveYTo.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveYTo(dalvevikCommandList, step);
@@ -138,7 +138,7 @@ namespace BelriZa
     public int MoveZTo(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveZTo.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveZTo(dalvevikCommandList, step);
@@ -153,7 +153,7 @@ namespace BelriZa
     public int MoveTo(int x, int y, int z)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveTo.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveTo(dalvevikCommandList, x, y, z);
@@ -168,7 +168,7 @@ namespace BelriZa
     public int MoveToPosition(int row, int column)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToPosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToPosition(dalvevikCommandList, row, column);
@@ -183,7 +183,7 @@ namespace BelriZa
     public int ResetAll()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ResetAll.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ResetAll(dalvevikCommandList);
@@ -194,7 +194,7 @@ namespace BelriZa
     public int ResetX()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ResetX.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ResetX(dalvevikCommandList);
@@ -205,7 +205,7 @@ namespace BelriZa
     public int ResetY()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ResetY.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ResetY(dalvevikCommandList);
@@ -216,7 +216,7 @@ namespace BelriZa
     public int ResetZ()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ResetZ.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ResetZ(dalvevikCommandList);
@@ -231,7 +231,7 @@ namespace BelriZa
     public int Eject()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Eject.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Eject(dalvevikCommandList);
@@ -242,7 +242,7 @@ namespace BelriZa
     public int Load()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Load.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Load(dalvevikCommandList);
@@ -258,7 +258,7 @@ namespace BelriZa
     public int Mix(int mixMilliSeconds, int intensity = 4)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Mix.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Mix(dalvevikCommandList, mixMilliSeconds, intensity);
@@ -269,7 +269,7 @@ namespace BelriZa
     public int Boost()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Boost.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Boost(dalvevikCommandList);
@@ -284,7 +284,7 @@ namespace BelriZa
     public int OperateWastePump(bool isTurnOn)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_OperateWastePump.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_OperateWastePump(dalvevikCommandList, isTurnOn);
@@ -299,7 +299,7 @@ namespace BelriZa
     public int MoveZToSamplePosition(bool mix)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveZToSamplePosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveZToSamplePosition(dalvevikCommandList, mix);
@@ -310,7 +310,7 @@ namespace BelriZa
     public int MoveZToMixPosition()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveZToMixPosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveZToMixPosition(dalvevikCommandList);
@@ -324,7 +324,7 @@ namespace BelriZa
     public int Clean(int cleanMilliSeconds)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Clean.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Clean(dalvevikCommandList, cleanMilliSeconds);
@@ -339,7 +339,7 @@ namespace BelriZa
     public int Clean_BeforeResetLifter()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Clean_BeforeResetLifter.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Clean_BeforeResetLifter(dalvevikCommandList);
@@ -350,7 +350,7 @@ namespace BelriZa
     public int Clean_AfterResetLifter(int cleanMilliSeconds)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_Clean_AfterResetLifter.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_Clean_AfterResetLifter(dalvevikCommandList, cleanMilliSeconds);
@@ -366,7 +366,7 @@ namespace BelriZa
     public int ResetLifter(bool ignoreSeizedStatus = false)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       // For example, true gives "SampleCarrierOperate_ResetLifterIgnoreSeizedStatus" and false
       // gives "SampleCarrierOperate_ResetLifter".
       dalvevikCommandList.CmdListName = ignoreSeizedStatus ? EnumSampleCarrierOperate.SampleCarrierOperate_ResetLifterIgnoreSeizedStatus.ToString() : EnumSampleCarrierOperate.SampleCarrierOperate_ResetLifter.ToString();
@@ -386,7 +386,7 @@ namespace BelriZa
       int rightMove)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_RestoreSwabForCarousel.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_RestoreSwabForCarousel(dalvevikCommandList, mixIntensity, mixDuration, leftMove, rightMove);
@@ -397,7 +397,7 @@ namespace BelriZa
     public int ReadSwabPhotoStatus()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadSwabPhotoStatus.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadSwabPhotoStatus(dalvevikCommandList);
@@ -412,7 +412,7 @@ namespace BelriZa
     public int MoveLifter(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveLifter.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveLifter(dalvevikCommandList, step);
@@ -423,7 +423,7 @@ namespace BelriZa
     public int MoveLifterTo(int step)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveLifterTo.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveLifterTo(dalvevikCommandList, step);
@@ -438,7 +438,7 @@ namespace BelriZa
     public int MoveToTubeBarcode(int index)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToTubeBarocde.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToTubeBarcode(dalvevikCommandList, index);
@@ -449,7 +449,7 @@ namespace BelriZa
     public int MoveToHole(int index)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToHole.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToHole(dalvevikCommandList, index);
@@ -460,7 +460,7 @@ namespace BelriZa
     public int MoveToCarousel()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToCarousel.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToCarousel(dalvevikCommandList);
@@ -475,7 +475,7 @@ namespace BelriZa
     /// </summary>
     public int ReadBarcode(bool round = true)
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadBarcode.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadBarcode(dalvevikCommandList, round);
@@ -489,7 +489,7 @@ namespace BelriZa
     /// </summary>
     public int ReadBayStatus()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadBayStatus.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadBayStatus(dalvevikCommandList);
@@ -502,7 +502,7 @@ namespace BelriZa
     /// </summary>
     public int MoveToReadBayStatusPosition()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToReadBayStatusPosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToReadBayStatusPosition(dalvevikCommandList);
@@ -518,7 +518,7 @@ namespace BelriZa
     public int MoveCarouselToCalibratingPosition(int holeNum, int zSteps)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveCarouselToCalibratingPosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveCarouselToCalibratingPosition(dalvevikCommandList, holeNum - 1, zSteps);
@@ -533,7 +533,7 @@ namespace BelriZa
     public int CheckAutoLoaderHubPlate()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_CheckAutoLoaderHubPlate.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadBayStatus(dalvevikCommandList);
@@ -544,7 +544,7 @@ namespace BelriZa
     public int ReadUniversalLoaderBayStatus()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadUniversalLoaderBayStatus.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadUniversalLoaderBayStatus(dalvevikCommandList);
@@ -559,7 +559,7 @@ namespace BelriZa
     public int CheckAutoLoaderHubCarousel()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_CheckAutoLoaderHubCarousel.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToCarousel(dalvevikCommandList);
@@ -577,7 +577,7 @@ namespace BelriZa
     public int ReadCarouselBarcode()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadCarouselBarcode.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadBarcode(dalvevikCommandList, false);
@@ -592,7 +592,7 @@ namespace BelriZa
     public int ReadTubeBarcode()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ReadTubeBarcode.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ReadBarcode(dalvevikCommandList, true);
@@ -605,7 +605,7 @@ namespace BelriZa
     /// </summary>
     public int GetAutoLoaderAxisStatus()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_GetAutoLoaderAxisStatus.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_GetAutoLoaderAxisStatus(dalvevikCommandList);
@@ -620,7 +620,7 @@ namespace BelriZa
     public int DetectTubeExisting(int holeNum)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_DetectTubeExisting.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_DetectTubeExisting(dalvevikCommandList, holeNum - 1);
@@ -634,7 +634,7 @@ namespace BelriZa
     /// </summary>
     public int IsTubeExist()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_IsTubeExist.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_IsTubeExist(dalvevikCommandList);
@@ -645,7 +645,7 @@ namespace BelriZa
     public int MoveTubeToSamplePosition()
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveTubeToSamplePosition.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveTubeToSamplePosition(dalvevikCommandList);
@@ -660,7 +660,7 @@ namespace BelriZa
     public int MoveToExistPosition(int index)
     {
       this.Status();
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_MoveToTubeExist.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_MoveToTubeExist(dalvevikCommandList, index);
@@ -674,7 +674,7 @@ namespace BelriZa
     /// </summary>
     public virtual int SelfInspection()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_SelfInspection.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_SelfInspection(dalvevikCommandList);
@@ -688,7 +688,7 @@ namespace BelriZa
     /// </summary>
     public virtual int SetUserMode(int mode)
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_SetUserMode.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_SetUserMode(dalvevikCommandList, mode);
@@ -701,7 +701,7 @@ namespace BelriZa
     /// </summary>
     public int ResetPlateMix()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_ResetPlateMix.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_ResetPlateMix(dalvevikCommandList);
@@ -714,7 +714,7 @@ namespace BelriZa
     /// </summary>
     public int RelaxMotor()
     {
-      DALVEVIK_CommandList dalvevikCommandList = new DALVEVIK_CommandList();
+      CTG_CommandList dalvevikCommandList = new CTG_CommandList();
       dalvevikCommandList.CmdListName = EnumSampleCarrierOperate.SampleCarrierOperate_RelaxMotor.ToString();
       dalvevikCommandList.CytometerStatus = this.Cytometer.CytometerStatus;
       this.AddCommandList_RelaxMotor(dalvevikCommandList);
@@ -736,7 +736,7 @@ namespace BelriZa
     /// not call Status and sends nothing, which lets reset commands be combined with others in one
     /// send.
     /// </summary>
-    public void GetResetAllCommands(DALVEVIK_CommandList cmdList)
+    public void GetResetAllCommands(CTG_CommandList cmdList)
     {
       this.AddCommandList_ResetAll(cmdList);
     }
@@ -745,20 +745,20 @@ namespace BelriZa
     /// Each AddCommandList_ hook is called after the list's name and status are set and just before
     /// it is sent. It only appends to cmdList; every base version is empty.
     /// </summary>
-    protected virtual void AddCommandList_MoveX(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveX(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveY(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveY(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveZ(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveZ(CTG_CommandList cmdList, int step)
     {
     }
 
     protected virtual void AddCommandList_MoveToPosition(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int row,
       int column)
     {
@@ -768,71 +768,71 @@ namespace BelriZa
     /// Reached both from ResetAll and from GetResetAllCommands. In the second case the list may
     /// already hold other commands and may have no name or status set.
     /// </summary>
-    protected virtual void AddCommandList_ResetAll(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetAll(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_ResetX(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetX(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_ResetY(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetY(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_ResetZ(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetZ(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_Eject(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_Eject(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_Load(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_Load(CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_Mix(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int mixMilliSeconds,
       int intensity)
     {
     }
 
-    protected virtual void AddCommandList_Boost(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_Boost(CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_MoveZToSamplePosition(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       bool mix)
     {
     }
 
-    protected virtual void AddCommandList_MoveZToMixPosition(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_MoveZToMixPosition(CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_Clean(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int cleanMilliSeconds)
     {
     }
 
-    protected virtual void AddCommandList_MoveXTo(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveXTo(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveYTo(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveYTo(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveZTo(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveZTo(CTG_CommandList cmdList, int step)
     {
     }
 
     protected virtual void AddCommandList_MoveTo(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int x,
       int y,
       int z)
@@ -843,23 +843,23 @@ namespace BelriZa
     /// Fills the lists for both ResetLifter names, so it cannot tell them apart from its parameters
     /// alone.
     /// </summary>
-    protected virtual void AddCommandList_ResetLifter(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetLifter(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_MoveLifter(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveLifter(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveLifterTo(DALVEVIK_CommandList cmdList, int step)
+    protected virtual void AddCommandList_MoveLifterTo(CTG_CommandList cmdList, int step)
     {
     }
 
-    protected virtual void AddCommandList_MoveToTubeBarcode(DALVEVIK_CommandList cmdList, int index)
+    protected virtual void AddCommandList_MoveToTubeBarcode(CTG_CommandList cmdList, int index)
     {
     }
 
-    protected virtual void AddCommandList_MoveToHole(DALVEVIK_CommandList cmdList, int index)
+    protected virtual void AddCommandList_MoveToHole(CTG_CommandList cmdList, int index)
     {
     }
 
@@ -867,11 +867,11 @@ namespace BelriZa
     /// Used by MoveToCarousel and by CheckAutoLoaderHubCarousel; in the second case barcode read
     /// commands are appended after whatever it adds.
     /// </summary>
-    protected virtual void AddCommandList_MoveToCarousel(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_MoveToCarousel(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_MoveTubeToSamplePosition(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_MoveTubeToSamplePosition(CTG_CommandList cmdList)
     {
     }
 
@@ -879,39 +879,39 @@ namespace BelriZa
     /// Called from four operations. Round is false for the carousel reads and true for
     /// ReadTubeBarcode, and it defaults to true for ReadBarcode.
     /// </summary>
-    protected virtual void AddCommandList_ReadBarcode(DALVEVIK_CommandList cmdList, bool round)
+    protected virtual void AddCommandList_ReadBarcode(CTG_CommandList cmdList, bool round)
     {
     }
 
-    protected virtual void AddCommandList_IsTubeExist(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_IsTubeExist(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_MoveToTubeExist(DALVEVIK_CommandList cmdList, int index)
+    protected virtual void AddCommandList_MoveToTubeExist(CTG_CommandList cmdList, int index)
     {
     }
 
-    protected virtual void AddCommandList_SelfInspection(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_SelfInspection(CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_SetUserMode(DALVEVIK_CommandList cmdList, int mode)
+    protected virtual void AddCommandList_SetUserMode(CTG_CommandList cmdList, int mode)
     {
     }
 
-    protected virtual void AddCommandList_ResetPlateMix(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ResetPlateMix(CTG_CommandList cmdList)
     {
     }
 
     /// <summary>
     /// Fills both the ReadBayStatus and the CheckAutoLoaderHubPlate lists.
     /// </summary>
-    protected virtual void AddCommandList_ReadBayStatus(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ReadBayStatus(CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_MoveToReadBayStatusPosition(
-      DALVEVIK_CommandList cmdList)
+      CTG_CommandList cmdList)
     {
     }
 
@@ -920,14 +920,14 @@ namespace BelriZa
     /// number.
     /// </summary>
     protected virtual void AddCommandList_MoveCarouselToCalibratingPosition(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int index,
       int zSteps)
     {
     }
 
     protected virtual void AddCommandList_ReadUniversalLoaderBayStatus(
-      DALVEVIK_CommandList cmdList)
+      CTG_CommandList cmdList)
     {
     }
 
@@ -935,19 +935,19 @@ namespace BelriZa
     /// Also receives a zero-based index, so hole 1 arrives as 0.
     /// </summary>
     protected virtual void AddCommandList_DetectTubeExisting(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int index)
     {
     }
 
     protected virtual void AddCommandList_OperateWastePump(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       bool isTurnOn)
     {
     }
 
     protected virtual void AddCommandList_RestoreSwabForCarousel(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int mixIntensity,
       int mixDuration,
       int leftMove,
@@ -955,33 +955,33 @@ namespace BelriZa
     {
     }
 
-    protected virtual void AddCommandList_ReadSwabPhotoStatus(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_ReadSwabPhotoStatus(CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_Clean_BeforeResetLifter(
-      DALVEVIK_CommandList cmdList)
+      CTG_CommandList cmdList)
     {
     }
 
     protected virtual void AddCommandList_Clean_AfterResetLifter(
-      DALVEVIK_CommandList cmdList,
+      CTG_CommandList cmdList,
       int cleanMilliSeconds)
     {
     }
 
     protected virtual void AddCommandList_GetAutoLoaderAxisStatus(
-      DALVEVIK_CommandList cmdList)
+      CTG_CommandList cmdList)
     {
     }
 
-    protected virtual void AddCommandList_RelaxMotor(DALVEVIK_CommandList cmdList)
+    protected virtual void AddCommandList_RelaxMotor(CTG_CommandList cmdList)
     {
     }
 
     /// <summary>
     /// Static and created once by the type initializer. The current method there belongs to
-    /// DALVEVIK_SampleCarrier, so every subclass shares one logger named after this base class.
+    /// CTG_SampleCarrier, so every subclass shares one logger named after this base class.
     /// </summary>
     protected static ILog m_log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
   }

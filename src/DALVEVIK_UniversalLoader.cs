@@ -8,13 +8,13 @@
  * cache.
  */
 using System;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 
 using BelriZa.Command;
 
 namespace BelriZa
 {
-    internal class DALVEVIK_UniversalLoader : DALVEVIK_SampleCarrier
+    internal class CTG_UniversalLoader : CTG_SampleCarrier
     {
         #region Properties
         // 当前三轴坐标信息
@@ -29,13 +29,13 @@ namespace BelriZa
         /// arithmetic and the bay-reading position, so it must be assigned before any
         /// AddCommandList_ method runs.
         /// </summary>
-        public DALVEVIK_UniversalLoaderSetting UniversalLoaderSetting { get; set; }
+        public CTG_UniversalLoaderSetting UniversalLoaderSetting { get; set; }
 
         /// <summary>
         /// Source of the preset multi-command operations (boost, waste pump, clean), which are
         /// appended whole instead of being built here.
         /// </summary>
-        protected IOperateManage m_operateManage = BelriZa.Command.DALVEVIK_Command_Factory.OperateManage;
+        protected IOperateManage m_operateManage = BelriZa.Command.CTG_Command_Factory.OperateManage;
 
         #endregion
 
@@ -46,7 +46,7 @@ namespace BelriZa
         /// </summary>
         public override int Status()
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_StepAll);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_StepAll);
             cmd.CmdWait = true;
             CommandSend.SendCommand(cmd);
 
@@ -61,11 +61,11 @@ namespace BelriZa
             return 0;
         }
 
-        public override DALVEVIK_SampleCarrier.EnumGateStatus GateStatus
+        public override EnumGateStatus GateStatus
         {
             get
             {
-                DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_CapStatus);
+                CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_CapStatus);
                 cmd.CmdWait = true;
                 CommandSend.SendCommand(cmd);
 
@@ -97,7 +97,7 @@ namespace BelriZa
                 bool isOcuppied = IsPhotoCoverd();
                 if (true == isOcuppied)
                 {
-                    DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+                    CTG_CommandList cmdList = new CTG_CommandList();
                     AddCommandList_ResetLifter(cmdList);
                     cmdList.CmdListWait = true;
                     CommandSend.SendCommand(cmdList);
@@ -117,7 +117,7 @@ namespace BelriZa
             //step all
             Status();
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_PhotoStatus);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_PhotoStatus);
             cmd.CmdWait = true;
             CommandSend.SendCommand(cmd);
 
@@ -133,11 +133,11 @@ namespace BelriZa
         public override void LoaderVersion()
         {
             // Sent without waiting, and the reply is not read here.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Version);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Version);
             CommandSend.SendCommand(cmd);
         }
 
-        protected override void AddCommandList_MoveX(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveX(CTG_CommandList cmdList, int step)
         {
             // A zero step adds nothing, so a list can end up with no X commands at all. The motion
             // command does not wait; the MoveStatusX command queued after it carries the
@@ -147,18 +147,18 @@ namespace BelriZa
                 return;
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveX);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveX);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
 
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusX);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusX);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_MoveY(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveY(CTG_CommandList cmdList, int step)
         {
             // Same pattern as the X move; when this is reached through AddCommandList_MoveYTo,
             // step is already the wrapped rotary offset.
@@ -167,192 +167,192 @@ namespace BelriZa
                 return;
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveY);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveY);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
 
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusY);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusY);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_MoveZ(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveZ(CTG_CommandList cmdList, int step)
         {
             if (step == 0)
             {
                 return;
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveZ);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveZ);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
 
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusZ);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusZ);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_MoveXTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveXTo(CTG_CommandList cmdList, int step)
         {
             // Absolute move as target minus cached X. For example, X = 500 and step = 1200 queue
             // +700, and a second MoveXTo in the same list is still computed from 500.
             AddCommandList_MoveX(cmdList, step - X);
         }
 
-        protected override void AddCommandList_MoveYTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveYTo(CTG_CommandList cmdList, int step)
         {
             // The rotary axis goes through CalcMoveStepY so the move takes the shorter way round
             // within one CircleStep.
             AddCommandList_MoveY(cmdList, CalcMoveStepY(step));
         }
 
-        protected override void AddCommandList_MoveZTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveZTo(CTG_CommandList cmdList, int step)
         {
             AddCommandList_MoveZ(cmdList, step - Z);
         }
 
-        protected override void AddCommandList_ResetLifter(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetLifter(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetE);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetE);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusE);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusE);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_ReadSwabPhotoStatus(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ReadSwabPhotoStatus(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_PhotoStatus);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_PhotoStatus);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_ResetX(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetX(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetX);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetX);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusX);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusX);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_ResetY(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetY(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetY);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetY);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusY);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusY);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_ResetZ(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetZ(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetZ);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_ResetZ);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusZ);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusZ);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_MoveLifter(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveLifter(CTG_CommandList cmdList, int step)
         {
             // Unlike the axis moves, a zero step is not skipped, so MoveLifterTo at the current T
             // still queues a command pair.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveE);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveE);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
 
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmd1 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusE);
+            CTG_Command cmd1 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_MoveStatusE);
             cmd1.CmdDelay = UniversalLoaderSetting.MaxExecuteMilliSeconds;
             cmdList.Add(cmd1);
         }
 
-        protected override void AddCommandList_MoveLifterTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveLifterTo(CTG_CommandList cmdList, int step)
         {
             AddCommandList_MoveLifter(cmdList, step - T);
         }
 
-        protected override void AddCommandList_ReadBarcode(DALVEVIK_CommandList cmdList, bool round)
+        protected override void AddCommandList_ReadBarcode(CTG_CommandList cmdList, bool round)
         {
-            DALVEVIK_Command cmd = null;
+            CTG_Command cmd = null;
 
             // The barcode command is always queued, and the two bracketing commands are added only
             // when round is true, so the closing one never appears without the opening one.
             if (round)
             {
                 // open round moving
-                cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubePlate_Mix);
+                cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubePlate_Mix);
                 cmd.ListPara.Add(1);
                 cmd.ListPara.Add(1);
                 cmdList.Add(cmd);
 
             }
-            cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Barcode);
+            cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Barcode);
             cmdList.Add(cmd);
 
             if (round)
             {
                 // close round moving
-                cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubePlate_Mix);
+                cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubePlate_Mix);
                 cmd.ListPara.Add(0);
                 cmd.ListPara.Add(0);
                 cmdList.Add(cmd);
             }
         }
 
-        protected override void AddCommandList_IsTubeExist(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_IsTubeExist(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubeStatus);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_TubeStatus);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_GetAutoLoaderAxisStatus(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_GetAutoLoaderAxisStatus(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_StepAll);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_StepAll);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_SelfInspection(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_SelfInspection(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Check);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Check);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_SetUserMode(DALVEVIK_CommandList cmdList, int mode)
+        protected override void AddCommandList_SetUserMode(CTG_CommandList cmdList, int mode)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_SetUserMode);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_SetUserMode);
             cmd.ListPara.Add(mode);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_Boost(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_Boost(CTG_CommandList cmdList)
         {
             // Appends the preset's commands only if the operation is registered; otherwise the
             // list is left unchanged.
-            DALVEVIK_Operate boost = m_operateManage.GetOperate(ECommand.Cmd_SoftBoost_Automation);
+            CTG_Operate boost = m_operateManage.GetOperate(ECommand.Cmd_SoftBoost_Automation);
             if (null != boost)
             {
                 cmdList.Append(boost.CmdList);
             }
         }
 
-        protected override void AddCommandList_OperateWastePump(DALVEVIK_CommandList cmdList, bool isTurnOn)
+        protected override void AddCommandList_OperateWastePump(CTG_CommandList cmdList, bool isTurnOn)
         {
-            DALVEVIK_Operate wasteDoor = null;
+            CTG_Operate wasteDoor = null;
             // Picks the on or off preset from isTurnOn; as with boost, nothing is added when that
             // preset is missing.
             if (true == isTurnOn)
@@ -370,13 +370,13 @@ namespace BelriZa
             }
         }
 
-        protected override void AddCommandList_ReadBayStatus(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ReadBayStatus(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Bay);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_Bay);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_MoveToReadBayStatusPosition(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_MoveToReadBayStatusPosition(CTG_CommandList cmdList)
         {
             // Queries the loader synchronously while the list is still being built, so the X and Y
             // offsets below use the current position; moves queued earlier in the same list are
@@ -387,16 +387,16 @@ namespace BelriZa
             AddCommandList_MoveYTo(cmdList, UniversalLoaderSetting.MoveToBayStatus_Position);
         }
 
-        protected override void AddCommandList_ReadUniversalLoaderBayStatus(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ReadUniversalLoaderBayStatus(CTG_CommandList cmdList)
         {
             // The bay query is queued after the moves, so it runs at the reading position.
             AddCommandList_MoveToReadBayStatusPosition(cmdList);
             AddCommandList_ReadBayStatus(cmdList);
         }
 
-        protected override void AddCommandList_RelaxMotor(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_RelaxMotor(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_RelaxMotor);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_RelaxMotor);
             cmdList.Add(cmd);
         }
 

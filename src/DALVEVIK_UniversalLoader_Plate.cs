@@ -10,20 +10,20 @@
 using System;
 using System.Collections.Generic;
 
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 using BelriZa.Command;
 using System.Drawing;
 
 namespace BelriZa
 {
-    internal class DALVEVIK_UniversalLoader_Plate : DALVEVIK_UniversalLoader
+    internal class CTG_UniversalLoader_Plate : CTG_UniversalLoader
     {
         #region Filed
         /// <summary>
         /// Plate geometry, the CircleStep used in the angle conversions and the carousel positions
         /// are read from this object, while base-class moves read UniversalLoaderSetting.
         /// </summary>
-        private DALVEVIK_UniversalLoaderPlateSetting m_setting = new DALVEVIK_UniversalLoaderPlateSetting();
+        private CTG_UniversalLoaderPlateSetting m_setting = new CTG_UniversalLoaderPlateSetting();
         /// <summary>
         /// Replaced in the constructor by 16×24 or 8×12, depending on the carrier type.
         /// </summary>
@@ -40,17 +40,17 @@ namespace BelriZa
         #endregion
 
         // 定义微孔板类型
-        public DALVEVIK_UniversalLoader_Plate(DALVEVIK_Cytometer_RDC.HardWare.DALVEVIK_UniversalLoaderPlateSetting setting)
+        public CTG_UniversalLoader_Plate(CTG_Cytometer_RDC.HardWare.CTG_UniversalLoaderPlateSetting setting)
         {
             // UniversalLoaderSetting keeps the caller's object, so base-class moves see later
             // edits to it.
             this.UniversalLoaderSetting = setting;
-            this.m_SampleCarrierSetting.SampleCarrierType = ((DALVEVIK_UniversalLoaderSetting)setting).SampleCarrierType;
+            this.m_SampleCarrierSetting.SampleCarrierType = ((CTG_UniversalLoaderSetting)setting).SampleCarrierType;
             //深拷贝构造区分（配合前者）
             m_setting.Copy(setting);
             // An s96_Tube carrier selects a 16×24 grid and every other type 8×12; both arrays use
             // this size, and the even division needs at least two rows and two columns.
-            if (DALVEVIK_Cytometer_RDC.EnumSampleCarrierType.s96_Tube == ((DALVEVIK_UniversalLoaderSetting)m_setting).SampleCarrierType)
+            if (CTG_Cytometer_RDC.EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE == ((CTG_UniversalLoaderSetting)m_setting).SampleCarrierType)
             {
                 m_row = 16;
                 m_col = 24;
@@ -68,7 +68,7 @@ namespace BelriZa
 
         #region InitializePlateSetting
 
-        private void InitializePlateSetting(DALVEVIK_UniversalLoaderPlateSetting setting)
+        private void InitializePlateSetting(CTG_UniversalLoaderPlateSetting setting)
         {
             //提取四角坐标
             var pcenter = setting.Center;
@@ -220,7 +220,7 @@ namespace BelriZa
             // Step 0 maps to 180° and a half turn to 0°. With CircleStep 3200, step 0 gives 1600 %
             // 3200 → 180°, and step 2000 gives −400 → −45°, since % keeps the sign; angles can
             // therefore be negative.
-            return 360 * ((((DALVEVIK_UniversalLoaderSetting)m_setting).CircleStep / 2.0 - step) % ((DALVEVIK_UniversalLoaderSetting)m_setting).CircleStep) / ((DALVEVIK_UniversalLoaderSetting)m_setting).CircleStep;
+            return 360 * ((((CTG_UniversalLoaderSetting)m_setting).CircleStep / 2.0 - step) % ((CTG_UniversalLoaderSetting)m_setting).CircleStep) / ((CTG_UniversalLoaderSetting)m_setting).CircleStep;
         }
 
         //角度转轴方向
@@ -228,7 +228,7 @@ namespace BelriZa
         {
             // Inverse mapping: with CircleStep 3200, −45° gives 225·3200/360 = 2000 and 180° gives
             // 0. Results stay fractional until MoveToPosition rounds them.
-            return (180 - angle) * ((DALVEVIK_UniversalLoaderSetting)m_setting).CircleStep / 360 % ((DALVEVIK_UniversalLoaderSetting)m_setting).CircleStep;
+            return (180 - angle) * ((CTG_UniversalLoaderSetting)m_setting).CircleStep / 360 % ((CTG_UniversalLoaderSetting)m_setting).CircleStep;
         }
 
         //两点之间距离
@@ -379,7 +379,7 @@ namespace BelriZa
         #endregion
 
         #region Override
-        protected override void AddCommandList_MoveToPosition(DALVEVIK_CommandList cmdList, int row, int column)
+        protected override void AddCommandList_MoveToPosition(CTG_CommandList cmdList, int row, int column)
         {
             // Stores the row and column in the point's X and Y for MoveZToSamplePosition, then
             // queues absolute moves rounded to whole steps: the linear step (.Y) goes to the X
@@ -392,7 +392,7 @@ namespace BelriZa
             AddCommandList_MoveYTo(cmdList, (int)Math.Round(m_plate_array[row, column].X)); 
         }
         
-        protected override void AddCommandList_MoveZToSamplePosition(DALVEVIK_CommandList cmdList, bool mix)
+        protected override void AddCommandList_MoveZToSamplePosition(CTG_CommandList cmdList, bool mix)
         {
             // Reads the depth of the well stored by the last MoveToPosition, or [0,0] if no well
             // has been chosen yet.
@@ -401,26 +401,26 @@ namespace BelriZa
         }
 
         //Mix
-        protected override void AddCommandList_Mix(DALVEVIK_CommandList cmdList, int mixMilliSeconds, int intensity = 4)
+        protected override void AddCommandList_Mix(CTG_CommandList cmdList, int mixMilliSeconds, int intensity = 4)
         {
 
             // The start command carries mixMilliSeconds as its CmdDelay and parameters (1,
             // intensity), and a (0, 0) command of the same type follows, like the on/off pair
             // around round-moving barcode reads.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Mix);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Mix);
             cmd.CmdDelay = mixMilliSeconds;
             cmd.ListPara.Add(1);
             cmd.ListPara.Add(intensity);
 
             cmdList.Add(cmd);
 
-            cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Mix);
+            cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Mix);
             cmd.ListPara.Add(0);
             cmd.ListPara.Add(0);
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_ResetAll(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetAll(CTG_CommandList cmdList)
         {
             // Z is homed before Y and X, the same order MoveTo uses, and the plate mixer is reset
             // last.
@@ -430,24 +430,24 @@ namespace BelriZa
             AddCommandList_ResetPlateMix(cmdList);
         }
 
-        protected override void AddCommandList_ResetPlateMix(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetPlateMix(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Reset_Mix);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Automation_WellPlate96_Reset_Mix);
             // This reset uses a fixed 2000 ms delay instead of MaxExecuteMilliSeconds.
             cmd.CmdDelay = 2000;
             cmdList.Add(cmd);
         }
 
-        protected override void AddCommandList_MoveToCarousel(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_MoveToCarousel(CTG_CommandList cmdList)
         {
             // Targets come from m_setting; the offsets come from the cached X and Y.
             AddCommandList_MoveXTo(cmdList, m_setting.CarouselXPos);
             AddCommandList_MoveYTo(cmdList, m_setting.CarouselBarcodePos);
         }
 
-        protected override void AddCommandList_Clean(DALVEVIK_CommandList cmdList, int cleanMilliSeconds)
+        protected override void AddCommandList_Clean(CTG_CommandList cmdList, int cleanMilliSeconds)
         {
-            DALVEVIK_Operate  clean = m_operateManage.GetOperate(ECommand.Cmd_SoftClean_Automation);
+            CTG_Operate  clean = m_operateManage.GetOperate(ECommand.Cmd_SoftClean_Automation);
             if (null != clean)
             {
                 cmdList.Append(clean.CmdList);
@@ -455,7 +455,7 @@ namespace BelriZa
                 // The first Cmd_SamplePP with first parameter 2 anywhere in cmdList gets
                 // cleanMilliSeconds as its delay, and that includes commands queued before this
                 // call.
-                foreach (DALVEVIK_Command cmd in cmdList.ListCommand)
+                foreach (CTG_Command cmd in cmdList.ListCommand)
                 {
                     if (ECommand.Cmd_SamplePP == cmd.CmdType.CmdID &&
                         2 == cmd.ListPara[0])
@@ -470,7 +470,7 @@ namespace BelriZa
                 // from the appended operation.
                 for(int i = (cmdList.ListCommand.Count - 1); i >= 0; --i)
                 {
-                    DALVEVIK_Command cmd = cmdList.ListCommand[i];
+                    CTG_Command cmd = cmdList.ListCommand[i];
                     if (ECommand.Cmd_Automation_ResetE == cmd.CmdType.CmdID ||
                         ECommand.Cmd_Automation_MoveStatusE == cmd.CmdType.CmdID)
                     {
@@ -481,7 +481,7 @@ namespace BelriZa
             }
         }
 
-        protected override void AddCommandList_MoveTo(DALVEVIK_CommandList cmdList, int x, int y, int z)
+        protected override void AddCommandList_MoveTo(CTG_CommandList cmdList, int x, int y, int z)
         {
             // When X and Y already match the cache, only Z moves, to an absolute target.
             if (x == X && y == Y)

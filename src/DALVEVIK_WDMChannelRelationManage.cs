@@ -3,25 +3,25 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using BelriZa.HardWare;
 
 namespace BelriZa
 {
-    public class DALVEVIK_WDMChannelRelationManage
+    public class CTG_WDMChannelRelationManage
     {
         public String WDMChannelRelationName { get; set; }
         private const int ChannelCountPerWDM = 6;
-        private DALVEVIK_RecommendedChannelGainManage m_RecommendedChannelGainManage = null;
+        private CTG_RecommendedChannelGainManage m_RecommendedChannelGainManage = null;
 
-        public List<DALVEVIK_WDMChannelReleation> ListWDMChannelReleation { get; set; }
+        public List<CTG_WDMChannelReleation> ListWDMChannelReleation { get; set; }
 
 
         // 获取WDM上的所有通道
-        public List<DALVEVIK_WDMChannelReleation> GetWDMChannelReleationsByWDMID(EnumWDM_ID id)
+        public List<CTG_WDMChannelReleation> GetWDMChannelReleationsByWDMID(EnumWDM_ID id)
         {
-            var lst = new List<DALVEVIK_WDMChannelReleation>();
+            var lst = new List<CTG_WDMChannelReleation>();
             foreach (var item in ListWDMChannelReleation)
             {
                 if (item.WDM_ID == id)
@@ -32,19 +32,19 @@ namespace BelriZa
             return lst;
         }
 
-        public void ComplementWDMChannelReleations(DALVEVIK_ControlBoard controlBoard)
+        public void ComplementWDMChannelReleations(CTG_ControlBoard controlBoard)
         {
-            List<DALVEVIK_WDM> wdms = controlBoard.GetListWDMs();
+            List<CTG_WDM> wdms = controlBoard.GetListWDMs();
 
-            foreach (DALVEVIK_WDM wdm  in wdms)
+            foreach (CTG_WDM wdm  in wdms)
             {
                 if (false == this.IsWDMExist(wdm.ID))
                 {
-                    List<DALVEVIK_WDMChannel> channels = controlBoard.GetChannelListByWDM_ID(wdm.ID);
-                    List<DALVEVIK_WDMChannelReleation> releations = this.ListWDMChannelReleation;
+                    List<CTG_WDMChannel> channels = controlBoard.GetChannelListByWDM_ID(wdm.ID);
+                    List<CTG_WDMChannelReleation> releations = this.ListWDMChannelReleation;
                     for (int i = 0; i < channels.Count; i++)
                     {
-                        DALVEVIK_WDMChannelReleation releation = new DALVEVIK_WDMChannelReleation();
+                        CTG_WDMChannelReleation releation = new CTG_WDMChannelReleation();
                         releation.WDM_ID = wdm.ID;
                         releation.HID = channels[i].ID;
                         releations.Add(releation);
@@ -54,24 +54,24 @@ namespace BelriZa
         }
 
 
-        public DALVEVIK_FluorescenceManage FluorescenceManage { get; set; }
+        public CTG_FluorescenceManage FluorescenceManage { get; set; }
 
-        public void CopyTo( DALVEVIK_WDMChannelRelationManage dst )
+        public void CopyTo( CTG_WDMChannelRelationManage dst )
         {
             dst.WDMChannelRelationName = this.WDMChannelRelationName;
-            List<DALVEVIK_WDMChannelReleation> listWDMChannelReleation = this.ListWDMChannelReleation;
-            List<DALVEVIK_WDMChannelReleation> dstListWDMChannelReleation = null;
+            List<CTG_WDMChannelReleation> listWDMChannelReleation = this.ListWDMChannelReleation;
+            List<CTG_WDMChannelReleation> dstListWDMChannelReleation = null;
             this.CopyListWDMChannelReleation(listWDMChannelReleation, out dstListWDMChannelReleation);
             dst.ListWDMChannelReleation = dstListWDMChannelReleation;
         }
 
-        private void CopyListWDMChannelReleation(List<DALVEVIK_WDMChannelReleation> src, out List<DALVEVIK_WDMChannelReleation> dst )
+        private void CopyListWDMChannelReleation(List<CTG_WDMChannelReleation> src, out List<CTG_WDMChannelReleation> dst )
         {
             MemoryStream stream = new MemoryStream();
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Serialize(stream, src );
             stream.Position = 0;
-            dst = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
+            dst = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
             stream.Close();
         }
 
@@ -103,24 +103,24 @@ namespace BelriZa
                 case (int)EnumVersionData.DataVerssion2:
                     {
                         this.WDMChannelRelationName = (String)formatter.Deserialize(stream);
-                        this.ListWDMChannelReleation = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
-                        this.FluorescenceManage.ListData = (List<DALVEVIK_Fluorescence>)formatter.Deserialize(stream);
+                        this.ListWDMChannelReleation = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
+                        this.FluorescenceManage.ListData = (List<CTG_Fluorescence>)formatter.Deserialize(stream);
                         return;
                     }
                 case (int)EnumVersionData.DataVerssion1:
                     {
                         this.WDMChannelRelationName = (String)formatter.Deserialize(stream);
-                        List<DALVEVIK_WDMChannelReleation> lstValidChannel = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
-                        List<DALVEVIK_WDMChannelReleation> lstInvalidChannel1 = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
-                        List<DALVEVIK_WDMChannelReleation> lstInvalidChannel2 = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
-                        List<DALVEVIK_WDMChannelReleation> lstInvalidChannel3 = (List<DALVEVIK_WDMChannelReleation>)formatter.Deserialize(stream);
-                        ListWDMChannelReleation = new List<DALVEVIK_WDMChannelReleation>();
+                        List<CTG_WDMChannelReleation> lstValidChannel = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
+                        List<CTG_WDMChannelReleation> lstInvalidChannel1 = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
+                        List<CTG_WDMChannelReleation> lstInvalidChannel2 = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
+                        List<CTG_WDMChannelReleation> lstInvalidChannel3 = (List<CTG_WDMChannelReleation>)formatter.Deserialize(stream);
+                        ListWDMChannelReleation = new List<CTG_WDMChannelReleation>();
                         ListWDMChannelReleation.AddRange(lstInvalidChannel3);
                         ListWDMChannelReleation.AddRange(lstValidChannel);
                         ListWDMChannelReleation.AddRange(lstInvalidChannel1);
                         ListWDMChannelReleation.AddRange(lstInvalidChannel2);
 
-                        this.FluorescenceManage.ListData = (List<DALVEVIK_Fluorescence>)formatter.Deserialize(stream);
+                        this.FluorescenceManage.ListData = (List<CTG_Fluorescence>)formatter.Deserialize(stream);
                         break;
                     }
                 default:
@@ -131,17 +131,17 @@ namespace BelriZa
         }
 
         private ICytometerRestriction m_CytometerRestriction = BelriZa_Factory.CreateCytometerRestriction();
-        public DALVEVIK_WDMChannelRelationManage()
+        public CTG_WDMChannelRelationManage()
         {
-            this.ListWDMChannelReleation = new List<DALVEVIK_WDMChannelReleation>();
+            this.ListWDMChannelReleation = new List<CTG_WDMChannelReleation>();
             this.WDMChannelRelationName = "";
-            this.FluorescenceManage = new DALVEVIK_FluorescenceManage();
+            this.FluorescenceManage = new CTG_FluorescenceManage();
         }
 
-        public void NormalChannels(List<DALVEVIK_WDMChannelReleation> lst)
+        public void NormalChannels(List<CTG_WDMChannelReleation> lst)
         {
 
-            Dictionary<string, DALVEVIK_WDMChannelReleation> dict = new Dictionary<string, DALVEVIK_WDMChannelReleation>();
+            Dictionary<string, CTG_WDMChannelReleation> dict = new Dictionary<string, CTG_WDMChannelReleation>();
             List<string> sortedList = new List<string>();
             for (int i = 0; i < lst.Count; i++)
             {
@@ -162,25 +162,25 @@ namespace BelriZa
 
         public static GetRecommendationGainByHID GetRecommendationGain { get; set; }
 
-        public List<DALVEVIK_WDMChannelReleation> GetListData_Setted_Sorted(List<EnumWDM_ID> listWDMID)
+        public List<CTG_WDMChannelReleation> GetListData_Setted_Sorted(List<EnumWDM_ID> listWDMID)
         {
-            List<DALVEVIK_WDMChannelReleation> lstWDMChannelReleation = new List<DALVEVIK_WDMChannelReleation>();
-            lstWDMChannelReleation.AddRange(this.GetWDMChannelReleationsByWDMID(EnumWDM_ID.WDMERROR));
+            List<CTG_WDMChannelReleation> lstWDMChannelReleation = new List<CTG_WDMChannelReleation>();
+            lstWDMChannelReleation.AddRange(this.GetWDMChannelReleationsByWDMID(EnumWDM_ID.NullWDM));
 
-            List<DALVEVIK_WDMChannelReleation> lstSSCChannel = new List<DALVEVIK_WDMChannelReleation>();
+            List<CTG_WDMChannelReleation> lstSSCChannel = new List<CTG_WDMChannelReleation>();
 
 
 
             for (int i = 0; i < listWDMID.Count; i++)
             {
-                List<DALVEVIK_WDMChannelReleation> lstTemp = GetWDMChannelReleationsByWDMID(listWDMID[i]);
-                List<DALVEVIK_WDMChannelReleation> lstLocal = new List<DALVEVIK_WDMChannelReleation>();
+                List<CTG_WDMChannelReleation> lstTemp = GetWDMChannelReleationsByWDMID(listWDMID[i]);
+                List<CTG_WDMChannelReleation> lstLocal = new List<CTG_WDMChannelReleation>();
 
                 for (int m = 0; m < lstTemp.Count; m++)
                 {
                     if (this.IsChannelAvailable_ByKey(lstTemp[m]))
                     {
-                        if (DALVEVIK_WDMChannel.IsSSCChannelName(lstTemp[m].FluorescenceName) && !String.IsNullOrEmpty(lstTemp[m].Filter))
+                        if (CTG_WDMChannel.IsSSCChannelName(lstTemp[m].FluorescenceName) && !String.IsNullOrEmpty(lstTemp[m].Filter))
                         {
                             lstSSCChannel.Add(lstTemp[m]);
                         }
@@ -199,10 +199,10 @@ namespace BelriZa
             {
                 if (lstSSCChannel.Count > 1)
                 {
-                    DALVEVIK_WDMChannelReleation firstSSC = null;
-                    foreach (DALVEVIK_WDMChannelReleation it in lstSSCChannel)
+                    CTG_WDMChannelReleation firstSSC = null;
+                    foreach (CTG_WDMChannelReleation it in lstSSCChannel)
                     {
-                        if (DALVEVIK_CytometerConstStringDefine.IsPureSSCChannelName(it.FluorescenceName))
+                        if (CTG_CytometerConstStringDefine.IsPureSSCChannelName(it.FluorescenceName))
                         {
                             firstSSC = it;
                             break;
@@ -227,25 +227,25 @@ namespace BelriZa
             return lstWDMChannelReleation;
         }
 
-        public Boolean IsChannelAvailable_ByKey(DALVEVIK_WDMChannelReleation relation)
+        public Boolean IsChannelAvailable_ByKey(CTG_WDMChannelReleation relation)
         {
             return m_CytometerRestriction.CheckChannelAvailable(relation.WDM_ID, relation.HID);
         }
 
-        public List<DALVEVIK_WDMChannelReleation> ListData_Setted
+        public List<CTG_WDMChannelReleation> ListData_Setted
         {
             get
             {
-                return this.GetListData_Setted_Sorted(DALVEVIK_ControlBoard.ListWDM_ID_OrderByPriority);
+                return this.GetListData_Setted_Sorted(CTG_ControlBoard.ListWDM_ID_OrderByPriority);
             }
         }
 
-        public DALVEVIK_WDMChannelReleation FindWDMChannelReleationByChannelName(string name)
+        public CTG_WDMChannelReleation FindWDMChannelReleationByChannelName(string name)
         {
-            List<DALVEVIK_WDMChannelReleation> lstWDMChannelReleation = this.ListData_Setted;
+            List<CTG_WDMChannelReleation> lstWDMChannelReleation = this.ListData_Setted;
             for (int i = 0; i < lstWDMChannelReleation.Count; i++)
             {
-                DALVEVIK_WDMChannelReleation releation = lstWDMChannelReleation[i];
+                CTG_WDMChannelReleation releation = lstWDMChannelReleation[i];
                 if (String.Equals(releation.ChannelName, name, StringComparison.OrdinalIgnoreCase) ||
                     (releation.ListFluorescenceName != null && releation.ListFluorescenceName.Exists(strData =>
                     {
@@ -258,18 +258,18 @@ namespace BelriZa
             return null;
         }
 
-        public void ConstructDefaultDatas(DALVEVIK_ControlBoard ControlBoard)
+        public void ConstructDefaultDatas(CTG_ControlBoard ControlBoard)
         {
 
-            List<DALVEVIK_WDMChannel> lstFSC = ControlBoard.GetChannelListByWDM_ID(EnumWDM_ID.WDMERROR);
-            List<DALVEVIK_WDMChannelReleation> lstData = this.ListWDMChannelReleation;
+            List<CTG_WDMChannel> lstFSC = ControlBoard.GetChannelListByWDM_ID(EnumWDM_ID.NullWDM);
+            List<CTG_WDMChannelReleation> lstData = this.ListWDMChannelReleation;
             for (int i = 0; i < lstFSC.Count; i++)
             {
                 if (lstFSC[i].Use)
                 {
-                    DALVEVIK_WDMChannelReleation releation = new DALVEVIK_WDMChannelReleation();
+                    CTG_WDMChannelReleation releation = new CTG_WDMChannelReleation();
                     releation.HID = lstFSC[i].ID;
-                    releation.ChannelName = DALVEVIK_CytometerConstStringDefine.FSC;
+                    releation.ChannelName = CTG_CytometerConstStringDefine.FSC;
                     lstData.Add(releation);
                 }
             }
@@ -278,11 +278,11 @@ namespace BelriZa
 
             for (int wdmID = 0; wdmID < ChannelCountPerWDM; wdmID++)
             {
-                List<DALVEVIK_WDMChannel> lstChannel = ControlBoard.GetChannelListByWDM_ID((EnumWDM_ID)wdmID);
-                List<DALVEVIK_WDMChannelReleation> lstTemp = this.ListWDMChannelReleation;
+                List<CTG_WDMChannel> lstChannel = ControlBoard.GetChannelListByWDM_ID((EnumWDM_ID)wdmID);
+                List<CTG_WDMChannelReleation> lstTemp = this.ListWDMChannelReleation;
                 for (int j = 0; j < lstChannel.Count; j++)
                 {
-                    DALVEVIK_WDMChannelReleation r = new DALVEVIK_WDMChannelReleation();
+                    CTG_WDMChannelReleation r = new CTG_WDMChannelReleation();
                     r.WDM_ID = (EnumWDM_ID)wdmID;
                     r.HID = lstChannel[j].ID;
                     lstTemp.Add(r);
@@ -296,15 +296,15 @@ namespace BelriZa
             {
                 for (int j = 0; j < ChannelCountPerWDM; j++)
                 {
-                    this.ListWDMChannelReleation.Add(new DALVEVIK_WDMChannelReleation());
+                    this.ListWDMChannelReleation.Add(new CTG_WDMChannelReleation());
                 }
             }
         }
 
         public Boolean IsValid()
         {
-            List<DALVEVIK_WDMChannelReleation> lstData = this.ListWDMChannelReleation;
-            foreach (DALVEVIK_WDMChannelReleation item in lstData)
+            List<CTG_WDMChannelReleation> lstData = this.ListWDMChannelReleation;
+            foreach (CTG_WDMChannelReleation item in lstData)
             {
                 if (!item.IsValid())
                 {
@@ -316,14 +316,14 @@ namespace BelriZa
 
         public Boolean CheckSSC()
         {
-            List<DALVEVIK_WDMChannelReleation> lstData = ListData_Setted;
+            List<CTG_WDMChannelReleation> lstData = ListData_Setted;
             for (int i = 0; i < lstData.Count; i++)
             {
                 if (lstData[i].ListFluorescenceName != null)
                 {
                     foreach (String strField in lstData[i].ListFluorescenceName)
                     {
-                        if (DALVEVIK_WDMChannel.IsSSCChannelName(strField))
+                        if (CTG_WDMChannel.IsSSCChannelName(strField))
                         {
                             return true;
                         }
@@ -334,7 +334,7 @@ namespace BelriZa
             return false;
         }
 
-        public Boolean IsEqual(DALVEVIK_WDMChannelRelationManage wdmChannelRelationManage)
+        public Boolean IsEqual(CTG_WDMChannelRelationManage wdmChannelRelationManage)
         {
             if (ListWDMChannelReleation.Count != wdmChannelRelationManage.ListWDMChannelReleation.Count)
             {
@@ -352,20 +352,20 @@ namespace BelriZa
         }
 
         public void SaveRecommendedGainInfos(List<String> listChannelNames, List<int> listGains,
-            Dictionary<EnumWDM_ID, DALVEVIK_WDM> dicWDMIDToWDMName)
+            Dictionary<EnumWDM_ID, CTG_WDM> dicWDMIDToWDMName)
         {
             this.LoadRecommendedChannelGainManage();
             for (int index = 0; index < listChannelNames.Count; index++)
             {
                 String channelName = listChannelNames[index];
-                DALVEVIK_WDMChannelReleation wdmChannelReleation = this.FindWDMChannelReleationByChannelName(channelName);
+                CTG_WDMChannelReleation wdmChannelReleation = this.FindWDMChannelReleationByChannelName(channelName);
                 if (wdmChannelReleation == null)
                 {
                     continue;
                 }
                 if (dicWDMIDToWDMName.ContainsKey(wdmChannelReleation.WDM_ID))
                 {
-                    DALVEVIK_WDM wdm = dicWDMIDToWDMName[wdmChannelReleation.WDM_ID];
+                    CTG_WDM wdm = dicWDMIDToWDMName[wdmChannelReleation.WDM_ID];
                     m_RecommendedChannelGainManage.SetGain(wdm.Name, wdmChannelReleation.Filter, listGains[index]);
                 }
                 else
@@ -376,17 +376,17 @@ namespace BelriZa
             m_RecommendedChannelGainManage.Save();
         }
 
-        public Boolean GetRecommendedGain(String channelName, ref Int32 gain, Dictionary<EnumWDM_ID, DALVEVIK_WDM> dicWDMIDToWDMName)
+        public Boolean GetRecommendedGain(String channelName, ref Int32 gain, Dictionary<EnumWDM_ID, CTG_WDM> dicWDMIDToWDMName)
         {
             this.LoadRecommendedChannelGainManage();
-            DALVEVIK_WDMChannelReleation wdmChannelReleation = this.FindWDMChannelReleationByChannelName(channelName);
+            CTG_WDMChannelReleation wdmChannelReleation = this.FindWDMChannelReleationByChannelName(channelName);
             if (wdmChannelReleation == null)
             {
                 return false;
             }
             if (dicWDMIDToWDMName.ContainsKey(wdmChannelReleation.WDM_ID))
             {
-                DALVEVIK_WDM wdm = dicWDMIDToWDMName[wdmChannelReleation.WDM_ID];
+                CTG_WDM wdm = dicWDMIDToWDMName[wdmChannelReleation.WDM_ID];
                 return m_RecommendedChannelGainManage.GetGain(wdm.Name, wdmChannelReleation.Filter, ref gain);
             }
             return m_RecommendedChannelGainManage.GetGain(String.Empty, wdmChannelReleation.Filter, ref gain);
@@ -397,7 +397,7 @@ namespace BelriZa
         {
             if (this.m_RecommendedChannelGainManage == null)
             {
-                this.m_RecommendedChannelGainManage = new DALVEVIK_RecommendedChannelGainManage();
+                this.m_RecommendedChannelGainManage = new CTG_RecommendedChannelGainManage();
                 this.m_RecommendedChannelGainManage.DetectorConfigurationName = this.WDMChannelRelationName;
             }
             this.m_RecommendedChannelGainManage.Load();
@@ -405,7 +405,7 @@ namespace BelriZa
 
         private Boolean IsWDMExist(EnumWDM_ID id)
         {
-            foreach (DALVEVIK_WDMChannelReleation releation in this.ListWDMChannelReleation)
+            foreach (CTG_WDMChannelReleation releation in this.ListWDMChannelReleation)
             {
                 if (releation.WDM_ID == id)
                 {
@@ -415,12 +415,12 @@ namespace BelriZa
             return false;
         }
 
-        public List<DALVEVIK_Cytometer_RDC.EnumWDM_ID> GetRequiredWDMs()
+        public List<CTG_Cytometer_RDC.EnumWDM_ID> GetRequiredWDMs()
         {
-            List<DALVEVIK_Cytometer_RDC.EnumWDM_ID> requiredWDMIDs = new List<DALVEVIK_Cytometer_RDC.EnumWDM_ID>();
-            foreach (DALVEVIK_WDMChannelReleation wdmChannelReleation in this.ListWDMChannelReleation)
+            List<CTG_Cytometer_RDC.EnumWDM_ID> requiredWDMIDs = new List<CTG_Cytometer_RDC.EnumWDM_ID>();
+            foreach (CTG_WDMChannelReleation wdmChannelReleation in this.ListWDMChannelReleation)
             {
-                if (wdmChannelReleation.WDM_ID != DALVEVIK_Cytometer_RDC.EnumWDM_ID.WDMNONE &&
+                if (wdmChannelReleation.WDM_ID != CTG_Cytometer_RDC.EnumWDM_ID.NullWDM &&
                     wdmChannelReleation.IsUsed() &&
                     this.IsChannelAvailable_ByKey(wdmChannelReleation) &&
                     !requiredWDMIDs.Contains(wdmChannelReleation.WDM_ID))

@@ -9,8 +9,8 @@
  */
 using System.Linq;
 using BelriZa.Command;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using System.Drawing;
 
 namespace BelriZa
@@ -23,19 +23,19 @@ namespace BelriZa
         public int Position_TubeExist;
     }
 
-    class DALVEVIK_WellPlate : DALVEVIK_SampleCarrier
+    class CTG_WellPlate : CTG_SampleCarrier
     {
         /// <summary>
         /// Indexed [row, column] and sized Row by Col in InitWellSetting; each entry holds one
         /// well's interpolated Location and SamplingPosition_Z.
         /// </summary>
-        DALVEVIK_Cytometer_RDC.HardWare.DALVEVIK_WellSetting[,] m_WellSettingArray;
+        CTG_Cytometer_RDC.HardWare.CTG_WellSetting[,] m_WellSettingArray;
 
         /// <summary>
         /// Taken from the command factory when the plate is constructed; it supplies the stored
         /// clean and boost sequences.
         /// </summary>
-        IOperateManage m_OperateManage = DALVEVIK_Command_Factory.OperateManage;
+        IOperateManage m_OperateManage = CTG_Command_Factory.OperateManage;
 
         /// <summary>
         /// Last axis positions read by Status; no append method updates them, so while appended
@@ -69,7 +69,7 @@ namespace BelriZa
         /// </summary>
         private bool m_UseStep = true;//多组测试采用步进方式 不能横跨多井
 
-        public DALVEVIK_WellPlate(DALVEVIK_SampleCarrierSetting sampleCarrierSetting)
+        public CTG_WellPlate(CTG_SampleCarrierSetting sampleCarrierSetting)
         {
             // The setting is copied into the inherited m_SampleCarrierSetting first, because the
             // mix and sampling offsets are read from that copy later; the well table is built from
@@ -82,7 +82,7 @@ namespace BelriZa
         /// included, 8 by 12. Example: with TopLeft at X 1000 and TopRight at X 10900 over 12
         /// columns, columns are 9900 / 11 = 900 apart, so column 3 lies at X 3700.
         /// </summary>
-        void InitWellSetting(DALVEVIK_SampleCarrierSetting sampleCarrierSetting)
+        void InitWellSetting(CTG_SampleCarrierSetting sampleCarrierSetting)
         {
             if (sampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE)
             {
@@ -100,7 +100,7 @@ namespace BelriZa
                 Col = 12;
             }
 
-            m_WellSettingArray = new DALVEVIK_WellSetting[Row, Col];
+            m_WellSettingArray = new CTG_WellSetting[Row, Col];
 
             Point[,] PointXY_Present = Math_Formula.DivQuadrilateral(sampleCarrierSetting.TopLeft.Location,
                                     sampleCarrierSetting.TopRight.Location,
@@ -119,7 +119,7 @@ namespace BelriZa
             {
                 for (int j = 0; j < Col; j++)
                 {
-                    DALVEVIK_WellSetting setting = new DALVEVIK_WellSetting();
+                    CTG_WellSetting setting = new CTG_WellSetting();
                     m_WellSettingArray[i, j] = setting;
                     m_WellSettingArray[i, j].Location = PointXY_Present[i, j];
                     m_WellSettingArray[i, j].SamplingPosition_Z = PointZ_Present[i, j];
@@ -150,7 +150,7 @@ namespace BelriZa
             // CmdWait is true so the reply is available when SendCommand returns. On success,
             // result parameters 1, 2 and 3 map to Y, X and Z; on failure the previous values are
             // kept, and 0 is returned in either case.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status);
             cmd.CmdWait = true;
             CommandSend.SendCommand(cmd);
             if (cmd.CmdResult == CommandResult.Cmd_Success)
@@ -162,65 +162,65 @@ namespace BelriZa
             return 0;
         }
 
-        protected override void AddCommandList_MoveX(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveX(CTG_CommandList cmdList, int step)
         {
             // A zero step appends nothing. Otherwise the move is added as non-waiting and followed
             // by a status-execution command whose delay is m_MaxExecuteMilliSeconds; the Y, Z,
             // reset and in/out methods below use the same pair.
             if (step == 0)
                 return;
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveX);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveX);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
 
-        protected override void AddCommandList_MoveY(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveY(CTG_CommandList cmdList, int step)
         {
             if (step == 0)
                 return;
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveY);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveY);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_MoveZ(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveZ(CTG_CommandList cmdList, int step)
         {
             if (step == 0)
                 return;
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveZ);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_MoveZ);
             cmd.CmdWait = false;
             cmd.ListPara.Add(step);
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_MoveXTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveXTo(CTG_CommandList cmdList, int step)
         {            
             // Turns an absolute target into a step from the cached X: with X at 1200, a target of
             // 2000 gives a step of 800, and a target equal to X appends nothing.
             AddCommandList_MoveX(cmdList, step - X);           
         }
-        protected override void AddCommandList_MoveYTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveYTo(CTG_CommandList cmdList, int step)
         {            
             AddCommandList_MoveY(cmdList, step - Y);
         }
-        protected override void AddCommandList_MoveZTo(DALVEVIK_CommandList cmdList, int step)
+        protected override void AddCommandList_MoveZTo(CTG_CommandList cmdList, int step)
         {
             
             AddCommandList_MoveZ(cmdList, step - Z);
         }
-        protected override void AddCommandList_MoveTo(DALVEVIK_CommandList cmdList, int x, int y, int z)
+        protected override void AddCommandList_MoveTo(CTG_CommandList cmdList, int x, int y, int z)
         {
             // When X and Y already match the cache, only Z is adjusted. Otherwise Z is reset
             // before any X or Y travel, and z is then passed as a relative step from the reset
@@ -237,7 +237,7 @@ namespace BelriZa
                 AddCommandList_MoveZ(cmdList, z);
             }
         }
-        protected override void AddCommandList_MoveToPosition(DALVEVIK_CommandList cmdList, int row, int column)
+        protected override void AddCommandList_MoveToPosition(CTG_CommandList cmdList, int row, int column)
         {
             // Stored before moving so that Mix and the Z-positioning methods index the same well;
             // a row or column outside the grid throws from the array access.
@@ -245,7 +245,7 @@ namespace BelriZa
             m_CurrentWell.Y = column;
             if (m_UseStep)
             {
-                DALVEVIK_WellSetting wellSetting = m_WellSettingArray[row, column];
+                CTG_WellSetting wellSetting = m_WellSettingArray[row, column];
                 // Both steps are taken from the same cached position, because moving X does not
                 // refresh Y.
                 AddCommandList_MoveX(cmdList, wellSetting.X - X);
@@ -254,7 +254,7 @@ namespace BelriZa
             else
             {
                 //WellPlat X Y 交叉
-                DALVEVIK_Command cmdMove = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Sampling);
+                CTG_Command cmdMove = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Sampling);
                 // The loader receives the column first and the row second, the reverse of this
                 // method's argument order.
                 cmdMove.CmdWait = false;
@@ -262,51 +262,51 @@ namespace BelriZa
                 cmdMove.ListPara.Add(row);//y
                 cmdList.Add(cmdMove);
 
-                DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+                CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
                 cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
                 cmdList.Add(cmdStatus);
             }
         }
-        protected override void AddCommandList_ResetAll(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetAll(CTG_CommandList cmdList)
         {
             // The cached X, Y and Z are not cleared here, so a Status call is needed before
             // relative moves are built after a reset.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetAll);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetAll);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_ResetX(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetX(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetX);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetX);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_ResetY(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetY(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetY);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetY);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_ResetZ(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_ResetZ(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetZ);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_ResetZ);
             cmd.CmdWait = false;
             cmdList.Add(cmd);
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_Eject(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_Eject(CTG_CommandList cmdList)
         {
             // Nothing is appended when the cached Y already shows the eject position. Z is reset
             // first only when the cached Z is not zero, and InAndOut with parameter 1 ejects.
@@ -319,18 +319,18 @@ namespace BelriZa
                 AddCommandList_ResetZ(cmdList);
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_InAndOut);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_InAndOut);
             cmd.CmdWait = false;
             cmd.ListPara.Add(1);      
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
 
             
         }
-        protected override void AddCommandList_Load(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_Load(CTG_CommandList cmdList)
         {
             // There is no check for an already loaded carrier, so the load is always appended;
             // InAndOut with parameter 0 loads.
@@ -339,16 +339,16 @@ namespace BelriZa
                 AddCommandList_ResetZ(cmdList);
             }
 
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_InAndOut);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_InAndOut);
             cmd.CmdWait = false;
             cmd.ListPara.Add(0);   
             cmdList.Add(cmd);
 
-            DALVEVIK_Command cmdStatus = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
+            CTG_Command cmdStatus = CTG_Command_Factory.CreateCommand(ECommand.Cmd_FullAuto_Status_Exec);
             cmdStatus.CmdDelay = m_MaxExecuteMilliSeconds;
             cmdList.Add(cmdStatus);
         }
-        protected override void AddCommandList_Mix(DALVEVIK_CommandList cmdList, int mixMilliSeconds, int intensity=4)
+        protected override void AddCommandList_Mix(CTG_CommandList cmdList, int mixMilliSeconds, int intensity=4)
         {
             // Moves to the current well's sampling Z and then back by MixingPosition_Offset.
             // Example: sampling Z 5000, cached Z 0 and offset 800 give steps of 5000 and -800,
@@ -357,28 +357,28 @@ namespace BelriZa
             AddCommandList_MoveZ(cmdList, step);
             AddCommandList_MoveZ(cmdList, -m_SampleCarrierSetting.MixingPosition_Offset);
 
-            DALVEVIK_Command cmdVM = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathVM);//加入Mix命令
+            CTG_Command cmdVM = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathVM);//加入Mix命令
             // The delay holds the running mix for mixMilliSeconds before the stop command that
             // follows.
             cmdVM.CmdDelay = mixMilliSeconds;
             cmdVM.ListPara.Add(1);
             cmdList.Add(cmdVM);
 
-            DALVEVIK_Command cmdStopVM = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathVM);//加入停止Mix
+            CTG_Command cmdStopVM = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathVM);//加入停止Mix
             cmdStopVM.ListPara.Add(0);
             cmdList.Add(cmdStopVM);
         }
-        protected override void AddCommandList_Clean(DALVEVIK_CommandList cmdList, int cleanMilliSeconds)
+        protected override void AddCommandList_Clean(CTG_CommandList cmdList, int cleanMilliSeconds)
         {
             // When no stored soft-clean operation exists, nothing is appended.
-            DALVEVIK_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftClean_FAS);
+            CTG_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftClean_FAS);
             if (operate != null)
             {
                 cmdList.Append(operate.CmdList);
                 // The search covers the whole list, including commands that were in it before the
                 // append, and only the first Cmd_SamplePP whose first parameter is 2 gets
                 // cleanMilliSeconds.
-                foreach (DALVEVIK_Command cmd in cmdList.ListCommand)
+                foreach (CTG_Command cmd in cmdList.ListCommand)
                 {
                     if ((cmd.CmdType.CmdID == ECommand.Cmd_SamplePP) && (cmd.ListPara[0] == 2))
                     {
@@ -388,18 +388,18 @@ namespace BelriZa
                 }
             }
         }
-        protected override void AddCommandList_Boost(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_Boost(CTG_CommandList cmdList)
         {
             // The stored soft-boost sequence is appended as it is; if none exists, nothing is
             // added.
-            DALVEVIK_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftBoost_FAS);
+            CTG_Operate operate = m_OperateManage.GetOperate(ECommand.Cmd_SoftBoost_FAS);
             if (operate != null)
             {
                 cmdList.Append(operate.CmdList);
             }
         }
                 
-        protected override void  AddCommandList_MoveZToSamplePosition(DALVEVIK_CommandList cmdList, bool mix)
+        protected override void  AddCommandList_MoveZToSamplePosition(CTG_CommandList cmdList, bool mix)
         {
             int step = 0;
             // With mix, Z is taken to be at the mix height that Mix leaves, sampling Z minus the
@@ -419,7 +419,7 @@ namespace BelriZa
                 AddCommandList_MoveZ(cmdList, -m_SampleCarrierSetting.SamplingPositionShift);
             }
         }
-        protected override void AddCommandList_MoveZToMixPosition(DALVEVIK_CommandList cmdList)
+        protected override void AddCommandList_MoveZToMixPosition(CTG_CommandList cmdList)
         {
             // The target is the well's sampling Z minus MixingPosition_Offset, reached in one step
             // from the cached Z: 5000 - 800 = 4200, so from Z 0 the step is 4200.

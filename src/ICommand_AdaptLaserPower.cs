@@ -3,7 +3,7 @@
  * target power, while RealPower is read-only and reports the resulting power.
  */
 using CMN_Command;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 
 namespace BelriZa
 {
@@ -17,7 +17,7 @@ namespace BelriZa
         /// <summary>
         /// 读取与设置激光值
         /// </summary>
-        DALVEVIK_Laser TargetLaser { get; set; }
+        CTG_Laser TargetLaser { get; set; }
 
         /// <summary>
         /// 激光功率

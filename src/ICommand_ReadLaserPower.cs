@@ -3,7 +3,7 @@
  * RealPower is read-only output.
  */
 using CMN_Command;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 
 namespace BelriZa
 {
@@ -16,7 +16,7 @@ namespace BelriZa
         /// <summary>
         /// 读取的激光器ID
         /// </summary>
-        DALVEVIK_Laser TargetLaser { get; set; }
+        CTG_Laser TargetLaser { get; set; }
         /// <summary>
         /// 读取到的激光器功率
         /// </summary>

@@ -3,7 +3,7 @@
  * cytometer is the only thing a caller can assign.
  */
 using CMN_Command;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 
 namespace BelriZa
 {

@@ -9,12 +9,12 @@
  */
 using CMN_Patterns.Observer;
 using BelriZa.HardWare;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 using System;
 using System.Collections.Generic;
 using BelriZa.Command;
-using DALVEVIK_Signal_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Signal_RDC;
+using CTG_Cytometer_RDC.HardWare;
 
 namespace BelriZa
 {
@@ -40,19 +40,19 @@ namespace BelriZa
         /// <summary>
         /// 指向实例的描述类
         /// </summary>
-        DALVEVIK_CytometerInfo_Adaptor CytometerAdaptor { get; set; }
+        CTG_CytometerInfo_Adaptor CytometerAdaptor { get; set; }
 
         /// <summary>
         /// The full qualification pins the type to the BelriZa.HardWare one, even if the
-        /// also-imported DALVEVIK_Cytometer_RDC.HardWare namespace declares a type of the same
+        /// also-imported CTG_Cytometer_RDC.HardWare namespace declares a type of the same
         /// name.
         /// </summary>
-        BelriZa.HardWare.DALVEVIK_CytometerDeviceConfiguration CytometerDevice { get; set; }
+        BelriZa.HardWare.CTG_CytometerDeviceConfiguration CytometerDevice { get; set; }
 
         /// <summary>
         /// 指向实例的描述类
         /// </summary>
-        DALVEVIK_CytometerParameterConfiguration CytometerParameter { get; set; }
+        CTG_CytometerParameterConfiguration CytometerParameter { get; set; }
 
         /// <summary>
         /// 总 Event 数
@@ -291,21 +291,21 @@ namespace BelriZa
         /// </summary>
         /// <param name="cmd">指令</param>
         /// <returns></returns>
-        int SendCommand(DALVEVIK_Command cmd);
+        int SendCommand(CTG_Command cmd);
 
         /// <summary>
         /// 初始化时，配置状态回馈
         /// </summary>
         /// <param name="cmdList">指令列表</param>
         /// <returns></returns>
-        int SendCommandList(DALVEVIK_CommandList cmdList);
+        int SendCommandList(CTG_CommandList cmdList);
 
         /// <summary>
         /// 发送指令
         /// </summary>
         /// <param name="oper">高级指令集</param>
         /// <returns></returns>
-        int SendOperate(DALVEVIK_Operate oper);
+        int SendOperate(CTG_Operate oper);
 
         #region 属性配置
         /// <summary>
@@ -507,7 +507,7 @@ namespace BelriZa
         /// <summary>
         /// Uses the same by-ref isDisconnect flag as the laser power read sequence.
         /// </summary>
-        bool PowerOffLaser(DALVEVIK_Laser laser, ref bool isDisconnect);
+        bool PowerOffLaser(CTG_Laser laser, ref bool isDisconnect);
 
         bool CheckDeviceDongle(ref ResultMessage message);
 
@@ -550,9 +550,9 @@ namespace BelriZa
         /// <summary>
         /// The list can be read and its contents edited, but the list itself cannot be replaced.
         /// </summary>
-        List<DALVEVIK_SampleCarrierSetting> CustomerSampleCarrierSetting { get; }
+        List<CTG_SampleCarrierSetting> CustomerSampleCarrierSetting { get; }
 
-        List<DALVEVIK_UniversalLoaderSetting> UniLoaderCustomerSettingList { get; }
+        List<CTG_UniversalLoaderSetting> UniLoaderCustomerSettingList { get; }
 
         /// <summary>
         /// 用于接收轮询指令被下位机处理的消息（取卡/放卡）
@@ -597,7 +597,7 @@ namespace BelriZa
         /// <param name="laser"></param>
         /// <param name="gain"></param>
         /// <returns></returns>
-        bool ReadLaserPDGain(DALVEVIK_Laser laser, out int gain);
+        bool ReadLaserPDGain(CTG_Laser laser, out int gain);
 
         /// <summary>
         /// 写入激光器PD采集到的增益值
@@ -606,7 +606,7 @@ namespace BelriZa
         /// <param name="laser"></param>
         /// <param name="gain"></param>
         /// <returns></returns>
-        bool WriteLaserPDGain(DALVEVIK_Laser laser, int gain);
+        bool WriteLaserPDGain(CTG_Laser laser, int gain);
 
         /// <summary>
         /// 读取激光器的实际温度值
@@ -614,7 +614,7 @@ namespace BelriZa
         /// <param name="laser"></param>
         /// <param name="temperature"></param>
         /// <returns></returns>
-        bool ReadLaserTemperature(DALVEVIK_Laser laser, out int temperature);
+        bool ReadLaserTemperature(CTG_Laser laser, out int temperature);
 
         /// <summary>
         /// 流式仪配置信息改变
@@ -630,7 +630,7 @@ namespace BelriZa
         /// <param name="laser"></param>
         /// <param name="targetPower"></param>
         /// <returns></returns>
-        float AdaptLaserPower(DALVEVIK_Laser laser, float targetPower);
+        float AdaptLaserPower(CTG_Laser laser, float targetPower);
 
         #endregion
 
@@ -643,13 +643,13 @@ namespace BelriZa
         /// checkRestriction defaults to true, so callers must pass false explicitly to skip the
         /// restriction check.
         /// </summary>
-        List<DALVEVIK_Laser> GetTurnOffLaser(bool checkRestriction = true);
-        List<DALVEVIK_Laser> GetDongleLimtedLaser();
+        List<CTG_Laser> GetTurnOffLaser(bool checkRestriction = true);
+        List<CTG_Laser> GetDongleLimtedLaser();
 
-        List<DALVEVIK_Laser> GetListLasers(bool checkRestriction = true);
+        List<CTG_Laser> GetListLasers(bool checkRestriction = true);
 
-        List<DALVEVIK_Laser> GetLaserRequiredByWDM();
-        List<DALVEVIK_Laser> GetOffedLaserRequiredByWDM();
+        List<CTG_Laser> GetLaserRequiredByWDM();
+        List<CTG_Laser> GetOffedLaserRequiredByWDM();
 
         /// <summary>
         /// 校验流式仪是否与sysConfig中配置的采样板卡一致

@@ -3,7 +3,7 @@
  * configuration bytes by Construct, and IsConstructed reports whether that has happened.
  */
 using BelriZa.HardWare;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 using System.Collections.Generic;
 
 namespace BelriZa
@@ -33,7 +33,7 @@ namespace BelriZa
         /// </summary>
         bool IsConstructed { get; }
 
-        DALVEVIK_CytometerDeviceConfiguration CytometerDeviceConfiguration { get; set; }
+        CTG_CytometerDeviceConfiguration CytometerDeviceConfiguration { get; set; }
 
         /// <summary>
         /// Returns the channels in the given CytometerInfo that the restrictions rule out.

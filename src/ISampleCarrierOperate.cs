@@ -181,10 +181,10 @@ namespace BelriZa
         int ResetPlateMix();
 
         /// <summary>
-        /// Returns void and writes into the caller's DALVEVIK_CommandList, which can then be sent
+        /// Returns void and writes into the caller's CTG_CommandList, which can then be sent
         /// with ICytometer.SendCommandList.
         /// </summary>
-        void GetResetAllCommands(DALVEVIK_CommandList cmdList);
+        void GetResetAllCommands(CTG_CommandList cmdList);
 
         /// <summary>
         /// 开关废液泵

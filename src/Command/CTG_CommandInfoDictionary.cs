@@ -789,7 +789,7 @@ namespace BelriZa.Command
             // Passing SRDeviceErrorCommon.Culture selects the text in that resource class's
             // configured culture, and ResourceManager falls back to the neutral resources when a
             // localized entry is missing; the result is null if the key exists nowhere.
-            return global::BelriZa.Command.SRDeviceErrorCommon.ResourceManager.GetString(reskey, SRDeviceErrorCommon.Culture);
+            return global::BelriZa.SRDeviceErrorCommon.ResourceManager.GetString(reskey, SRDeviceErrorCommon.Culture);
         }
         #endregion
     }

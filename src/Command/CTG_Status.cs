@@ -242,11 +242,11 @@ namespace BelriZa.Command
             // only the sampler status query with parameter -1 does.
             m_ListStatus[(int)EPartment.Part_SAS_Position] = EStatus.Status_SAS_Pos_P2;
             m_ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_Normal;
-            m_ListStatus[(int)EPartment.Part_SoftwareManualMode] = EStatus.Status_Sampler_Unknown;
+            m_ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_Unknown;
             m_ListStatus[(int)EPartment.Part_Power] = EStatus.Status_Power_Unknown;
             // After initialization the list has exactly thirty entries, and only UpdateStatus,
             // UpdateCommandStatus or the ListStatus setter change it afterwards.
-            m_ListStatus[(int)EPartment.Part_Automation] = EStatus.Status_Automation_Unknown;
+            m_ListStatus[(int)EPartment.Part_AutomationConnect] = EStatus.Status_Automation_Unknown;
         }
 
         /// <summary>
@@ -1542,9 +1542,9 @@ namespace BelriZa.Command
                         {
                             listStatusType.Add(EPartment.Part_Alarm);
 
-                            // SwitchStatus.Off predicts the alarm off; any other value predicts it
+                            // SwitchStatus.OFF predicts the alarm off; any other value predicts it
                             // on.
-                            if (cmd.ListPara[0] == (int)SwitchStatus.Off)
+                            if (cmd.ListPara[0] == (int)SwitchStatus.OFF)
                             {
                                 listStatus.Add(EStatus.Status_Alarm_OFF);
                             }
@@ -1568,7 +1568,7 @@ namespace BelriZa.Command
                             listStatusType.Add(EPartment.Part_Indicator);
 
                             // The indicator uses the same SwitchStatus rule as the alarm.
-                            if (cmd.ListPara[0] == (int)SwitchStatus.Off)
+                            if (cmd.ListPara[0] == (int)SwitchStatus.OFF)
                             {
                                 listStatus.Add(EStatus.Status_Indicator_OFF);
                             }

@@ -9,12 +9,12 @@ using BelriZa.Command;
 
 namespace BelriZa.Command
 {
-    public struct DALVEVIK_AutoLoaderAxisStatus : IEquatable<DALVEVIK_AutoLoaderAxisStatus>
+    public struct CTG_AutoLoaderAxisStatus : IEquatable<CTG_AutoLoaderAxisStatus>
     {
         /// <summary>
         /// Gets 缺省逻辑状态
         /// </summary>
-        public static DALVEVIK_AutoLoaderAxisStatus Default
+        public static CTG_AutoLoaderAxisStatus Default
         {
             // Returns a copy, since this is a struct, so changing the result never alters the
             // stored Default.
@@ -23,8 +23,8 @@ namespace BelriZa.Command
         /// <summary>
         /// 缺省逻辑状态
         /// </summary>
-        private static readonly DALVEVIK_AutoLoaderAxisStatus _Default =
-            new DALVEVIK_AutoLoaderAxisStatus(
+        private static readonly CTG_AutoLoaderAxisStatus _Default =
+            new CTG_AutoLoaderAxisStatus(
                 int.MinValue, int.MinValue, int.MinValue, int.MinValue);
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace BelriZa.Command
         /// <param name="revolveAxis">运动轴 X 当前所选位置对应的运动轴 Revolve </param>
         /// <param name="probeAxis">运动轴 X 当前所选位置对应的运动轴 Probe </param>
         /// <param name="liftAxis">运动轴 X 当前所选位置对应的运动轴 Lift </param> 
-        public DALVEVIK_AutoLoaderAxisStatus(int xAxis, int revolveAxis,
+        public CTG_AutoLoaderAxisStatus(int xAxis, int revolveAxis,
             int probeAxis, int liftAxis)
             : this()
         {
@@ -70,7 +70,7 @@ namespace BelriZa.Command
         /// 逻辑状态（拷贝构造）
         /// </summary>
         /// <param name="other">逻辑状态</param>
-        public DALVEVIK_AutoLoaderAxisStatus(DALVEVIK_AutoLoaderAxisStatus other)
+        public CTG_AutoLoaderAxisStatus(CTG_AutoLoaderAxisStatus other)
             : this()
         {
             // Gives the same result as plain assignment, because all four fields are ints.
@@ -85,7 +85,7 @@ namespace BelriZa.Command
         /// </summary>
         /// <param name="other">逻辑状态</param>
         /// <returns>是否相等</returns>
-        public bool Equals(DALVEVIK_AutoLoaderAxisStatus other)
+        public bool Equals(CTG_AutoLoaderAxisStatus other)
         {
             // All four axes must match; Default equals only another status whose axes are all
             // int.MinValue.
@@ -103,7 +103,7 @@ namespace BelriZa.Command
         public override bool Equals(object obj)
         {
             // Boxed statuses of this type compare by value; null or any other type gives false.
-            return (obj is DALVEVIK_AutoLoaderAxisStatus && Equals((DALVEVIK_AutoLoaderAxisStatus)obj));
+            return (obj is CTG_AutoLoaderAxisStatus && Equals((CTG_AutoLoaderAxisStatus)obj));
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace BelriZa.Command
         /// <param name="left">逻辑状态</param>
         /// <param name="right">逻辑状态</param>
         /// <returns>True 不等; False 相等</returns>
-        public static bool operator !=(DALVEVIK_AutoLoaderAxisStatus left, DALVEVIK_AutoLoaderAxisStatus right)
+        public static bool operator !=(CTG_AutoLoaderAxisStatus left, CTG_AutoLoaderAxisStatus right)
         {
             // Defined through ==, so the two operators cannot disagree.
             return !(left == right);
@@ -155,7 +155,7 @@ namespace BelriZa.Command
         /// <param name="left">逻辑状态</param>
         /// <param name="right">逻辑状态</param>
         /// <returns></returns>
-        public static bool operator ==(DALVEVIK_AutoLoaderAxisStatus left, DALVEVIK_AutoLoaderAxisStatus right)
+        public static bool operator ==(CTG_AutoLoaderAxisStatus left, CTG_AutoLoaderAxisStatus right)
         {
             // Calls the typed Equals overload, so no boxing occurs.
             return left.Equals(right);

@@ -1,13 +1,13 @@
 /*
  * Builds, orders and queues the command lists that drive the cytometer, and defines the named
- * values each control parameter may take. A DALVEVIK_CommandList holds an ordered set of commands
- * plus per-run flags; DALVEVIK_CommandListQueue hands those lists from producers to a consumer
- * under one lock. Each DALVEVIK_CommandPara subclass fills two parallel lists that map display
- * names to device values. DALVEVIK_CommandRuleManage keeps, for some commands, the statuses and
+ * values each control parameter may take. A CTG_CommandList holds an ordered set of commands
+ * plus per-run flags; CTG_CommandListQueue hands those lists from producers to a consumer
+ * under one lock. Each CTG_CommandPara subclass fills two parallel lists that map display
+ * names to device values. CTG_CommandRuleManage keeps, for some commands, the statuses and
  * prerequisite commands they need, and answers lookups in both directions: from a command to its
  * rule and from a prerequisite to the commands that depend on it.
  */
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -21,7 +21,7 @@ namespace BelriZa.Command
     /// Holds one static setting shared by every caller in the process; it starts as Hidden until
     /// someone assigns WindowStyle.
     /// </summary>
-    public class DALVEVIK_CommandDebugInfo
+    public class CTG_CommandDebugInfo
     {
         static ProcessWindowStyle m_WindowStyle = ProcessWindowStyle.Hidden;
         public static ProcessWindowStyle WindowStyle
@@ -37,7 +37,7 @@ namespace BelriZa.Command
     /// field marked NonSerialized below is runtime-only state.
     /// </summary>
     [Serializable]
-    public class DALVEVIK_CommandList
+    public class CTG_CommandList
     {
         public string BeginInfo
         {
@@ -63,7 +63,7 @@ namespace BelriZa.Command
             set { m_EventCommandReturn = value; }
         }
 
-        public DALVEVIK_Cytometer_RDC.EnumOperateType OperateType
+        public CTG_Cytometer_RDC.EnumOperateType OperateType
         {
             get { return m_OperateType; }
             set { m_OperateType = value; }
@@ -127,7 +127,7 @@ namespace BelriZa.Command
         }
 
         /// <summary>
-        /// Queue lookups in DALVEVIK_CommandListQueue compare this name with a command's
+        /// Queue lookups in CTG_CommandListQueue compare this name with a command's
         /// CmdType.CmdName, so a list built by AddCommand carries its single command's type name
         /// here.
         /// </summary>
@@ -141,7 +141,7 @@ namespace BelriZa.Command
         /// The setter swaps in the caller's list object, so later Add, Up and Down calls change
         /// that same list.
         /// </summary>
-        public List<DALVEVIK_Command> ListCommand
+        public List<CTG_Command> ListCommand
         {
             get { return m_listCommand; }
             set { m_listCommand = value; }
@@ -160,7 +160,7 @@ namespace BelriZa.Command
 
         bool m_bCmdListSuccess = true;
         bool m_bCmdListWait = false;
-        List<DALVEVIK_Command> m_listCommand = new List<DALVEVIK_Command>();
+        List<CTG_Command> m_listCommand = new List<CTG_Command>();
         string m_CmdListName = string.Empty;
         [NonSerialized]
         string m_BeginInfo = string.Empty;
@@ -177,7 +177,7 @@ namespace BelriZa.Command
         /// Is Manual or Auto
         /// </summary>
         [NonSerialized]
-        DALVEVIK_Cytometer_RDC.EnumOperateType m_OperateType;
+        CTG_Cytometer_RDC.EnumOperateType m_OperateType;
         /// <summary>
         /// TO SAVE TIME,IF m_bNeedAlertFailedMessage IS FALSE BYPASS ALERT MESSAG WHEN EXECUTE  COMMAND FAILED IN CMDLIST!
         /// </summary>
@@ -198,11 +198,11 @@ namespace BelriZa.Command
         [NonSerialized]
         bool m_isTubeSeizedUp = false;
 
-        public DALVEVIK_CommandList()
+        public CTG_CommandList()
         {
         }
 
-        ~DALVEVIK_CommandList()
+        ~CTG_CommandList()
         {
         }
         virtual public void Dispose()
@@ -213,7 +213,7 @@ namespace BelriZa.Command
         /// Appends at the end with no duplicate check, so the same command can appear more than
         /// once.
         /// </summary>
-        public void Add(DALVEVIK_Command command)
+        public void Add(CTG_Command command)
         {
             m_listCommand.Add(command);
         }
@@ -222,7 +222,7 @@ namespace BelriZa.Command
         /// List.Remove matches by Equals rather than IsSameCommand and removes only the first
         /// match; it does nothing when the command is absent.
         /// </summary>
-        public void Delete(DALVEVIK_Command command)
+        public void Delete(CTG_Command command)
         {
             m_listCommand.Remove(command);
         }
@@ -232,7 +232,7 @@ namespace BelriZa.Command
         /// [A,B,C], Up(C) finds i = 2, reverses the range starting at 1 of length 2, and gives
         /// [A,C,B]; Up(A) leaves the list unchanged because i is 0.
         /// </summary>
-        public void Up(DALVEVIK_Command command)
+        public void Up(CTG_Command command)
         {
             int i = m_listCommand.IndexOf(command);
             if (i != 0 && m_listCommand.Count >= 2)
@@ -246,7 +246,7 @@ namespace BelriZa.Command
         /// [A,B,C], Down(A) finds i = 0 and gives [B,A,C]; Down(C) does nothing because it is
         /// already last.
         /// </summary>
-        public void Down(DALVEVIK_Command command)
+        public void Down(CTG_Command command)
         {
             int i = m_listCommand.IndexOf(command);
             if (i != m_listCommand.Count - 1 && m_listCommand.Count >= 2)
@@ -259,9 +259,9 @@ namespace BelriZa.Command
         /// Unlike Delete, Up and Down, this matches with IsSameCommand, so it can find an
         /// equivalent command that is a different object; it returns on the first match.
         /// </summary>
-        public bool IsExist(DALVEVIK_Command cmd)
+        public bool IsExist(CTG_Command cmd)
         {
-            foreach (DALVEVIK_Command cmdTemp in m_listCommand)
+            foreach (CTG_Command cmdTemp in m_listCommand)
             {
                 if (cmdTemp.IsSameCommand(cmd))
                 {
@@ -275,16 +275,16 @@ namespace BelriZa.Command
         /// Copy a new CommandList to this class, it will clear this class
         /// </summary>
         /// <param name="cmdList"></param>
-        public void Copy(DALVEVIK_CommandList cmdList)
+        public void Copy(CTG_CommandList cmdList)
         {
             // Clears this list first, so the old commands are gone even when the source is empty.
-            // Each entry added is a new DALVEVIK_Command built from the source entry, so the two
+            // Each entry added is a new CTG_Command built from the source entry, so the two
             // lists hold different command objects.
             m_listCommand.Clear();
-            DALVEVIK_Command newCmd;
-            foreach (DALVEVIK_Command cmd in cmdList.m_listCommand)
+            CTG_Command newCmd;
+            foreach (CTG_Command cmd in cmdList.m_listCommand)
             {
-                newCmd = new DALVEVIK_Command(cmd);
+                newCmd = new CTG_Command(cmd);
                 m_listCommand.Add(newCmd);
             }
         }
@@ -294,7 +294,7 @@ namespace BelriZa.Command
         /// returns B, and GetNextCmd(C) returns B because C is last and the one before it is used.
         /// With a single command the result is null.
         /// </summary>
-        public DALVEVIK_Command GetNextCmd(DALVEVIK_Command cmd)
+        public CTG_Command GetNextCmd(CTG_Command cmd)
         {
             int nIndex = m_listCommand.IndexOf(cmd);
             int nCount = m_listCommand.Count;
@@ -313,15 +313,15 @@ namespace BelriZa.Command
         }
 
         /// <summary>
-        /// Keeps the existing commands and adds new DALVEVIK_Command objects built from each
+        /// Keeps the existing commands and adds new CTG_Command objects built from each
         /// command of cmdList, in order, at the end.
         /// </summary>
-        public void Append(DALVEVIK_CommandList cmdList)
+        public void Append(CTG_CommandList cmdList)
         {
-            DALVEVIK_Command newCmd;
-            foreach (DALVEVIK_Command cmd in cmdList.m_listCommand)
+            CTG_Command newCmd;
+            foreach (CTG_Command cmd in cmdList.m_listCommand)
             {
-                newCmd = new DALVEVIK_Command(cmd);
+                newCmd = new CTG_Command(cmd);
                 m_listCommand.Add(newCmd);
             }
         }
@@ -331,7 +331,7 @@ namespace BelriZa.Command
     /// Table of selectable values for one command parameter. Names and values sit in two parallel
     /// lists tied by index, so AddItem must always be used to keep them the same length.
     /// </summary>
-    public class DALVEVIK_CommandPara
+    public class CTG_CommandPara
     {
         /// <summary>
         /// Entry i of this list names entry i of m_listParaValue.
@@ -423,12 +423,12 @@ namespace BelriZa.Command
     /// <summary>
     /// On/Off Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_Switch : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Switch : CTG_CommandPara
     {
         /// <summary>
         /// OFF is 0 and ON is 1, so a parameter of 1 means on.
         /// </summary>
-        public DALVEVIK_CommandPara_Switch()
+        public CTG_CommandPara_Switch()
         {
             Type = EParaType.Type_Switch;
             AddItem("OFF", 0);
@@ -439,12 +439,12 @@ namespace BelriZa.Command
     /// <summary>
     /// Run/Stop, Pump Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_Run : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Run : CTG_CommandPara
     {
         /// <summary>
         /// Same values as the Switch table but typed as a list: Stop is 0 and Run is 1.
         /// </summary>
-        public DALVEVIK_CommandPara_Run()
+        public CTG_CommandPara_Run()
         {
             Type = EParaType.Type_List;
             AddItem("Stop", 0);
@@ -455,12 +455,12 @@ namespace BelriZa.Command
     /// <summary>
     /// Run/Stop, Pump Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_RunEx : DALVEVIK_CommandPara
+    public class CTG_CommandPara_RunEx : CTG_CommandPara
     {
         /// <summary>
         /// Extends the Run table with Reverse as 2.
         /// </summary>
-        public DALVEVIK_CommandPara_RunEx()
+        public CTG_CommandPara_RunEx()
         {
             Type = EParaType.Type_List;
             AddItem("Stop", 0);
@@ -472,13 +472,13 @@ namespace BelriZa.Command
     /// <summary>
     /// AD Channel
     /// </summary>
-    public class DALVEVIK_CommandPara_Channel_AD : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Channel_AD : CTG_CommandPara
     {
         /// <summary>
         /// Builds one entry per configured channel, pairing the channel name with its AD_ID. If two
         /// channels share a name, GetValue returns the first one's ID.
         /// </summary>
-        public DALVEVIK_CommandPara_Channel_AD(CytometerInfo info)
+        public CTG_CommandPara_Channel_AD(CytometerInfo info)
         {
             Type = EParaType.Type_List;
             foreach (CytometerChannel channel in info.ListChannels)
@@ -491,12 +491,12 @@ namespace BelriZa.Command
     /// <summary>
     /// DA Channel
     /// </summary>
-    public class DALVEVIK_CommandPara_Channel_DA : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Channel_DA : CTG_CommandPara
     {
         /// <summary>
         /// Same as the AD table but maps each channel name to its DA_ID.
         /// </summary>
-        public DALVEVIK_CommandPara_Channel_DA(CytometerInfo info)
+        public CTG_CommandPara_Channel_DA(CytometerInfo info)
         {
             Type = EParaType.Type_List;
             foreach (CytometerChannel channel in info.ListChannels)
@@ -509,13 +509,13 @@ namespace BelriZa.Command
     /// <summary>
     /// Input Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_Input : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Input : CTG_CommandPara
     {
         /// <summary>
         /// Stores the allowed range as the entries Min at index 0 and Max at index 1. Type_Input
         /// makes GetName and GetValue skip these entries.
         /// </summary>
-        public DALVEVIK_CommandPara_Input(int nMin, int nMax, float fScaling)
+        public CTG_CommandPara_Input(int nMin, int nMax, float fScaling)
         {
             Type = EParaType.Type_Input;
             AddItem("Min", nMin);
@@ -527,12 +527,12 @@ namespace BelriZa.Command
     /// <summary>
     /// InputList Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_InputList : DALVEVIK_CommandPara
+    public class CTG_CommandPara_InputList : CTG_CommandPara
     {
         /// <summary>
         /// Only records how many values the parameter takes; no named entries are added.
         /// </summary>
-        public DALVEVIK_CommandPara_InputList(int nParaCount)
+        public CTG_CommandPara_InputList(int nParaCount)
         {
             ParaCount = nParaCount;
             Type = EParaType.Type_InputList;
@@ -542,12 +542,12 @@ namespace BelriZa.Command
     /// <summary>
     /// InputBit Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_InputBit : DALVEVIK_CommandPara
+    public class CTG_CommandPara_InputBit : CTG_CommandPara
     {
         /// <summary>
         /// No named entries are added; the parameter is marked Type_InputBit.
         /// </summary>
-        public DALVEVIK_CommandPara_InputBit()
+        public CTG_CommandPara_InputBit()
         {
             Type = EParaType.Type_InputBit;
         }
@@ -556,14 +556,14 @@ namespace BelriZa.Command
     /// <summary>
     /// Color Controller
     /// </summary>
-    public class DALVEVIK_CommandPara_Color : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Color : CTG_CommandPara
     {
         /// <summary>
         /// Values are bit sets: red is 1, green 2 and blue 4, and a mix is their OR, so red and
         /// green is 1|2 = 3 and all three is 7. The entries are not stored in value order, so a
         /// list index is not the value.
         /// </summary>
-        public DALVEVIK_CommandPara_Color()
+        public CTG_CommandPara_Color()
         {
             Type = EParaType.Type_List;
             AddItem("black", 0);
@@ -580,9 +580,9 @@ namespace BelriZa.Command
     /// <summary>
     /// Values are the millivolt figures in the names, 4096 and 2048.
     /// </summary>
-    public class DALVEVIK_CommandPara_TIAMode : DALVEVIK_CommandPara
+    public class CTG_CommandPara_TIAMode : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_TIAMode()
+        public CTG_CommandPara_TIAMode()
         {
             Type = EParaType.Type_List;
             AddItem("4096 mv", 4096);
@@ -593,9 +593,9 @@ namespace BelriZa.Command
     /// <summary>
     /// Index 0 holds an entry with value 0, ahead of And (1) and Or (2).
     /// </summary>
-    public class DALVEVIK_CommandPara_Logic : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Logic : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Logic()
+        public CTG_CommandPara_Logic()
         {
             Type = EParaType.Type_List;
             AddItem("", 0);
@@ -604,9 +604,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Channel : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Channel : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Channel()
+        public CTG_CommandPara_Channel()
         {
             Type = EParaType.Type_List;
             AddItem("8 Channel", 8);
@@ -618,9 +618,9 @@ namespace BelriZa.Command
     /// Values are not contiguous: the fixed moves use 1 to 5, and the any-status moves use 6, 16
     /// and 17.
     /// </summary>
-    public class DALVEVIK_CommandPara_SamplerControl : DALVEVIK_CommandPara
+    public class CTG_CommandPara_SamplerControl : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_SamplerControl()
+        public CTG_CommandPara_SamplerControl()
         {
             Type = EParaType.Type_List;
             AddItem("P0 -> P2", 1);
@@ -638,9 +638,9 @@ namespace BelriZa.Command
     /// Any is -1, so GetName(-1) returns "Any". The other values match the position numbers in
     /// their names.
     /// </summary>
-    public class DALVEVIK_CommandPara_SamplerStatus : DALVEVIK_CommandPara
+    public class CTG_CommandPara_SamplerStatus : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_SamplerStatus()
+        public CTG_CommandPara_SamplerStatus()
         {
             Type = EParaType.Type_List;
             AddItem("Any", -1);
@@ -651,9 +651,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_FullAuto_Mode : DALVEVIK_CommandPara
+    public class CTG_CommandPara_FullAuto_Mode : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_FullAuto_Mode()
+        public CTG_CommandPara_FullAuto_Mode()
         {
             Type = EParaType.Type_List;
             AddItem("Hole Plate 96", 0);
@@ -661,9 +661,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_FullAuto_InAndOut : DALVEVIK_CommandPara
+    public class CTG_CommandPara_FullAuto_InAndOut : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_FullAuto_InAndOut()
+        public CTG_CommandPara_FullAuto_InAndOut()
         {
             Type = EParaType.Type_List;
             AddItem("In", 0);
@@ -675,9 +675,9 @@ namespace BelriZa.Command
     /// Values are one higher than the position numbers in the names, so value 1 shows as P0 and
     /// value 3 as P2.
     /// </summary>
-    public class DALVEVIK_CommandPara_TubePlate_NeedlePosition : DALVEVIK_CommandPara
+    public class CTG_CommandPara_TubePlate_NeedlePosition : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_TubePlate_NeedlePosition()
+        public CTG_CommandPara_TubePlate_NeedlePosition()
         {
             Type = EParaType.Type_List;
             AddItem("P0 (retracted position)", 1);
@@ -686,9 +686,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Sampler_Type : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Sampler_Type : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Sampler_Type()
+        public CTG_CommandPara_Sampler_Type()
         {
             Type = EParaType.Type_List;
             AddItem("96 Well Plate", 1);
@@ -698,9 +698,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_FSAVibrationFrequence : DALVEVIK_CommandPara
+    public class CTG_CommandPara_FSAVibrationFrequence : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_FSAVibrationFrequence()
+        public CTG_CommandPara_FSAVibrationFrequence()
         {
             Type = EParaType.Type_List;
             AddItem("700rpm", 1);
@@ -712,9 +712,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Laser_Type : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Laser_Type : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Laser_Type()
+        public CTG_CommandPara_Laser_Type()
         {
             Type = EParaType.Type_List;
             AddItem("Normal", 0);
@@ -722,9 +722,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_PD_Gain : DALVEVIK_CommandPara
+    public class CTG_CommandPara_PD_Gain : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_PD_Gain()
+        public CTG_CommandPara_PD_Gain()
         {
             Type = EParaType.Type_List;
             AddItem("1", 1);
@@ -738,9 +738,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Device_Type : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Device_Type : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Device_Type()
+        public CTG_CommandPara_Device_Type()
         {
             Type = EParaType.Type_List;
             AddItem("4 Laser", 1);
@@ -748,9 +748,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Automation_Mode : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Automation_Mode : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Automation_Mode()
+        public CTG_CommandPara_Automation_Mode()
         {
             Type = EParaType.Type_List;
             AddItem("Tube", 0);
@@ -758,9 +758,9 @@ namespace BelriZa.Command
         }
     }
 
-    public class DALVEVIK_CommandPara_Automation_UserMode : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Automation_UserMode : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Automation_UserMode()
+        public CTG_CommandPara_Automation_UserMode()
         {
             Type = EParaType.Type_List;
             AddItem("Engineer", 0);
@@ -772,9 +772,9 @@ namespace BelriZa.Command
     /// Here On is 0 and Off is 1, the reverse of the Switch table, so the two tables must not be
     /// swapped.
     /// </summary>
-    public class DALVEVIK_CommandPara_Automation_Light_Status : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Automation_Light_Status : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Automation_Light_Status()
+        public CTG_CommandPara_Automation_Light_Status()
         {
             Type = EParaType.Type_List;
             AddItem("On", 0);
@@ -786,9 +786,9 @@ namespace BelriZa.Command
     /// <summary>
     /// Uses the same inverted coding as the light table: On is 0 and Off is 1.
     /// </summary>
-    public class DALVEVIK_CommandPara_Automation_Beep_Status : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Automation_Beep_Status : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Automation_Beep_Status()
+        public CTG_CommandPara_Automation_Beep_Status()
         {
             Type = EParaType.Type_List;
             AddItem("On", 0);
@@ -799,9 +799,9 @@ namespace BelriZa.Command
     /// <summary>
     /// Disable is 0 and Enable is 1.
     /// </summary>
-    public class DALVEVIK_CommandPara_Enabel : DALVEVIK_CommandPara
+    public class CTG_CommandPara_Enabel : CTG_CommandPara
     {
-        public DALVEVIK_CommandPara_Enabel()
+        public CTG_CommandPara_Enabel()
         {
             Type = EParaType.Type_List;
             AddItem("Disable", 0);
@@ -812,13 +812,13 @@ namespace BelriZa.Command
     /// <summary>
     /// 命令队列类，该类的所有方法均是线程安全的
     /// </summary>
-    class DALVEVIK_CommandListQueue
+    class CTG_CommandListQueue
     {
         /// <summary>
         /// Every member takes a lock on m_CommandListQueue itself, so access from different threads
         /// is serialized on that one object.
         /// </summary>
-        public DALVEVIK_CommandListQueue()
+        public CTG_CommandListQueue()
         {
         }
 
@@ -826,17 +826,17 @@ namespace BelriZa.Command
         /// Holds lists first in, first out; 100 is only the starting capacity, and the queue grows
         /// past it.
         /// </summary>
-        Queue<DALVEVIK_CommandList> m_CommandListQueue = new Queue<DALVEVIK_CommandList>(100);
+        Queue<CTG_CommandList> m_CommandListQueue = new Queue<CTG_CommandList>(100);
         /// <summary>
         /// Reports whether a queued list's name equals the command's type name, stopping at the
         /// first match.
         /// </summary>
-        public bool IsExistCommand(DALVEVIK_Command cmd)
+        public bool IsExistCommand(CTG_Command cmd)
         {
             bool bReturn = false;
             lock (m_CommandListQueue)
             {
-                foreach (DALVEVIK_CommandList cmdTemp in m_CommandListQueue)
+                foreach (CTG_CommandList cmdTemp in m_CommandListQueue)
                 {
                     if (string.Equals(cmdTemp.CmdListName, cmd.CmdType.CmdName))
                     {
@@ -858,14 +858,14 @@ namespace BelriZa.Command
             return bReturn;
         }
         //列队中查找命令名称一致的命令
-        public DALVEVIK_Command FindCommandType(DALVEVIK_Command cmd)
+        public CTG_Command FindCommandType(CTG_Command cmd)
         {
             // Returns the first command of the first list, in queue order, whose name matches; the
             // result is null when none matches. The queue is left unchanged.
-            DALVEVIK_Command FindCmd = null;
+            CTG_Command FindCmd = null;
             lock (m_CommandListQueue)
             {
-                foreach (DALVEVIK_CommandList cmdTemp in m_CommandListQueue)
+                foreach (CTG_CommandList cmdTemp in m_CommandListQueue)
                 {
                     if (string.Equals(cmdTemp.CmdListName, cmd.CmdType.CmdName))
                     {
@@ -881,12 +881,12 @@ namespace BelriZa.Command
         /// Collects the first command of every matching list in queue order; the result is an empty
         /// list, never null, when nothing matches.
         /// </summary>
-        public List<DALVEVIK_Command> FindCommandListType(DALVEVIK_Command cmd)
+        public List<CTG_Command> FindCommandListType(CTG_Command cmd)
         {
-            List<DALVEVIK_Command> FindCmd = new List<DALVEVIK_Command>();
+            List<CTG_Command> FindCmd = new List<CTG_Command>();
             lock (m_CommandListQueue)
             {
-                foreach (DALVEVIK_CommandList cmdTemp in m_CommandListQueue)
+                foreach (CTG_CommandList cmdTemp in m_CommandListQueue)
                 {
                     if (string.Equals(cmdTemp.CmdListName, cmd.CmdType.CmdName))
                     {
@@ -901,9 +901,9 @@ namespace BelriZa.Command
         /// Wraps a single command in a new list named after its type, so the name-based lookups
         /// above can find it. The list is built outside the lock to keep the locked section short.
         /// </summary>
-        public void AddCommand(DALVEVIK_Command cmd)
+        public void AddCommand(CTG_Command cmd)
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             cmdList.CmdListName = cmd.CmdType.CmdName;
             cmdList.Add(cmd);
             lock (m_CommandListQueue)
@@ -915,7 +915,7 @@ namespace BelriZa.Command
         /// <summary>
         /// Enqueues the caller's list object as it is; its name is not set here.
         /// </summary>
-        public void AddCommandList(DALVEVIK_CommandList cmdList)
+        public void AddCommandList(CTG_CommandList cmdList)
         {
             lock (m_CommandListQueue)
             {
@@ -926,9 +926,9 @@ namespace BelriZa.Command
         /// <summary>
         /// Returns null rather than throwing when the queue is empty.
         /// </summary>
-        public DALVEVIK_CommandList GetCommandList()
+        public CTG_CommandList GetCommandList()
         {
-            DALVEVIK_CommandList cmdList = null;
+            CTG_CommandList cmdList = null;
             lock (m_CommandListQueue)
             {
                 // The count check and the Dequeue run under the same lock, so two consumers can't
@@ -980,12 +980,12 @@ namespace BelriZa.Command
     /// <summary>
     /// 命令执行规则类
     /// </summary>
-    public class DALVEVIK_CommandRule
+    public class CTG_CommandRule
     {
         /// <summary>
         /// 命令规则的目标命令（即该规则针对的命令类型）
         /// </summary>
-        DALVEVIK_Command m_Cmd;
+        CTG_Command m_Cmd;
         /// <summary>
         /// 目标命令执行的前提条件
         /// </summary>
@@ -994,19 +994,19 @@ namespace BelriZa.Command
         /// Commands that are the rule's prerequisites; GetDependCommand searches these lists in
         /// reverse.
         /// </summary>
-        List<DALVEVIK_Command> m_listPreCmd;
+        List<CTG_Command> m_listPreCmd;
 
         /// <summary>
         /// Both lists are created in the constructor, so a rule never starts with null lists; a
         /// setter can still replace them.
         /// </summary>
-        public List<DALVEVIK_Command> ListPreCmd
+        public List<CTG_Command> ListPreCmd
         {
             get { return m_listPreCmd; }
             set { m_listPreCmd = value; }
         }
 
-        public DALVEVIK_Command Cmd
+        public CTG_Command Cmd
         {
             get { return m_Cmd; }
             set { m_Cmd = value; }
@@ -1017,13 +1017,13 @@ namespace BelriZa.Command
             get { return m_listPreStatus; }
             set { m_listPreStatus = value; }
         }
-        public DALVEVIK_CommandRule()
+        public CTG_CommandRule()
         {
             m_listPreStatus = new List<EStatus>();
-            m_listPreCmd = new List<DALVEVIK_Command>();
+            m_listPreCmd = new List<CTG_Command>();
         }
 
-        ~DALVEVIK_CommandRule()
+        ~CTG_CommandRule()
         {
         }
         virtual public void Dispose()
@@ -1034,21 +1034,21 @@ namespace BelriZa.Command
     /// <summary>
     /// 命令执行规则管理类
     /// </summary>
-    public class DALVEVIK_CommandRuleManage : ICommandRuleManage
+    public class CTG_CommandRuleManage : ICommandRuleManage
     {
         /// <summary>
         /// 系统命令类型管理器
         /// </summary>
-        DALVEVIK_CommandTypeManage m_CommandTypeManage;
+        CTG_CommandTypeManage m_CommandTypeManage;
         /// <summary>
         /// 命令执行规则列表
         /// </summary>
-        List<DALVEVIK_CommandRule> m_listCommandRule = new List<DALVEVIK_CommandRule>();
+        List<CTG_CommandRule> m_listCommandRule = new List<CTG_CommandRule>();
 
         /// <summary>
         /// InitRule builds rules only when this is non-null at the time InitRule is called.
         /// </summary>
-        public DALVEVIK_CommandTypeManage CommandTypeManage
+        public CTG_CommandTypeManage CommandTypeManage
         {
             get { return m_CommandTypeManage; }
             set { m_CommandTypeManage = value; }
@@ -1058,7 +1058,7 @@ namespace BelriZa.Command
         /// GetCommandRule returns the first matching rule, so the order of this list decides which
         /// rule wins.
         /// </summary>
-        public List<DALVEVIK_CommandRule> ListCommandRule
+        public List<CTG_CommandRule> ListCommandRule
         {
             get { return m_listCommandRule; }
             set { m_listCommandRule = value; }
@@ -1068,11 +1068,11 @@ namespace BelriZa.Command
         /// <summary>
         /// Builds the rule table at construction, subject to the null check at the top of InitRule.
         /// </summary>
-        public DALVEVIK_CommandRuleManage()
+        public CTG_CommandRuleManage()
         {
             InitRule();
         }
-        ~DALVEVIK_CommandRuleManage()
+        ~CTG_CommandRuleManage()
         {
         }
 
@@ -1097,21 +1097,21 @@ namespace BelriZa.Command
             // LiquidDischargePP feeds both lasers, and SamplePP needs all of them plus a
             // connection. Each target command gets one parameter of 1, which is the ON or Run
             // entry in the Switch and Run value tables.
-            DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
+            CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
             cmd.ListPara.Add(1);
-            DALVEVIK_CommandRule c = new DALVEVIK_CommandRule();
+            CTG_CommandRule c = new CTG_CommandRule();
             c.Cmd = cmd;
             c.ListPreStatus.Add(EStatus.Status_SheathPV_ON);
             c.ListPreStatus.Add(EStatus.Status_WastePV_ON);
             c.ListPreStatus.Add(EStatus.Status_BypassPV_ON);
-            DALVEVIK_Command sheathpv = null;
-            sheathpv = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathPV);
+            CTG_Command sheathpv = null;
+            sheathpv = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathPV);
             sheathpv.ListPara.Add(1);
             c.ListPreCmd.Add(sheathpv);
-            DALVEVIK_Command bypasspv = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_BypassPV);
+            CTG_Command bypasspv = CTG_Command_Factory.CreateCommand(ECommand.Cmd_BypassPV);
             bypasspv.ListPara.Add(1);
             c.ListPreCmd.Add(bypasspv);
-            DALVEVIK_Command WastePV = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_WastePV);
+            CTG_Command WastePV = CTG_Command_Factory.CreateCommand(ECommand.Cmd_WastePV);
             WastePV.ListPara.Add(1);
             c.ListPreCmd.Add(WastePV);
 
@@ -1121,43 +1121,43 @@ namespace BelriZa.Command
 
             // LiquidDischargePP requires SheathDP to be running and lists SheathDP as its one
             // prerequisite command.
-            DALVEVIK_Command c1cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
+            CTG_Command c1cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
             c1cmd.ListPara.Add(1);
-            DALVEVIK_CommandRule c1 = new DALVEVIK_CommandRule();
+            CTG_CommandRule c1 = new CTG_CommandRule();
             c1.Cmd = c1cmd;
             c1.ListPreStatus.Add(EStatus.Status_SheathDP_Run);
-            DALVEVIK_Command SheathDP = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
+            CTG_Command SheathDP = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
             SheathDP.ListPara.Add(1);
             c1.ListPreCmd.Add(SheathDP);
             m_listCommandRule.Add(c1);
 
             // The red laser rule requires LiquidDischargePP to be running before the laser is
             // switched on.
-            DALVEVIK_Command c2cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_RedLaser);
+            CTG_Command c2cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_RedLaser);
             c2cmd.ListPara.Add(1);
-            DALVEVIK_CommandRule c2 = new DALVEVIK_CommandRule();
+            CTG_CommandRule c2 = new CTG_CommandRule();
             c2.Cmd = c2cmd;
             c2.ListPreStatus.Add(EStatus.Status_LiquidDischargePP_Run);
-            DALVEVIK_Command c21 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
+            CTG_Command c21 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
             c2cmd.ListPara.Add(1);
             c2.ListPreCmd.Add(c21);
             m_listCommandRule.Add(c2);
 
-            DALVEVIK_Command c3Cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_BlueLaser);
+            CTG_Command c3Cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_BlueLaser);
             c3Cmd.ListPara.Add(1);
-            DALVEVIK_CommandRule c3 = new DALVEVIK_CommandRule();
+            CTG_CommandRule c3 = new CTG_CommandRule();
             c3.Cmd = c3Cmd;
             c3.ListPreStatus.Add(EStatus.Status_LiquidDischargePP_Run);
-            DALVEVIK_Command c31 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
+            CTG_Command c31 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
             c3Cmd.ListPara.Add(1);
             c3.ListPreCmd.Add(c31);
             m_listCommandRule.Add(c3);
 
             // SamplePP has the longest rule: eight statuses, starting with Status_Connect, and
             // seven prerequisite commands covering every earlier step in the chain.
-            DALVEVIK_Command spCmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
+            CTG_Command spCmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
             spCmd.ListPara.Add(1);
-            DALVEVIK_CommandRule sp = new DALVEVIK_CommandRule();
+            CTG_CommandRule sp = new CTG_CommandRule();
             sp.Cmd = spCmd;
             sp.ListPreStatus.Add(EStatus.Status_Connect);
             sp.ListPreStatus.Add(EStatus.Status_LiquidDischargePP_Run);
@@ -1170,26 +1170,26 @@ namespace BelriZa.Command
 
             // One variable is reassigned before each Add, so each list entry is whatever
             // CreateCommand returned for that call.
-            DALVEVIK_Command sp2 = null;
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathPV);
+            CTG_Command sp2 = null;
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathPV);
             sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_BypassPV);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_BypassPV);
             sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_WastePV);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_WastePV);
             sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SheathDP);
             sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
             spCmd.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_RedLaser);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_RedLaser);
             spCmd.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
-            sp2 = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_BlueLaser);
+            sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_BlueLaser);
             spCmd.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
             // SamplePP is added last, so it is the last rule in the list.
@@ -1201,11 +1201,11 @@ namespace BelriZa.Command
         /// </summary>
         /// <param name="cmd"></param>
         /// <returns></returns>
-        public DALVEVIK_CommandRule GetCommandRule(DALVEVIK_Command cmd)
+        public CTG_CommandRule GetCommandRule(CTG_Command cmd)
         {
             // Compares with IsSameCommand, so parameters count as far as that method compares
             // them; the result is null when no rule matches.
-            foreach (DALVEVIK_CommandRule r in m_listCommandRule)
+            foreach (CTG_CommandRule r in m_listCommandRule)
             {
                 if (r.Cmd.IsSameCommand(cmd))
                     return r;
@@ -1218,16 +1218,16 @@ namespace BelriZa.Command
         /// </summary>
         /// <param name="cmd"></param>
         /// <returns></returns>
-        public List<DALVEVIK_Command> GetDependCommand(DALVEVIK_Command cmd)
+        public List<CTG_Command> GetDependCommand(CTG_Command cmd)
         {
             // Reverse lookup: returns the target command of every rule that lists cmd as a
             // prerequisite, in rule order. In the rules InitRule builds, SheathDP is a
             // prerequisite of both the LiquidDischargePP rule and the SamplePP rule, so a SheathDP
             // query can return both targets in that order.
-            List<DALVEVIK_Command> listDependCommand = new List<DALVEVIK_Command>();
-            foreach (DALVEVIK_CommandRule r in m_listCommandRule)
+            List<CTG_Command> listDependCommand = new List<CTG_Command>();
+            foreach (CTG_CommandRule r in m_listCommandRule)
             {
-                foreach (DALVEVIK_Command c in r.ListPreCmd)
+                foreach (CTG_Command c in r.ListPreCmd)
                 {
                     if (c.IsSameCommand(cmd))
                     {

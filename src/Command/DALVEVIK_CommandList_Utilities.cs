@@ -14,7 +14,7 @@ namespace BelriZa.Command
     /// <summary>
     /// Phase命令序列工具类
     /// </summary>
-    public class DALVEVIK_CommandList_Utilities
+    public class CTG_CommandList_Utilities
     {
         /// <summary>
         /// 从流路模块自检操作中获取对于Prime和DeepClean命令（WashPP 3组参数）
@@ -24,16 +24,16 @@ namespace BelriZa.Command
         /// <param name="cmdT2">在DeepClean界面使用的Whole命令（WashPP 3组）</param>
         /// <param name="cmdT3">在Prime界面使用的命令（WashPP 3组）</param>
         /// <returns>True获取成功，False获取失败</returns>
-        public static bool GetWashPPCmdsFromFluidicModuleSelfChecking(IOperateManage operMng, out DALVEVIK_Command cmdT1, out DALVEVIK_Command cmdT2, out DALVEVIK_Command cmdT3)
+        public static bool GetWashPPCmdsFromFluidicModuleSelfChecking(IOperateManage operMng, out CTG_Command cmdT1, out CTG_Command cmdT2, out CTG_Command cmdT3)
         {
             ECommand cmdFluidicSelfChecking = ECommand.Cmd_FluidicModuleSelfChecking;
             // Type_Force hardware keeps its self-check steps under the _LX operation; every other
             // type uses the standard one.
-            if (DALVEVIK_CytometerInfo_Adaptor.Current_CytometerInfo_Adaptor.HardWareSetup.ControlBoard.LaserDeploymentType == DALVEVIK_Cytometer_RDC.EnumLaser_DeploymentType.Type_Force)
+            if (CTG_CytometerInfo_Adaptor.Current_CytometerInfo_Adaptor.HardWareSetup.ControlBoard.LaserDeploymentType == CTG_Cytometer_RDC.EnumLaser_DeploymentType.LDT_Dual)
             {
                 cmdFluidicSelfChecking = ECommand.Cmd_FluidicModuleSelfChecking_LX;
             }
-            DALVEVIK_Operate operFluidicSelfChecking = operMng.GetOperate(cmdFluidicSelfChecking);
+            CTG_Operate operFluidicSelfChecking = operMng.GetOperate(cmdFluidicSelfChecking);
             // Hands the chosen operation's command list to the overload below, which does the
             // searching.
             return GetWashPPCmdsFromFluidicModuleSelfChecking(operFluidicSelfChecking.CmdList.ListCommand, out cmdT1, out cmdT2, out cmdT3);
@@ -47,7 +47,7 @@ namespace BelriZa.Command
         /// <param name="cmdT2">在DeepClean Whole界面使用的命令（WashPP 3组）</param>
         /// <param name="cmdT3">在Prime界面使用的命令（WashPP 3组）</param>
         /// <returns>True获取成功，False获取失败</returns>
-        public static bool GetWashPPCmdsFromFluidicModuleSelfChecking(List<DALVEVIK_Command> listCommand, out DALVEVIK_Command cmdT1, out DALVEVIK_Command cmdT2, out DALVEVIK_Command cmdT3)
+        public static bool GetWashPPCmdsFromFluidicModuleSelfChecking(List<CTG_Command> listCommand, out CTG_Command cmdT1, out CTG_Command cmdT2, out CTG_Command cmdT3)
         {
             // On a false return, steps that were found stay set and only the missing ones are
             // null.
@@ -55,7 +55,7 @@ namespace BelriZa.Command
             cmdT2 = null;
             cmdT3 = null;
 
-            List<DALVEVIK_Command> listCmd = listCommand;
+            List<CTG_Command> listCmd = listCommand;
             int nOffset = 0;
             for (int i = nOffset; i < listCmd.Count; ++i)
             {
@@ -108,15 +108,15 @@ namespace BelriZa.Command
         /// <param name="primeReverse">在Prime界面使用的reverse命令（WashPP 3组参数）</param>
         /// <param name="deepCleanRun">在DeepClean界面使用的run命令（WashPP 3组）</param>
         /// <returns>True获取成功，False获取失败</returns>
-        public static bool GetWashPPCmdsFromPrimeAndDeepClean(IOperateManage operMng, out DALVEVIK_Command primeRun, out DALVEVIK_Command primeReverse, out DALVEVIK_Command deepCleanRun)
+        public static bool GetWashPPCmdsFromPrimeAndDeepClean(IOperateManage operMng, out CTG_Command primeRun, out CTG_Command primeReverse, out CTG_Command deepCleanRun)
         {
             primeRun = null;
             primeReverse = null;
             deepCleanRun = null;
 
             int nOffset = 0;
-            DALVEVIK_Operate operPrime = operMng.GetOperate(ECommand.Cmd_SoftPrime);
-            List<DALVEVIK_Command> listCmdPrime = operPrime.CmdList.ListCommand;
+            CTG_Operate operPrime = operMng.GetOperate(ECommand.Cmd_SoftPrime);
+            List<CTG_Command> listCmdPrime = operPrime.CmdList.ListCommand;
             for (int i = nOffset; i < listCmdPrime.Count; ++i)
             {
                 if (listCmdPrime[i].CmdType.CmdID == ECommand.Cmd_WashPP && listCmdPrime[i].ListPara[0] == (int)EnumWashSwitch.Forward)
@@ -138,8 +138,8 @@ namespace BelriZa.Command
                 }
             }
 
-            DALVEVIK_Operate operDeepClean = operMng.GetOperate(ECommand.Cmd_SoftWashIn);
-            List<DALVEVIK_Command> listCmdDeepClean = operDeepClean.CmdList.ListCommand;
+            CTG_Operate operDeepClean = operMng.GetOperate(ECommand.Cmd_SoftWashIn);
+            List<CTG_Command> listCmdDeepClean = operDeepClean.CmdList.ListCommand;
             // Deep clean is searched from its own start; nOffset belongs to the prime list only.
             for (int i = 0; i < listCmdDeepClean.Count; ++i)
             {
@@ -165,16 +165,16 @@ namespace BelriZa.Command
         /// </summary>
         /// <param name="cmdListFluidicModuleSelfChecking">Fluidic module self-checking的完整过程</param>
         /// <param name="cmdListPrime">prime的完整过程</param>
-        public static void UpdatePrimePhaseParameterInCommandFluidicModuleSelfChecking(DALVEVIK_CommandList cmdListFluidicModuleSelfChecking, DALVEVIK_CommandList cmdListPrime)
+        public static void UpdatePrimePhaseParameterInCommandFluidicModuleSelfChecking(CTG_CommandList cmdListFluidicModuleSelfChecking, CTG_CommandList cmdListPrime)
         {
             // The lookup results are ignored. Each direction's delay is copied only when both
             // sides returned a command, so a missing step leaves that delay as it was.
-            DALVEVIK_Command cmdWashPPRun_FluidicModuleSelfChecking;
-            DALVEVIK_Command cmdWashPPReverse_FluidicModuleSelfChecking;
+            CTG_Command cmdWashPPRun_FluidicModuleSelfChecking;
+            CTG_Command cmdWashPPReverse_FluidicModuleSelfChecking;
             GetPrimeWashPPRunAndReverseCommandInFluidicModuleSelfChecking(cmdListFluidicModuleSelfChecking, out cmdWashPPRun_FluidicModuleSelfChecking, out cmdWashPPReverse_FluidicModuleSelfChecking);
 
-            DALVEVIK_Command cmdWashPPRun_Prime;
-            DALVEVIK_Command cmdWashPPReverse_Prime;
+            CTG_Command cmdWashPPRun_Prime;
+            CTG_Command cmdWashPPReverse_Prime;
             GetWashPPRunAndReverseCommandInPrime(cmdListPrime, out cmdWashPPRun_Prime, out cmdWashPPReverse_Prime);
 
             if (cmdWashPPRun_FluidicModuleSelfChecking != null && cmdWashPPRun_Prime != null)
@@ -197,13 +197,13 @@ namespace BelriZa.Command
         /// <param name="cmdWashPPRun_Prime">在Prime中的WashPP的run过程的命令</param>
         /// <param name="cmdWashPPReverse_Prime">在Prime中的WashPP的reverse过程的命令</param>
         /// <returns>True获取成功，False获取失败</returns>
-        public static bool GetWashPPRunAndReverseCommandInPrime(DALVEVIK_CommandList cmdListPrime, out DALVEVIK_Command cmdWashPPRun_Prime, out DALVEVIK_Command cmdWashPPReverse_Prime)
+        public static bool GetWashPPRunAndReverseCommandInPrime(CTG_CommandList cmdListPrime, out CTG_Command cmdWashPPRun_Prime, out CTG_Command cmdWashPPReverse_Prime)
         {
             cmdWashPPRun_Prime = null;
             cmdWashPPReverse_Prime = null;
             // Later matches overwrite earlier ones until both directions are held: [F1, F2, R1,
             // F3] yields F2 and R1, the last of one direction before the first of the other.
-            foreach (DALVEVIK_Command cmdPrime in cmdListPrime.ListCommand)
+            foreach (CTG_Command cmdPrime in cmdListPrime.ListCommand)
             {
                 if (cmdPrime.CmdType.CmdID == ECommand.Cmd_WashPP && cmdPrime.ListPara[0] == (int)EnumWashSwitch.Forward)
                 {
@@ -233,14 +233,14 @@ namespace BelriZa.Command
         /// <param name="cmdListFluidicModuleSelfChecking">流路模块自检操作的命令列表</param>
         /// <param name="cmdWashPPRun">在流路模块自检操作中的WashPP的run过程的命令</param>
         /// <param name="cmdWashPPReverse">在流路模块自检操作中的WashPP的reverse过程的命令</param>
-        public static bool GetPrimeWashPPRunAndReverseCommandInFluidicModuleSelfChecking(DALVEVIK_CommandList cmdListFluidicModuleSelfChecking, out DALVEVIK_Command cmdWashPPRun, out DALVEVIK_Command cmdWashPPReverse)
+        public static bool GetPrimeWashPPRunAndReverseCommandInFluidicModuleSelfChecking(CTG_CommandList cmdListFluidicModuleSelfChecking, out CTG_Command cmdWashPPRun, out CTG_Command cmdWashPPReverse)
         {
             cmdWashPPRun = null;
             cmdWashPPReverse = null;
             // Reversing a copy leaves the caller's list in order while the scan runs from the end.
-            List<DALVEVIK_Command> listCmd = new List<DALVEVIK_Command>(cmdListFluidicModuleSelfChecking.ListCommand);
+            List<CTG_Command> listCmd = new List<CTG_Command>(cmdListFluidicModuleSelfChecking.ListCommand);
             listCmd.Reverse();
-            foreach (DALVEVIK_Command cmd in listCmd)
+            foreach (CTG_Command cmd in listCmd)
             {
                 // The null checks keep the first hit of the backward scan, which is the last
                 // forward and last reverse wash of the sequence: e.g. [F1, R1, F2, R2] gives F2

@@ -18,14 +18,14 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using BelriZa.HardWare;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
-using DALVEVIK_Signal_RDC;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
+using CTG_Signal_RDC;
 using log4net;
 
 namespace BelriZa.Command
 {
-    internal class DALVEVIK_CommandSend : ICommandSend
+    internal class CTG_CommandSend : ICommandSend
     {
         private static ILog m_log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -35,7 +35,7 @@ namespace BelriZa.Command
         /// can report busy even when the queue is already empty.
         /// </summary>
         private bool m_isIdle = true;
-        private DALVEVIK_CommandListQueue m_CmdListQueue = new DALVEVIK_CommandListQueue();
+        private CTG_CommandListQueue m_CmdListQueue = new CTG_CommandListQueue();
         /// <summary>
         /// Size of the shared buffer in bytes, used for both the write view and the read view. Each
         /// message is a 16-byte header of four ints followed by 4-byte parameters, so at most
@@ -108,8 +108,8 @@ namespace BelriZa.Command
         /// </summary>
         private bool m_bSoftClose                               = false;
         private CytometerInfo m_CytometerInfo                   = null;
-        private DALVEVIK_CytometerDeviceConfiguration m_CytometerDevice = null;
-        private DALVEVIK_CytometerParameterConfiguration m_CytometerParameter
+        private CTG_CytometerDeviceConfiguration m_CytometerDevice = null;
+        private CTG_CytometerParameterConfiguration m_CytometerParameter
                                                                 = null;
         /// <summary>
         /// In debug mode, status polls (Cmd_Status, Cmd_Automation_CapStatus, Cmd_Sampler_Status)
@@ -121,7 +121,7 @@ namespace BelriZa.Command
         /// no longer be queried, which forces a new lookup by name.
         /// </summary>
         private System.Diagnostics.Process m_ProcessCytCtrl     = null;
-        private DALVEVIK_CytometerInfo_Adaptor m_CytometerInfo_Adaptor = null;
+        private CTG_CytometerInfo_Adaptor m_CytometerInfo_Adaptor = null;
         /// <summary>
         /// Starts at 0. It is refreshed from the adaptor the first time any channel's APD gain is
         /// loaded, and it is also used for lookups without a channel.
@@ -138,7 +138,7 @@ namespace BelriZa.Command
             public CytometerType CytometerType { get; set; }
             public List<List<int>> ListParaOfSetLaserType { get; set; }
 
-            public void UpdateInfos(DALVEVIK_CytometerDeviceConfiguration cytometerDevice)
+            public void UpdateInfos(CTG_CytometerDeviceConfiguration cytometerDevice)
             {
                 lock (this)
                 {
@@ -150,10 +150,10 @@ namespace BelriZa.Command
                     {
                         case EnumLaser_DeploymentType.LDT_Default:
                         case EnumLaser_DeploymentType.LDT_Configurable:
-                            this.CytometerType = CytometerType.CytometerType_Analyzer;
+                            this.CytometerType = CytometerType.Cytometer;
                             break;
                         case EnumLaser_DeploymentType.LDT_Dual:
-                            this.CytometerType = CytometerType.CytometerType_Sorter;
+                            this.CytometerType = CytometerType.FlowVision;
                             break;
                         default:
                             throw new Exception("LaserDeploymentType error");
@@ -162,11 +162,11 @@ namespace BelriZa.Command
                     // Each used laser contributes [BoardNo, SerialNo, flag], where the flag is 1
                     // for LT_Analog and 0 otherwise; for example, an analog laser on board 1,
                     // serial 2 gives [1, 2, 1]. Unused lasers are skipped.
-                    List<DALVEVIK_Laser> listLasers = cytometerDevice.ControlBoard.GetListLasers(false);
+                    List<CTG_Laser> listLasers = cytometerDevice.ControlBoard.GetListLasers(false);
                     // A fresh list replaces the old one on every update, so lasers removed from
                     // the configuration do not linger.
                     this.ListParaOfSetLaserType = new List<List<int>>();
-                    foreach (DALVEVIK_Laser item in listLasers)
+                    foreach (CTG_Laser item in listLasers)
                     {
                         if(item.Use == false)
                         {
@@ -243,7 +243,7 @@ namespace BelriZa.Command
         /// Invokes the command callback only when one is registered; all calls come from the worker
         /// thread.
         /// </summary>
-        private void FuncCommandFeedback(string strCmd, CommandFlag cmdFlag, int nErrCode, DALVEVIK_Command command)
+        private void FuncCommandFeedback(string strCmd, CommandFlag cmdFlag, int nErrCode, CTG_Command command)
         {
             if (m_CommandFeedback != null)
             {
@@ -251,7 +251,7 @@ namespace BelriZa.Command
             }
 
         }
-        private void FuncStatusFeedback(DALVEVIK_Command cmd, List<EStatus> listStatusChange)
+        private void FuncStatusFeedback(CTG_Command cmd, List<EStatus> listStatusChange)
         {
             if (m_StatusFeedback != null)
             {
@@ -307,7 +307,7 @@ namespace BelriZa.Command
         /// 10, so a waiting caller blocks until the worker releases it. The mapping is created or
         /// opened at the 16 KiB size.
         /// </summary>
-        public DALVEVIK_CommandSend()
+        public CTG_CommandSend()
         {
             m_MutexCommandFile = new Mutex(false, m_strMutexCommandFile);
             m_MutexCommandAdd = new Mutex(false, m_strMutexCommandAdd);
@@ -318,7 +318,7 @@ namespace BelriZa.Command
             m_CmdMemoryMapperFile = MemoryMappedFile.CreateOrOpen(m_strCmdFileName, m_nCmdFileSize, MemoryMappedFileAccess.ReadWrite);
         }
 
-        public DALVEVIK_CommandListQueue CommandQueue
+        public CTG_CommandListQueue CommandQueue
         {
             get { return m_CmdListQueue; }
             set { m_CmdListQueue = value; }
@@ -330,7 +330,7 @@ namespace BelriZa.Command
             set { m_CytometerInfo = value; }
         }
 
-        public DALVEVIK_CytometerInfo_Adaptor CytometerAdaptor
+        public CTG_CytometerInfo_Adaptor CytometerAdaptor
         {
             get { return m_CytometerInfo_Adaptor; }
             set { m_CytometerInfo_Adaptor = value; }
@@ -340,7 +340,7 @@ namespace BelriZa.Command
         /// A non-null value rebuilds the device-type snapshot, so a configuration error surfaces
         /// here as the exception from UpdateInfos. Assigning null keeps the previous snapshot.
         /// </summary>
-        public DALVEVIK_CytometerDeviceConfiguration CytometerDevice
+        public CTG_CytometerDeviceConfiguration CytometerDevice
         {
             get { return m_CytometerDevice; }
             set
@@ -353,7 +353,7 @@ namespace BelriZa.Command
             }
         }
 
-        public DALVEVIK_CytometerParameterConfiguration CytometerParameter
+        public CTG_CytometerParameterConfiguration CytometerParameter
         {
             get { return m_CytometerParameter; }
             set { m_CytometerParameter = value; }
@@ -382,7 +382,7 @@ namespace BelriZa.Command
         /// the semaphore only if AddCommand actually queued the command. A merged or dropped
         /// command returns at once, without waiting for any reply.
         /// </summary>
-        public int SendCommand(DALVEVIK_Command cmd)
+        public int SendCommand(CTG_Command cmd)
         {
 
             StartCommandSendThread();
@@ -418,7 +418,7 @@ namespace BelriZa.Command
         /// when SoftClose is set or the command was merged into, or dropped in favour of, one
         /// already waiting.
         /// </summary>
-        private bool AddCommand(DALVEVIK_Command cmd)
+        private bool AddCommand(CTG_Command cmd)
         {
             if(m_bSoftClose)
             {
@@ -454,7 +454,7 @@ namespace BelriZa.Command
                 // targets the same first parameter, for example the same target state; otherwise
                 // it is queued.
                 case ECommand.Cmd_Sampler_Status:
-                    DALVEVIK_Command statusCmd = m_CmdListQueue.FindCommandType(cmd);
+                    CTG_Command statusCmd = m_CmdListQueue.FindCommandType(cmd);
                     if (null == statusCmd || statusCmd.ListPara[0] != cmd.ListPara[0])
                     {
                         if (!m_bDebugMode || cmd.CmdWait)
@@ -468,7 +468,7 @@ namespace BelriZa.Command
                 // value reaches the device. For example, queued [3, 500] followed by [3, 620]
                 // leaves [3, 620] queued and sends no new signal.
                 case ECommand.Cmd_SetHV:
-                    DALVEVIK_Command setHvCmd = m_CmdListQueue.FindCommandType(cmd);
+                    CTG_Command setHvCmd = m_CmdListQueue.FindCommandType(cmd);
                     if (setHvCmd != null && setHvCmd.ListPara[0] == cmd.ListPara[0])
                     {
                         setHvCmd.ListPara[1] = cmd.ListPara[1];
@@ -484,7 +484,7 @@ namespace BelriZa.Command
                 // overwritten in place. For example, [4, 1, 100, 2, 200] followed by [4, 1, 150,
                 // 2, 250] leaves one command holding 150 and 250.
                 case ECommand.Cmd_SetHVs:
-                    DALVEVIK_Command setHvsCmd = m_CmdListQueue.FindCommandType(cmd);
+                    CTG_Command setHvsCmd = m_CmdListQueue.FindCommandType(cmd);
                     if (setHvsCmd != null && setHvsCmd.ListPara[0] == cmd.ListPara[0])
                     {
                         bool bOtherTypePara = false;
@@ -522,7 +522,7 @@ namespace BelriZa.Command
                 // dropped.
                 case ECommand.Cmd_SetHVConfig:
                     {
-                        DALVEVIK_Command setHvConfigCmd = m_CmdListQueue.FindCommandType(cmd);
+                        CTG_Command setHvConfigCmd = m_CmdListQueue.FindCommandType(cmd);
                         if (setHvConfigCmd == null)
                         {
                             m_CmdListQueue.AddCommand(cmd);
@@ -534,7 +534,7 @@ namespace BelriZa.Command
                 // is still queued.
                 case ECommand.Cmd_SetDelay:
                     {
-                        DALVEVIK_Command setDelayCmd = m_CmdListQueue.FindCommandType(cmd);
+                        CTG_Command setDelayCmd = m_CmdListQueue.FindCommandType(cmd);
                         if (setDelayCmd == null || setDelayCmd.ListPara[0] != cmd.ListPara[0])
                         {
                             m_CmdListQueue.AddCommand(cmd);
@@ -546,7 +546,7 @@ namespace BelriZa.Command
                 // CytometerInfo at send time, so a single queued instance covers later requests.
                 case ECommand.Cmd_SetTriggerLogicConfig:
                     {
-                        DALVEVIK_Command setTriggerLogicConfigCmd = m_CmdListQueue.FindCommandType(cmd);
+                        CTG_Command setTriggerLogicConfigCmd = m_CmdListQueue.FindCommandType(cmd);
                         if (setTriggerLogicConfigCmd == null)
                         {
                             m_CmdListQueue.AddCommand(cmd);
@@ -557,7 +557,7 @@ namespace BelriZa.Command
                 // Only one soft restart can be queued at a time.
                 case ECommand.Cmd_SoftRestart:
                     {
-                        DALVEVIK_Command setTriggerLogicConfigCmd = m_CmdListQueue.FindCommandType(cmd);
+                        CTG_Command setTriggerLogicConfigCmd = m_CmdListQueue.FindCommandType(cmd);
                         if (setTriggerLogicConfigCmd == null)
                         {
                             m_CmdListQueue.AddCommand(cmd);
@@ -569,7 +569,7 @@ namespace BelriZa.Command
                 // of them has the same first two parameters.
                 case ECommand.Cmd_Laser_Input:
                     {
-                        List<DALVEVIK_Command> listInput = m_CmdListQueue.FindCommandListType(cmd);
+                        List<CTG_Command> listInput = m_CmdListQueue.FindCommandListType(cmd);
                         bool bAdd=true;
                         for(int i = 0; i < listInput.Count;++i)
                         {
@@ -601,7 +601,7 @@ namespace BelriZa.Command
         /// add mutex until the worker releases the semaphore at the end of the list, so it receives
         /// list-level completion rather than per-command completion. Always returns 0.
         /// </summary>
-        public int SendCommand(DALVEVIK_CommandList cmdList)
+        public int SendCommand(CTG_CommandList cmdList)
         {
             StartCommandSendThread();
 
@@ -670,7 +670,7 @@ namespace BelriZa.Command
                         {
                             m_ProcessCytCtrl = new System.Diagnostics.Process();
                             m_ProcessCytCtrl.StartInfo.FileName = "CytCtrl";
-                            m_ProcessCytCtrl.StartInfo.WindowStyle = DALVEVIK_CommandDebugInfo.WindowStyle;
+                            m_ProcessCytCtrl.StartInfo.WindowStyle = CTG_CommandDebugInfo.WindowStyle;
                             m_ProcessCytCtrl.StartInfo.CreateNoWindow = true;
                             m_ProcessCytCtrl.Start();
                             // A short pause after launch before the priority class is changed. Any
@@ -732,7 +732,7 @@ namespace BelriZa.Command
 
                     CheckOpenReceiveCommand();
 
-                    DALVEVIK_CommandList cmdList = null;
+                    CTG_CommandList cmdList = null;
                     bool bIsSeniorCyt = false;
                     // When the flag is set, this pass sends the generated setup list and leaves
                     // the queue untouched. The queued list is still there, so the inner loop takes
@@ -756,13 +756,13 @@ namespace BelriZa.Command
 
                     // Kept outside the try block so the catch can tell whether the current command
                     // or the list had a caller waiting.
-                    DALVEVIK_Command cmdFrea = null;
+                    CTG_Command cmdFrea = null;
                     bool bFinishCmdWait = false;
                     try
                     {
-                        // Lists whose CytometerStatus is CS_NO produce no begin, end, operate or
+                        // Lists whose CytometerStatus is None produce no begin, end, operate or
                         // sample-carrier feedback.
-                        if (cmdList.CytometerStatus != CytometerStatus.CS_NO)
+                        if (cmdList.CytometerStatus != ECytometerStatus.None)
                         {
                             FuncCommandFeedback(cmdList.BeginInfo, CommandFlag.Operate_Begin, 0, null);
                         }
@@ -787,7 +787,7 @@ namespace BelriZa.Command
 
                             // The prepared command may be a different command built from current
                             // settings. A null result skips the slot without sending anything.
-                            DALVEVIK_Command cmd = PrepareCommand(cmdFrea, cmdList);
+                            CTG_Command cmd = PrepareCommand(cmdFrea, cmdList);
                             if (cmd == null)
                             {
                                 continue;
@@ -806,14 +806,14 @@ namespace BelriZa.Command
 
                                 m_EventCommandRecv.Reset();
                                 m_EventCommandSend.Set();
-                                bWaitRecvCommand = m_EventCommandRecv.WaitOne(DALVEVIK_CommandTime.WaitTimeCommand);
+                                bWaitRecvCommand = m_EventCommandRecv.WaitOne(CTG_CommandTime.WaitTimeCommand);
                                 //检查返回结果
                                 if (bWaitRecvCommand)
                                 {
                                     // The reply is stored on the original command from the list,
                                     // not on the prepared one, so CmdResult, Result and the checks
                                     // below refer to cmdFrea.
-                                    DALVEVIK_Result result = ReceiveCommandResult(cmdFrea);
+                                    CTG_Result result = ReceiveCommandResult(cmdFrea);
                                     bCmdListSuccess = result.IsSuccess();
                                     bRunCommandSuccess = bCmdListSuccess;
                                     if (bCmdListSuccess)
@@ -897,7 +897,7 @@ namespace BelriZa.Command
                                     // result parameter 0 equals the requested state in
                                     // ListPara[0].
                                     bool isStatus = false;
-                                    DALVEVIK_Command previousCommand = DALVEVIK_CommandFeedback.PreviousCommand;
+                                    CTG_Command previousCommand = CTG_CommandFeedback.PreviousCommand;
                                     if (previousCommand != null && previousCommand.CmdType.CmdID == ECommand.Cmd_Sampler_MoveZ)
                                     {
                                         isStatus = (0 == cmdFrea.Result.ListResultPara[1]);
@@ -1077,7 +1077,7 @@ namespace BelriZa.Command
                                     // Only non-polling commands become PreviousCommand, which the
                                     // sampler-status branch checks for a preceding
                                     // Cmd_Sampler_MoveZ.
-                                    DALVEVIK_CommandFeedback.PreviousCommand = cmdFrea;
+                                    CTG_CommandFeedback.PreviousCommand = cmdFrea;
                                 }
                                 #endregion
 
@@ -1133,7 +1133,7 @@ namespace BelriZa.Command
                             m_SemaphoreReturn.Release();
                             bFinishCmdWait = true;
                         }
-                        if (cmdList.CytometerStatus != CytometerStatus.CS_NO)
+                        if (cmdList.CytometerStatus != ECytometerStatus.None)
                         {
                             // Operate_End is sent only when the whole list succeeded. Operate
                             // feedback and sample-carrier completion are raised in both cases, so
@@ -1182,9 +1182,9 @@ namespace BelriZa.Command
         /// otherwise, followed by one Cmd_Set_Laser_Type per used laser carrying [BoardNo,
         /// SerialNo, flag].
         /// </summary>
-        private DALVEVIK_CommandList GenerateSetDeviceTypeAndSetLaserTypeCmdList()
+        private CTG_CommandList GenerateSetDeviceTypeAndSetLaserTypeCmdList()
         {
-            DALVEVIK_CommandList cmdList = new DALVEVIK_CommandList();
+            CTG_CommandList cmdList = new CTG_CommandList();
             CytometerType type;
             List<List<int>> paraOfSetLaserType = null;
             lock (m_deviceTypeInfo)
@@ -1194,8 +1194,8 @@ namespace BelriZa.Command
                 // list while it is being read.
                 paraOfSetLaserType = new List<List<int>>(m_deviceTypeInfo.ListParaOfSetLaserType);
             }
-            DALVEVIK_Command cmdSetDevice = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Set_DeviceType);
-            if (type == CytometerType.CytometerType_Sorter)
+            CTG_Command cmdSetDevice = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Set_DeviceType);
+            if (type == CytometerType.FlowVision)
             {
                 cmdSetDevice.ListPara.Add(2);
             }
@@ -1206,7 +1206,7 @@ namespace BelriZa.Command
             cmdList.Add(cmdSetDevice);
             foreach (var item in paraOfSetLaserType)
             {
-                DALVEVIK_Command cmdSetLaserType = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Set_Laser_Type);
+                CTG_Command cmdSetLaserType = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Set_Laser_Type);
                 cmdSetLaserType.ListPara.AddRange(item);
                 cmdList.Add(cmdSetLaserType);
             }
@@ -1254,19 +1254,19 @@ namespace BelriZa.Command
                 {
                     // A fresh probe command is sent, and the queued one stays in the queue.
                     // FindCommandType is used only to decide whether probing applies.
-                    DALVEVIK_Command cmd = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SoftIsConnect);
-                    DALVEVIK_Command cmd1 = m_CmdListQueue.FindCommandType(cmd);
+                    CTG_Command cmd = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SoftIsConnect);
+                    CTG_Command cmd1 = m_CmdListQueue.FindCommandType(cmd);
                     if (cmd1 != null)
                     {
                         SendCommandData(cmd);
 
                         m_EventCommandRecv.Reset();
                         m_EventCommandSend.Set();
-                        bool bWaitRecvCommand = m_EventCommandRecv.WaitOne(DALVEVIK_CommandTime.WaitTimeCommand);
+                        bool bWaitRecvCommand = m_EventCommandRecv.WaitOne(CTG_CommandTime.WaitTimeCommand);
                         //检查返回结果
                         if (bWaitRecvCommand)
                         {
-                            DALVEVIK_Result result = ReceiveCommandResult(cmd);
+                            CTG_Result result = ReceiveCommandResult(cmd);
                             bool check = result.IsSuccess();
                             if (check)
                             {
@@ -1306,7 +1306,7 @@ namespace BelriZa.Command
         /// Logs a successful exchange under the prepared command's ID, with the parameters of both
         /// commands and the reply parameters.
         /// </summary>
-        private static void CommandLogInfo(DALVEVIK_Command cmd, DALVEVIK_Command cmdPrepare, DALVEVIK_Result result)
+        private static void CommandLogInfo(CTG_Command cmd, CTG_Command cmdPrepare, CTG_Result result)
         {
             if (m_log.IsInfoEnabled)
             {
@@ -1317,7 +1317,7 @@ namespace BelriZa.Command
             }
         }
 
-        private static void CommandLogError(DALVEVIK_Command cmd, DALVEVIK_Command cmdPrepare, DALVEVIK_Result result)
+        private static void CommandLogError(CTG_Command cmd, CTG_Command cmdPrepare, CTG_Result result)
         {
             if (m_log.IsErrorEnabled)
             {
@@ -1328,7 +1328,7 @@ namespace BelriZa.Command
             }
         }
 
-        private static void CommandLogTimeOut(DALVEVIK_Command cmd, DALVEVIK_Command cmdPrepare)
+        private static void CommandLogTimeOut(CTG_Command cmd, CTG_Command cmdPrepare)
         {
             if (m_log.IsErrorEnabled)
             {
@@ -1342,7 +1342,7 @@ namespace BelriZa.Command
         /// Formats the reply parameters one per line; for example, [7, 0] gives "Result
         /// Para:\nPara0 = 7\nPara1 = 0\n".
         /// </summary>
-        private static string LogResultPara(DALVEVIK_Result result)
+        private static string LogResultPara(CTG_Result result)
         {
             string strResult = string.Empty;
 
@@ -1367,7 +1367,7 @@ namespace BelriZa.Command
         /// Reference comparison tells whether PrepareCommand substituted a new command. If it did,
         /// the log shows the conversion and both parameter lists; otherwise only the one list.
         /// </summary>
-        private static string LogCommandPara(DALVEVIK_Command cmd, DALVEVIK_Command cmdPrepare)
+        private static string LogCommandPara(CTG_Command cmd, CTG_Command cmdPrepare)
         {
             string strCmdPara = string.Empty;
             if (cmd != cmdPrepare)
@@ -1389,7 +1389,7 @@ namespace BelriZa.Command
         /// Appends the ID and parameters. For example, Cmd_SetTIA with [3, 620] appends "Cmd_SetTIA
         /// Command Para:\nPara0 = 3\nPara1 = 620\n".
         /// </summary>
-        private static string CommandPara(DALVEVIK_Command cmd, string strCmdPara)
+        private static string CommandPara(CTG_Command cmd, string strCmdPara)
         {
             strCmdPara += cmd.CmdType.CmdID.ToString();
             int nParaCount = cmd.ListPara.Count;
@@ -1412,7 +1412,7 @@ namespace BelriZa.Command
         /// <summary>
         /// Turns a gain setting into detector settings. A channel's APD gain table is loaded lazily
         /// by channel name and cached on the channel, and the digital gain is refreshed at the same
-        /// moment. Without a channel, a new DALVEVIK_APDGain is used with the non-fluorescence flag
+        /// moment. Without a channel, a new CTG_APDGain is used with the non-fluorescence flag
         /// and whatever digital gain is cached, which is 0 until a channel has been looked up.
         /// </summary>
         private APDGainInfo GetDetectorByGain(int gain , CytometerChannel channel)
@@ -1428,7 +1428,7 @@ namespace BelriZa.Command
             }
             else
             {
-                DALVEVIK_APDGain apdGainTemp = new DALVEVIK_APDGain();
+                CTG_APDGain apdGainTemp = new CTG_APDGain();
                 return apdGainTemp.GetDetectorByGain(gain, m_DigitalGain, false);
             }
         }
@@ -1437,9 +1437,9 @@ namespace BelriZa.Command
         /// Lets the shared status model derive the state changes from this reply and forwards them
         /// to the status callback.
         /// </summary>
-        private void UpdateCommandStatus(DALVEVIK_Command cmd, DALVEVIK_Result result)
+        private void UpdateCommandStatus(CTG_Command cmd, CTG_Result result)
         {
-            IStatus status = DALVEVIK_Command_Factory.Status;
+            IStatus status = CTG_Command_Factory.Status;
             List<EStatus> listStatusChange = status.CommandStatus(cmd, result);
             FuncStatusFeedback(cmd, listStatusChange);
         }
@@ -1448,11 +1448,11 @@ namespace BelriZa.Command
         /// A command with no rule always passes. Otherwise every pre-status listed in its rule must
         /// hold in the shared status model.
         /// </summary>
-        private static bool CheckCommandPreStatus(DALVEVIK_Command cmd)
+        private static bool CheckCommandPreStatus(CTG_Command cmd)
         {
-            IStatus status = DALVEVIK_Command_Factory.Status;
-            ICommandRuleManage ruleManage = DALVEVIK_Command_Factory.CommandRuleManage;
-            DALVEVIK_CommandRule rule = ruleManage.GetCommandRule(cmd);
+            IStatus status = CTG_Command_Factory.Status;
+            ICommandRuleManage ruleManage = CTG_Command_Factory.CommandRuleManage;
+            CTG_CommandRule rule = ruleManage.GetCommandRule(cmd);
             if (rule != null)
             {
                 if (!status.CheckPreStatus(rule.ListPreStatus))
@@ -1469,9 +1469,9 @@ namespace BelriZa.Command
         /// mutex. A reply that cannot be distilled marks the command Cmd_Vaild. The distilled
         /// result is stored on the command either way.
         /// </summary>
-        private DALVEVIK_Result ReceiveCommandResult(DALVEVIK_Command cmd)
+        private CTG_Result ReceiveCommandResult(CTG_Command cmd)
         {
-            DALVEVIK_Command_DTO cmdDTO = new DALVEVIK_Command_DTO();
+            CTG_Command_DTO cmdDTO = new CTG_Command_DTO();
             m_MutexCommandFile.WaitOne();
             using (MemoryMappedViewStream mmStream = m_CmdMemoryMapperFile.CreateViewStream(0, m_nCmdFileSize, MemoryMappedFileAccess.Read))
             {
@@ -1498,7 +1498,7 @@ namespace BelriZa.Command
                 }
             }
             m_MutexCommandFile.ReleaseMutex();
-            DALVEVIK_Result result = new DALVEVIK_Result();
+            CTG_Result result = new CTG_Result();
             if (cmdDTO.Distill(ref result))
             {
                 if (result.IsSuccess())
@@ -1523,7 +1523,7 @@ namespace BelriZa.Command
         /// the restart callback. A successful actual-delay read is written to the CSV file when
         /// OutputDelayToFile is set.
         /// </summary>
-        private void PostCommand(DALVEVIK_Command cmd)
+        private void PostCommand(CTG_Command cmd)
         {
             if (m_RestartFeedback != null)
             {
@@ -1559,10 +1559,10 @@ namespace BelriZa.Command
         /// invalid, and pairs with channels outside 0 to 15 are ignored. For example, [2, 50, 5,
         /// 80] fills slots 2 and 5, and the other fourteen stay invalid.
         /// </summary>
-        private void RecordDelayValue(DALVEVIK_Command cmd)
+        private void RecordDelayValue(CTG_Command cmd)
         {
             const int nChannelCount = 16;
-            DALVEVIK_Result result = cmd.Result;
+            CTG_Result result = cmd.Result;
             int nParaCount = result.ListResultPara.Count;
             if (nParaCount != 0)
             {
@@ -1663,7 +1663,7 @@ namespace BelriZa.Command
         /// Routes configuration commands to builders that read the current settings at send time.
         /// Every other command is returned unchanged and sent as queued.
         /// </summary>
-        private DALVEVIK_Command PrepareCommand(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareCommand(CTG_Command cmd, CTG_CommandList cmdList)
         {
             if (cmd.CmdType.CmdID == ECommand.Cmd_SetHVConfig)
             {
@@ -1723,10 +1723,10 @@ namespace BelriZa.Command
         /// at the original position plus their laser index, or appended when the command is not in
         /// the list.
         /// </summary>
-        private DALVEVIK_Command PrepareSetLaserCurrentConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetLaserCurrentConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             ICytometerRestriction restriction = BelriZa_Factory.CreateCytometerRestriction();
-            DALVEVIK_Command retCmd = null;
+            CTG_Command retCmd = null;
             int addToInsertIndex = -1;
             for(int i = 0; i < cmdList.ListCommand.Count; ++i)
             {
@@ -1737,16 +1737,16 @@ namespace BelriZa.Command
                 }
             }
 
-            List<DALVEVIK_Laser> listLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
+            List<CTG_Laser> listLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
             for (int i = 0; i < listLaser.Count; ++i)
             {
-                DALVEVIK_Laser laser = listLaser[i];
+                CTG_Laser laser = listLaser[i];
                 if(laser.Use)
                 {
                     bool bAvailable = restriction.CheckLaserAvailable(laser.ID);
                     if (bAvailable)
                     {
-                        DALVEVIK_Command cmdSetLaser = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Output);
+                        CTG_Command cmdSetLaser = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_Output);
                         cmdSetLaser.ListPara.Add(laser.BoardNo);
                         cmdSetLaser.ListPara.Add(laser.SerialNo);
                         cmdSetLaser.ListPara.Add(laser.HighValue);
@@ -1778,10 +1778,10 @@ namespace BelriZa.Command
         /// at position 4 and three PD lasers, the extra commands land at 5 and 6. With no PD lasers
         /// it returns null, and the slot is skipped.
         /// </summary>
-        private DALVEVIK_Command PrepareSetLaserPDGainConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetLaserPDGainConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             ICytometerRestriction restriction = BelriZa_Factory.CreateCytometerRestriction();
-            DALVEVIK_Command retCmd = null;
+            CTG_Command retCmd = null;
             int addToInsertIndex = -1;
             for (int i = 0; i < cmdList.ListCommand.Count; ++i)
             {
@@ -1792,11 +1792,11 @@ namespace BelriZa.Command
                 }
             }
 
-            List<DALVEVIK_Laser> listLaser = m_CytometerDevice.ControlBoard.GetListLasers(true).FindAll(item => (item.Use && item.LaserType == EnumLaserType.LT_PD));
+            List<CTG_Laser> listLaser = m_CytometerDevice.ControlBoard.GetListLasers(true).FindAll(item => (item.Use && item.LaserType == EnumLaserType.LT_PD));
             for (int i = 0; i < listLaser.Count; ++i)
             {
-                DALVEVIK_Laser laser = listLaser[i];
-                DALVEVIK_Command cmdSetLaserPDGain = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Set);
+                CTG_Laser laser = listLaser[i];
+                CTG_Command cmdSetLaserPDGain = CTG_Command_Factory.CreateCommand(ECommand.Cmd_Laser_PD_Gain_Set);
                 cmdSetLaserPDGain.ListPara.Add(laser.BoardNo);
                 cmdSetLaserPDGain.ListPara.Add(laser.SerialNo);
                 cmdSetLaserPDGain.ListPara.Add(laser.PDGain);
@@ -1825,10 +1825,10 @@ namespace BelriZa.Command
         /// 10 to 60 and a request of 80 uses GetSpeedValue(60). Status 2 sends ValueClean instead.
         /// CmdDelay is carried over, so the post-command wait still applies.
         /// </summary>
-        private DALVEVIK_Command PrepareSamplePPFluidSpeed(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSamplePPFluidSpeed(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_SampleSpeed speed = m_CytometerDevice.ControlBoard.SampleSpeed;
-            DALVEVIK_Command samplePP = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
+            CTG_SampleSpeed speed = m_CytometerDevice.ControlBoard.SampleSpeed;
+            CTG_Command samplePP = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
             samplePP.CmdDelay = cmd.CmdDelay;
 
             int nSampleStatus = cmd.ListPara[0];
@@ -1861,9 +1861,9 @@ namespace BelriZa.Command
         /// Same conversion as the fluid-speed builder, but the speed comes from
         /// CytometerInfo.FluidicsSample and is not clamped first.
         /// </summary>
-        private DALVEVIK_Command PrepareSamplePPConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSamplePPConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command samplePP = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
+            CTG_Command samplePP = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SamplePP);
             samplePP.CmdDelay = cmd.CmdDelay;
 
             int nSampleStatus = cmd.ListPara[0];
@@ -1909,13 +1909,13 @@ namespace BelriZa.Command
         /// gives -1. It also appends threshold commands to the list, which run after this command
         /// in the same pass.
         /// </summary>
-        private DALVEVIK_Command PrepareSetTriggerLogicConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetTriggerLogicConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmdTiggerLogic = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogic);
+            CTG_Command cmdTiggerLogic = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTriggerLogic);
 
             if (m_CytometerInfo != null)
             {
-                DALVEVIK_Cytometer_RDC.CytometerTriggerLogic logic = m_CytometerInfo.CytometerTriggerLogic;
+                CTG_Cytometer_RDC.CytometerTriggerLogic logic = m_CytometerInfo.CytometerTriggerLogic;
 
                 int nPrimaryChannel = GetADIDByChannelName(logic.PrimaryChannelName);
                 int nSceondChannel = GetADIDByChannelName(logic.SecondChannelName);
@@ -1933,10 +1933,10 @@ namespace BelriZa.Command
         /// Builds Cmd_SetDeltas as [2n, AD_ID, Delta, ...]; for example, three channels give a
         /// count of 6 followed by six values.
         /// </summary>
-        private DALVEVIK_Command PrepareSetDeltaConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetDeltaConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             int nDeltaCount = m_CytometerInfo.ListChannels.Count;
-            DALVEVIK_Command cmdHVConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltas);
+            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltas);
             if (m_CytometerInfo != null)
             {
                 cmdHVConfig.ListPara.Add(nDeltaCount * 2);
@@ -1954,10 +1954,10 @@ namespace BelriZa.Command
         /// Each delay is divided by TimeScale and rounded with Math.Round's default
         /// round-half-to-even, so 1.25 / 0.5 = 2.5 is sent as 2 and 2.5 / 0.1 is sent as 25.
         /// </summary>
-        private DALVEVIK_Command PrepareSetDelayConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetDelayConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             int nChannelCount = m_CytometerInfo.ListChannels.Count;
-            DALVEVIK_Command cmdHVConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDelays);
+            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelays);
             if (m_CytometerInfo != null)
             {
                 float timeScale = m_CytometerInfo.TimeScale;
@@ -1982,7 +1982,7 @@ namespace BelriZa.Command
         /// device units. If no channel matches, the values come from a default-constructed
         /// CytometerChannel.
         /// </summary>
-        private DALVEVIK_Command PrepareSetDelay(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetDelay(CTG_Command cmd, CTG_CommandList cmdList)
         {
             float timeScale = m_CytometerInfo.TimeScale;
             int nDelay = 0;
@@ -1992,7 +1992,7 @@ namespace BelriZa.Command
                 return cmd;
             }
 
-            DALVEVIK_Command cmdDelay = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetDelay);
+            CTG_Command cmdDelay = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelay);
             if (m_CytometerInfo != null)
             {
                 CytometerChannel channel = new CytometerChannel();
@@ -2018,9 +2018,9 @@ namespace BelriZa.Command
         /// threshold of 300 with a HeightScaling of 2 is sent as 150. The flags are the ones
         /// SetTriggerThreshold last set.
         /// </summary>
-        private DALVEVIK_Command PrepareSetThresholdConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareSetThresholdConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmdThreshold = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholds);
+            CTG_Command cmdThreshold = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholds);
             if (m_CytometerInfo != null)
             {
                 int nThresholdCount = m_CytometerInfo.ListChannels.Count;
@@ -2051,9 +2051,9 @@ namespace BelriZa.Command
         /// real value in an extra DA_ID, voltage pair, so the device first drops to 0 and then sets
         /// the low voltage.
         /// </summary>
-        private DALVEVIK_Command PrepareHVConfig(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareHVConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmdHVConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTIAs);
+            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTIAs);
             if (m_CytometerInfo != null)
             {
                 int nHvCount = m_CytometerInfo.ListChannels.Count;
@@ -2068,7 +2068,7 @@ namespace BelriZa.Command
                     nHvVoltage = apdInfo.Voltage;
                     if (channel.Channel.ChannelID == EnumChannelDefine.TimeClans)
                     {
-                        cmdHVConfig.ListPara.Add(DALVEVIK_GainDefine.DetectorMax - nHvVoltage);
+                        cmdHVConfig.ListPara.Add(CTG_GainDefine.DetectorMax - nHvVoltage);
                     }
                     else
                     {
@@ -2113,9 +2113,9 @@ namespace BelriZa.Command
         /// HopVoltage, the returned command sends 0 and a second Cmd_SetTIA carrying the real
         /// voltage is appended to the list, so it runs after the rest of the list.
         /// </summary>
-        private DALVEVIK_Command PrepareHV(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareHV(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmdHVConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTIA);
+            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTIA);
             if (m_CytometerInfo != null)
             {
                 CytometerChannel channel = FindChannelByDA_ID(cmd.ListPara[0]);
@@ -2129,13 +2129,13 @@ namespace BelriZa.Command
 
                     if (channel.Channel.ChannelID == EnumChannelDefine.TimeClans)
                     {
-                        cmdHVConfig.ListPara.Add(DALVEVIK_GainDefine.DetectorMax - nHvVoltage);
+                        cmdHVConfig.ListPara.Add(CTG_GainDefine.DetectorMax - nHvVoltage);
                     }
                     else
                     {
                         if (nHvVoltage < apdInfo.HopVoltage)
                         {
-                            DALVEVIK_Command cmdHVSingle = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTIA);
+                            CTG_Command cmdHVSingle = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTIA);
                             cmdHVSingle.ListPara.Add(cmd.ListPara[0]);
                             cmdHVSingle.ListPara.Add(nHvVoltage);
                             cmdList.Add(cmdHVSingle);
@@ -2156,9 +2156,9 @@ namespace BelriZa.Command
         /// unknown DA_ID is converted without a channel and gets its raw voltage, with neither the
         /// TimeClans nor the hop handling. The count is then rewritten to the actual length.
         /// </summary>
-        private DALVEVIK_Command PrepareHVs(DALVEVIK_Command cmd, DALVEVIK_CommandList cmdList)
+        private CTG_Command PrepareHVs(CTG_Command cmd, CTG_CommandList cmdList)
         {
-            DALVEVIK_Command cmdHVConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTIAs);
+            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTIAs);
             if (m_CytometerInfo != null)
             {
                 int nHvCount = m_CytometerInfo.ListChannels.Count;
@@ -2176,7 +2176,7 @@ namespace BelriZa.Command
 
                         if (channel.Channel.ChannelID == EnumChannelDefine.TimeClans)
                         {
-                            cmdHVConfig.ListPara.Add(DALVEVIK_GainDefine.DetectorMax - nHvVoltage);
+                            cmdHVConfig.ListPara.Add(CTG_GainDefine.DetectorMax - nHvVoltage);
                         }
                         else
                         {
@@ -2215,10 +2215,10 @@ namespace BelriZa.Command
         /// A Cmd_SetThresholdConfig is appended last, so PrepareSetThresholdConfig sends these
         /// flags.
         /// </summary>
-        private void SetTriggerThreshold(DALVEVIK_CommandList cmdList, DALVEVIK_Cytometer_RDC.CytometerTriggerLogic tigerLogic)
+        private void SetTriggerThreshold(CTG_CommandList cmdList, CTG_Cytometer_RDC.CytometerTriggerLogic tigerLogic)
         {
-            DALVEVIK_Cytometer_RDC.CytometerChannel primaryChannel = m_CytometerInfo.FindChannel(tigerLogic.PrimaryChannelName);
-            DALVEVIK_Cytometer_RDC.CytometerChannel secondChannel = null;
+            CTG_Cytometer_RDC.CytometerChannel primaryChannel = m_CytometerInfo.FindChannel(tigerLogic.PrimaryChannelName);
+            CTG_Cytometer_RDC.CytometerChannel secondChannel = null;
             if (tigerLogic.SecondChannelName != null)
             {
                 secondChannel = m_CytometerInfo.FindChannel(tigerLogic.SecondChannelName);
@@ -2227,7 +2227,7 @@ namespace BelriZa.Command
             {
                 case EnumTriggerLogicDefine.TriggerLogic_Single:
                     {
-                        DALVEVIK_Cytometer_RDC.CytometerChannel triggerChannel = null;
+                        CTG_Cytometer_RDC.CytometerChannel triggerChannel = null;
                         //先判断其他通道，如果是触发，就将参加触发选项关闭，否者会有各个触发条件重叠或冲突
                         for (int i = 0; i < m_CytometerInfo.ListChannels.Count; ++i)
                         {
@@ -2254,24 +2254,24 @@ namespace BelriZa.Command
 
                         if (tigerLogic.PrimaryChannelType == EnumThresholdTypeDefine.RelativeThreshold)
                         {
-                            DALVEVIK_Command cmdThreshold = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
+                            CTG_Command cmdThreshold = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
                             cmdThreshold.ListPara.Add(triggerChannel.AD_ID);
-                            cmdThreshold.ListPara.Add(DALVEVIK_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
+                            cmdThreshold.ListPara.Add(CTG_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
                             cmdList.Add(cmdThreshold);
                         }
-                        DALVEVIK_Command cmdThresholdsConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
+                        CTG_Command cmdThresholdsConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
                         cmdList.Add(cmdThresholdsConfig);
                     } break;
 
                 case EnumTriggerLogicDefine.TriggerLogic_AND:
-                case EnumTriggerLogicDefine.TriggerLogic_OR:
+                case EnumTriggerLogicDefine.OR:
                     {
-                        DALVEVIK_Cytometer_RDC.CytometerChannel primaryTriggerChannel = null;
-                        DALVEVIK_Cytometer_RDC.CytometerChannel secondTriggerChannel = null;
+                        CTG_Cytometer_RDC.CytometerChannel primaryTriggerChannel = null;
+                        CTG_Cytometer_RDC.CytometerChannel secondTriggerChannel = null;
                         //先判断其他通道，如果是触发，就将参加触发选项关闭，否者会有各个触发条件重叠或冲突
                         for (int i = 0; i < m_CytometerInfo.ListChannels.Count; ++i)
                         {
-                            DALVEVIK_Cytometer_RDC.CytometerChannel channel = m_CytometerInfo.ListChannels[i];
+                            CTG_Cytometer_RDC.CytometerChannel channel = m_CytometerInfo.ListChannels[i];
                             if (object.ReferenceEquals(channel, primaryChannel))
                             {
                                 primaryTriggerChannel = channel;
@@ -2309,19 +2309,19 @@ namespace BelriZa.Command
 
                         if (tigerLogic.PrimaryChannelType == EnumThresholdTypeDefine.RelativeThreshold)
                         {
-                            DALVEVIK_Command cmdThreshold = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
+                            CTG_Command cmdThreshold = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
                             cmdThreshold.ListPara.Add(primaryTriggerChannel.AD_ID);
-                            cmdThreshold.ListPara.Add(DALVEVIK_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
+                            cmdThreshold.ListPara.Add(CTG_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
                             cmdList.Add(cmdThreshold);
                         }
                         if (secondTriggerChannel != null && tigerLogic.SecondChannelTpye == EnumThresholdTypeDefine.RelativeThreshold)
                         {
-                            DALVEVIK_Command cmdThreshold = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
+                            CTG_Command cmdThreshold = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetTVal);
                             cmdThreshold.ListPara.Add(secondTriggerChannel.AD_ID);
-                            cmdThreshold.ListPara.Add(DALVEVIK_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
+                            cmdThreshold.ListPara.Add(CTG_CytometerParameterConfiguration.DefaultThresholdAutomaticValue);
                             cmdList.Add(cmdThreshold);
                         }
-                        DALVEVIK_Command cmdThresholdsConfig = DALVEVIK_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
+                        CTG_Command cmdThresholdsConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetThresholdConfig);
                         cmdList.Add(cmdThresholdsConfig);
 
                     } break;
@@ -2334,9 +2334,9 @@ namespace BelriZa.Command
         /// from BitConverter. Bytes beyond the message are left untouched, so the reader must go by
         /// the count.
         /// </summary>
-        private void SendCommandData(DALVEVIK_Command cmd)
+        private void SendCommandData(CTG_Command cmd)
         {
-            DALVEVIK_Command_DTO cmdDTO = new DALVEVIK_Command_DTO();
+            CTG_Command_DTO cmdDTO = new CTG_Command_DTO();
             cmdDTO.Fill(cmd);
 
             m_MutexCommandFile.WaitOne();
@@ -2361,9 +2361,9 @@ namespace BelriZa.Command
         /// reported changes, even when it was already set, so listeners hear about every sampler
         /// failure.
         /// </summary>
-        private void UpdateSamplerStatus(DALVEVIK_Command cmd, EStatus status)
+        private void UpdateSamplerStatus(CTG_Command cmd, EStatus status)
         {
-            IStatus realStatus = DALVEVIK_Command_Factory.Status;
+            IStatus realStatus = CTG_Command_Factory.Status;
             List<EStatus> listStatusChange = realStatus.UpdateStatus(EPartment.Part_SamplerStatus, status);
 
             if (status == EStatus.Status_Sampler_Error)
@@ -2379,9 +2379,9 @@ namespace BelriZa.Command
 
         /// <summary>
         /// Invokes the operate callback only when one is registered; it is called from the worker
-        /// once per list whose CytometerStatus is not CS_NO.
+        /// once per list whose CytometerStatus is not None.
         /// </summary>
-        private void FuncOperateFeedback(DALVEVIK_CommandList cmdList)
+        private void FuncOperateFeedback(CTG_CommandList cmdList)
         {
             if (m_FeedbackOperate != null)
             {

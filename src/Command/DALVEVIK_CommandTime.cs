@@ -9,7 +9,7 @@ namespace BelriZa.Command
     /// <summary>
     /// 协议时间设定
     /// </summary>
-    public class DALVEVIK_CommandTime
+    public class CTG_CommandTime
     {
         private static int m_nWaitTimeCommand = 5000;
         private static int m_nWaitTimeData = 200;

@@ -11,7 +11,7 @@ namespace BelriZa.Command
     /// <summary>
     /// 命令类型
     /// </summary>
-    public class DALVEVIK_CommandType
+    public class CTG_CommandType
     {
 
         /// <summary>
@@ -33,13 +33,13 @@ namespace BelriZa.Command
         /// Created per instance, so ListPara starts as an empty list rather than null; it becomes
         /// null only if a caller assigns null.
         /// </summary>
-        List<DALVEVIK_CommandPara> m_listPara = new List<DALVEVIK_CommandPara>();
+        List<CTG_CommandPara> m_listPara = new List<CTG_CommandPara>();
 
 
         /// <summary>
         /// 初始化构造函数
         /// </summary>
-        public DALVEVIK_CommandType()
+        public CTG_CommandType()
         {
         }
 
@@ -51,7 +51,7 @@ namespace BelriZa.Command
        /// <param name="cmdNote">指令注释</param>
        /// <param name="cmdParaNum">指令参数个数</param>
        /// <param name="bHardCmd">是否硬指令</param>
-        public DALVEVIK_CommandType(ECommand cmdID, string cmdName, string cmdNote, int cmdParaNum,bool bHardCmd)
+        public CTG_CommandType(ECommand cmdID, string cmdName, string cmdNote, int cmdParaNum,bool bHardCmd)
         {
             m_CmdID = cmdID;
             m_CmdName = cmdName;
@@ -62,7 +62,7 @@ namespace BelriZa.Command
             m_bHardCommand = bHardCmd;
         }
 
-        ~DALVEVIK_CommandType()
+        ~CTG_CommandType()
         {
 
         }
@@ -121,7 +121,7 @@ namespace BelriZa.Command
         /// <summary>
         /// 指令的所有参数
         /// </summary>
-        public List<DALVEVIK_CommandPara> ListPara
+        public List<CTG_CommandPara> ListPara
         {
             get { return m_listPara; }
             // Replaces the list reference itself. The getter returns that same list, so callers

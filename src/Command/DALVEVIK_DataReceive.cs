@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace BelriZa.Command
 {
-    internal class DALVEVIK_DataReceive : IDataReceive
+    internal class CTG_DataReceive : IDataReceive
     {
         private static readonly log4net.ILog m_log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -72,7 +72,7 @@ namespace BelriZa.Command
         /// A named handle opens the existing kernel object if the other process created it first,
         /// so the unsignaled initial state applies only to whichever side creates it.
         /// </summary>
-        public DALVEVIK_DataReceive()
+        public CTG_DataReceive()
         {
             // Initializes the specified control event for the CtypCmdEcho 
             // which can be accessed by the client program.
@@ -165,13 +165,13 @@ namespace BelriZa.Command
             }
             return false;
         }
-        public DALVEVIK_DataType ReceiveData(ref int[] arrData)
+        public CTG_DataType ReceiveData(ref int[] arrData)
         {
             // declare
-            DALVEVIK_DataType dataReceive = new DALVEVIK_DataType();
+            CTG_DataType dataReceive = new CTG_DataType();
 
             // Process timeout
-            bool blEventSetFlag = m_EventDataSend.WaitOne(DALVEVIK_CommandTime.WaitTimeData);
+            bool blEventSetFlag = m_EventDataSend.WaitOne(CTG_CommandTime.WaitTimeData);
             // On timeout nothing is read and EventDataRecv is not set; the result carries only
             // Type_Status and, when it is decided, CollectStatus.
             if (!blEventSetFlag)

@@ -10,7 +10,7 @@ using System.Runtime.Serialization;
 namespace BelriZa.Command
 {
     [Serializable]
-    public class DALVEVIK_Operate
+    public class CTG_Operate
     {
         /// <summary>
         /// Binary serialization skips fields marked NonSerialized, and field initializers do not
@@ -29,22 +29,22 @@ namespace BelriZa.Command
         /// Together with m_OperateID and m_OperateName, this is the only state that survives
         /// serialization.
         /// </summary>
-        private DALVEVIK_CommandList m_CmdList = new DALVEVIK_CommandList();
+        private CTG_CommandList m_CmdList = new CTG_CommandList();
         [NonSerialized]
-        private DALVEVIK_CommandList m_CmdListDefault = new DALVEVIK_CommandList();
+        private CTG_CommandList m_CmdListDefault = new CTG_CommandList();
 
         private String m_OperateName = string.Empty;
 
         #region Construction and destruction
 
-        public DALVEVIK_Operate()
+        public CTG_Operate()
         {
         }
 
         /// <summary>
         /// Sets every field except the two command lists, which keep their fresh empty instances.
         /// </summary>
-        public DALVEVIK_Operate(ECommand id, EnumOperateSampler operateSampler, EnumOperateLaser operateLaser, string name, string description)
+        public CTG_Operate(ECommand id, EnumOperateSampler operateSampler, EnumOperateLaser operateLaser, string name, string description)
         {
             m_OperateID = id;
             m_operateSampler = operateSampler;
@@ -53,12 +53,12 @@ namespace BelriZa.Command
             m_description = description;
         }
 
-        public DALVEVIK_Operate(String strOperateName)
+        public CTG_Operate(String strOperateName)
         {
             m_OperateName = strOperateName;
         }
 
-        ~DALVEVIK_Operate()
+        ~CTG_Operate()
         {
         }
 
@@ -70,7 +70,7 @@ namespace BelriZa.Command
         private void OnDeserialized(StreamingContext context)
         {
             // Create defalut command list.
-            m_CmdListDefault = new DALVEVIK_CommandList();
+            m_CmdListDefault = new CTG_CommandList();
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace BelriZa.Command
         /// <summary>
         /// CtypCmdECHO Send command List.
         /// </summary>
-        public DALVEVIK_CommandList CmdList
+        public CTG_CommandList CmdList
         {
             get { return m_CmdList; }
             set { m_CmdList = value; }
@@ -93,7 +93,7 @@ namespace BelriZa.Command
         /// <summary>
         /// CtypCmdECHO Send command List.
         /// </summary>
-        public DALVEVIK_CommandList CmdListDefault
+        public CTG_CommandList CmdListDefault
         {
             get { return m_CmdListDefault; }
             set { m_CmdListDefault = value; }

@@ -5,13 +5,13 @@ namespace BelriZa.Command
     /// <summary>
     /// 命令响应结果类
     /// </summary>
-    public class DALVEVIK_Result
+    public class CTG_Result
     {
-        private DALVEVIK_Cytometer_RDC.Command.ECommand m_CmdID;
+        private ECommand m_CmdID;
         /// <summary>
         /// 响应的命令ID
         /// </summary>
-        public DALVEVIK_Cytometer_RDC.Command.ECommand CmdID
+        public ECommand CmdID
         {
             get { return m_CmdID; }
             set { m_CmdID = value; }
@@ -19,7 +19,7 @@ namespace BelriZa.Command
 
         private int m_iResult;
         /// <summary>
-        /// 结果，CMD_Define.DALVEVIK_CmdReturn
+        /// 结果，CMD_Define.CTG_CmdReturn
         /// </summary>
         public int Result
         {

@@ -114,7 +114,11 @@ namespace BelriZa.Command
 
         Status_Automation_Unknown,
         Status_Automation_Connect,
-        Status_Automation_Disconnect
+        Status_Automation_Disconnect,
+
+        Status_Primer_Flow,
+        Status_Sheath_Flow,
+        Status_Sample_Flow
 
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Bay contents: None is 0, the default, and Unknown is 3.
+ * Bay contents: None is 0, the default, and Unknown is 3. The cap status reply uses Close (0)
+ * and Open (1), as the loader's gate reads 0 as loaded.
  */
 namespace BelriZa.Command
 {
@@ -8,6 +9,8 @@ namespace BelriZa.Command
         None = 0,
         Carousel = 1,
         Plate = 2,
-        Unknown = 3
+        Unknown = 3,
+        Close = 0,
+        Open = 1
     }
 }

@@ -3,5 +3,5 @@
  */
 namespace BelriZa.Command
 {
-    public delegate void FeedbackCommand(string strCommand, CommandFlag cmdFlag, int nErrCode, DALVEVIK_Command command);
+    public delegate void FeedbackCommand(string strCommand, CommandFlag cmdFlag, int nErrCode, CTG_Command command);
 }

@@ -1,7 +1,7 @@
 /*
- * Callback that hands a DALVEVIK_CommandList to its subscriber.
+ * Callback that hands a CTG_CommandList to its subscriber.
  */
 namespace BelriZa.Command
 {
-    public delegate void FeedbackOperate(DALVEVIK_CommandList cmdList);
+    public delegate void FeedbackOperate(CTG_CommandList cmdList);
 }

@@ -3,5 +3,5 @@
  */
 namespace BelriZa.Command
 {
-    public delegate void FeedbackRestart(DALVEVIK_Command cmd = null);
+    public delegate void FeedbackRestart(CTG_Command cmd = null);
 }

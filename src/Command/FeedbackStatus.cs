@@ -4,5 +4,5 @@
 using System.Collections.Generic;
 namespace BelriZa.Command
 {
-    public delegate void FeedbackStatus(DALVEVIK_Command cmd, List<EStatus> listStatusChange);
+    public delegate void FeedbackStatus(CTG_Command cmd, List<EStatus> listStatusChange);
 }

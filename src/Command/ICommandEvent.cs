@@ -6,7 +6,6 @@
  */
 using BelriZa.Command;
 using BelriZa.HardWare;
-using BelriZa.HardWare.Driver;
 
 
 namespace BelriZa.Command
@@ -14,23 +13,23 @@ namespace BelriZa.Command
     /// <summary>
     /// 取液针完成事件
     /// </summary>
-    public delegate void SampleCarrierOperateFinished_Handler(DALVEVIK_CommandList cmdList);
+    public delegate void SampleCarrierOperateFinished_Handler(CTG_CommandList cmdList);
 
     /// <summary>
     /// 取液针错误反馈
     /// </summary>
-    public delegate void SampleCarrierOperateError_Handler(DALVEVIK_CommandList cmdList, ErrorType errorType);
+    public delegate void SampleCarrierOperateError_Handler(CTG_CommandList cmdList, ErrorType errorType);
 
     public interface ICommandSend
     {
         void ResetEvent();
 
-        int SendCommand(DALVEVIK_Command cmd);
+        int SendCommand(CTG_Command cmd);
 
         /// <summary>
         /// Both overloads return an int whose meaning is not fixed here.
         /// </summary>
-        int SendCommand(DALVEVIK_CommandList cmdList);
+        int SendCommand(CTG_CommandList cmdList);
 
         /// <summary>
         /// 命令执行的反馈信息
@@ -47,7 +46,7 @@ namespace BelriZa.Command
         /// </summary>
         FeedbackRestart RestartFeedback { get; set; }
 
-        DALVEVIK_Cytometer_RDC.CytometerInfo CytometerInfo { get; set; }
+        CTG_Cytometer_RDC.CytometerInfo CytometerInfo { get; set; }
 
         FeedbackOperate OperateFeedback { get; set; }
 
@@ -58,11 +57,11 @@ namespace BelriZa.Command
 
         SampleCarrierOperateError_Handler SampleCarrierOperateError { get; set; }
 
-        DALVEVIK_CytometerInfo_Adaptor CytometerAdaptor { get; set; }
+        CTG_CytometerInfo_Adaptor CytometerAdaptor { get; set; }
 
-        DALVEVIK_CytometerDeviceConfiguration CytometerDevice { get; set; }
+        CTG_CytometerDeviceConfiguration CytometerDevice { get; set; }
 
-        DALVEVIK_CytometerParameterConfiguration CytometerParameter { get; set; }
+        CTG_CytometerParameterConfiguration CytometerParameter { get; set; }
 
         int CheckStatusFrequency { get; set; }
 

@@ -13,11 +13,11 @@ namespace BelriZa.Command
 {
     public interface ICommandTypeManage
     {
-        DALVEVIK_CommandType GetCommandType(ECommand cmdID);
+        CTG_CommandType GetCommandType(ECommand cmdID);
 
-        void InitCommandType(DALVEVIK_Cytometer_RDC.CytometerInfo info);
+        void InitCommandType(CTG_Cytometer_RDC.CytometerInfo info);
 
-        List<DALVEVIK_CommandType> ListCommandType { get; }
+        List<CTG_CommandType> ListCommandType { get; }
     }
 
     public interface ICytometerCommandConfigManage

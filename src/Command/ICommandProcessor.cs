@@ -2,9 +2,8 @@
  * Lists pump states (stopped, running, reversed) and on/off switch states; stopped and off are
  * zero, the default value.
  */
-using DALVEVIK_Signal_RDC;
+using CTG_Signal_RDC;
 using BelriZa.Command;
-using BelriZa.HardWare.Driver;
 
 namespace BelriZa.Command
 {

@@ -7,10 +7,10 @@ namespace BelriZa.Command
 {
     public interface ICommandRuleManage
     {
-        List<DALVEVIK_CommandRule> ListCommandRule { get; set; }
-        DALVEVIK_CommandTypeManage CommandTypeManage { get; set; }
-        List<DALVEVIK_Command> GetDependCommand(DALVEVIK_Command cmd);
-        DALVEVIK_CommandRule GetCommandRule(DALVEVIK_Command cmd);
+        List<CTG_CommandRule> ListCommandRule { get; set; }
+        CTG_CommandTypeManage CommandTypeManage { get; set; }
+        List<CTG_Command> GetDependCommand(CTG_Command cmd);
+        CTG_CommandRule GetCommandRule(CTG_Command cmd);
         void InitRule();
     }
 }

@@ -7,7 +7,7 @@ namespace BelriZa.Command
     {
         void ResetEvent();
 
-        DALVEVIK_DataType ReceiveData(ref int[] arrData);
+        CTG_DataType ReceiveData(ref int[] arrData);
 
         bool ReceiveFlag { get; set; }
 

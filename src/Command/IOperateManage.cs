@@ -16,14 +16,14 @@ namespace BelriZa.Command
         /// </summary>
         /// <param name="cmd"></param>
         /// <returns></returns>
-        DALVEVIK_Operate GetOperate(ECommand cmd);
+        CTG_Operate GetOperate(ECommand cmd);
 
         /// <summary>
         /// 按照strOperateName的在Operate的配置列表中，返回相应的配置对象Operate.
         /// </summary>
         /// <param name="strOperateName"></param>
         /// <returns></returns>
-        DALVEVIK_Operate GetOperate(string strOperateName);
+        CTG_Operate GetOperate(string strOperateName);
 
         void InitOperate();
 
@@ -31,7 +31,7 @@ namespace BelriZa.Command
         /// <summary>
         /// Settable, so the whole list can be swapped at once.
         /// </summary>
-        List<DALVEVIK_Operate> ListOperate { get; set; }
+        List<CTG_Operate> ListOperate { get; set; }
 
 
         void Load();
@@ -42,7 +42,7 @@ namespace BelriZa.Command
 
         bool UseTempCfgFile { get; set; }
 
-        DALVEVIK_OperateManagerVersion Version { get; }
+        CTG_OperateManagerVersion Version { get; }
         string FileName { get; }
 
         bool IsFluidicModuleSelfCheckingEnabled { get; set; }

@@ -15,7 +15,7 @@ namespace BelriZa.Command
 
         bool CheckStatus(List<EStatus> listStatus);
 
-        List<EStatus> CommandStatus(DALVEVIK_Command cmd, DALVEVIK_Result result);
+        List<EStatus> CommandStatus(CTG_Command cmd, CTG_Result result);
 
         List<EStatus> UpdateStatus(EPartment part, EStatus status);
 
@@ -24,7 +24,7 @@ namespace BelriZa.Command
         List<EStatus> ListStatus { get; set; }
 
 
-        List<EStatus> DependStatus(DALVEVIK_CommandList cmdList);
+        List<EStatus> DependStatus(CTG_CommandList cmdList);
 
 
 
@@ -37,7 +37,7 @@ namespace BelriZa.Command
         bool IsHaveTube { get; }
         EUniversalLoaderBayStatus BayStatus { get; }
         bool SwabPhotoCovered { get; }
-        DALVEVIK_AutoLoaderAxisStatus AutoloaderAxisStatus { get; }
+        CTG_AutoLoaderAxisStatus AutoloaderAxisStatus { get; }
 
         #endregion
 

@@ -660,7 +660,7 @@ namespace BelriZa.HardWare
         {
             // Versions 1 to 5 do not store a deployment type, so it starts as Default; only
             // version 6 reads it back, and CorrectLasers may change it to Normal.
-            m_LaserManage.DeploymentType = EnumLaser_DeploymentType.Default;
+            m_LaserManage.DeploymentType = EnumLaser_DeploymentType.LDT_Default;
 
             // Any version number without a case below reaches the default branch and throws
             // SerializationException.
@@ -1377,7 +1377,7 @@ namespace BelriZa.HardWare
             {
                 if (m_LaserManage.ListData[0].Is251RanksCurrent)
                 {
-                    m_LaserManage.DeploymentType = EnumLaser_DeploymentType.Normal;
+                    m_LaserManage.DeploymentType = EnumLaser_DeploymentType.LDT_Configurable;
                 }
                 ComplementLasers(m_LaserManage.ListData[0].Is251RanksCurrent);
                 SetLaserAsSwitchOn();

@@ -1,21 +1,21 @@
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC.HardWare;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace BelriZa.HardWare
 {
-    public class DALVEVIK_APDGainManage
+    public class CTG_APDGainManage
     {
-        public DALVEVIK_APDGainManage()
+        public CTG_APDGainManage()
         {
-            this.ListData = new List<DALVEVIK_Cytometer_RDC.HardWare.DALVEVIK_APDGain>();
+            this.ListData = new List<CTG_Cytometer_RDC.HardWare.CTG_APDGain>();
         }
 
-        public List<DALVEVIK_Cytometer_RDC.HardWare.DALVEVIK_APDGain> ListData { get; set; }
+        public List<CTG_Cytometer_RDC.HardWare.CTG_APDGain> ListData { get; set; }
         public Int32 DigitalGain { get; set; }
 
-        public Boolean IsEqual(DALVEVIK_APDGainManage apdGainManage)
+        public Boolean IsEqual(CTG_APDGainManage apdGainManage)
         {
             if (ListData.Count != apdGainManage.ListData.Count)
             {

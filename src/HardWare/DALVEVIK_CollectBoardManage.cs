@@ -1,5 +1,5 @@
-using DALVEVIK_Cytometer_RDC.HardWare;
-using DALVEVIK_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,31 +10,31 @@ using log4net;
 
 namespace BelriZa.HardWare
 {
-    public class DALVEVIK_CollectBoardManage
+    public class CTG_CollectBoardManage
     {
-        public DALVEVIK_CollectBoardManage()
+        public CTG_CollectBoardManage()
         {
-            this.ListData = new List<DALVEVIK_CollectBoard>();
+            this.ListData = new List<CTG_CollectBoard>();
         }
 
         public void ConstructDefaultDatas()
         {
             this.ListData.Clear();
             int id = 0;
-            DALVEVIK_CollectBoard collectBoard1 = new DALVEVIK_CollectBoard();
+            CTG_CollectBoard collectBoard1 = new CTG_CollectBoard();
             collectBoard1.ID = id++;
             collectBoard1.Use = true;
             collectBoard1.Name = "Primary Collect Board";
             this.ListData.Add(collectBoard1);
 
-            DALVEVIK_CollectBoard collectBoard2 = new DALVEVIK_CollectBoard();
+            CTG_CollectBoard collectBoard2 = new CTG_CollectBoard();
             collectBoard2.ID = id++;
             collectBoard2.Use = true;
             collectBoard2.Name = "Secondary Collect Board";
             this.ListData.Add(collectBoard2);
         }
 
-        public List<DALVEVIK_CollectBoard> ListData { get; set; }
+        public List<CTG_CollectBoard> ListData { get; set; }
 
         public void Serialize(IFormatter formatter, Stream stream)
         {
@@ -64,7 +64,7 @@ namespace BelriZa.HardWare
 
                         for (int i = 0; i < count; i++)
                         {
-                            this.ListData.Add((DALVEVIK_CollectBoard)formatter.Deserialize(stream));
+                            this.ListData.Add((CTG_CollectBoard)formatter.Deserialize(stream));
                         }
 
                         break;
@@ -76,7 +76,7 @@ namespace BelriZa.HardWare
             }
         }
 
-        public Boolean IsEqual(DALVEVIK_CollectBoardManage collectBoardManage)
+        public Boolean IsEqual(CTG_CollectBoardManage collectBoardManage)
         {
             if (ListData.Count != collectBoardManage.ListData.Count)
             {

@@ -1,6 +1,6 @@
 using CMN_Checker;
-using DALVEVIK_Cytometer_RDC;
-using DALVEVIK_Cytometer_RDC.HardWare;
+using CTG_Cytometer_RDC;
+using CTG_Cytometer_RDC.HardWare;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -15,17 +15,17 @@ namespace BelriZa.HardWare
     /// <summary>
     /// CTG细胞分析仪设备配置信息。
     /// </summary>
-    public class DALVEVIK_CytometerDeviceConfiguration
+    public class CTG_CytometerDeviceConfiguration
     {
         private static ILog m_log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
-        private DALVEVIK_CollectBoardManage m_CollectBoardManage = new DALVEVIK_CollectBoardManage();
+        private CTG_CollectBoardManage m_CollectBoardManage = new CTG_CollectBoardManage();
         public static bool NeedCreateDefaultConfiguration { get; set; } = true;
-        private DALVEVIK_CytometerDeviceConfigurationVersion m_version;
-        private DALVEVIK_ControlBoard m_ControlBoard = new DALVEVIK_ControlBoard();
+        private CTG_CytometerDeviceConfigurationVersion m_version;
+        private CTG_ControlBoard m_ControlBoard = new CTG_ControlBoard();
         private string m_GetLastError = string.Empty;
-        private DALVEVIK_UniversalLoader m_universalLoader = new DALVEVIK_UniversalLoader();
-        public DALVEVIK_CytometerDeviceConfigurationVersion Version
+        private CTG_UniversalLoader m_universalLoader = new CTG_UniversalLoader();
+        public CTG_CytometerDeviceConfigurationVersion Version
         {
             get
             {
@@ -33,7 +33,7 @@ namespace BelriZa.HardWare
             }
         }
 
-        public DALVEVIK_UniversalLoader UniversalLoader
+        public CTG_UniversalLoader UniversalLoader
         {
             get { return m_universalLoader; }
             set { m_universalLoader = value; }
@@ -53,7 +53,7 @@ namespace BelriZa.HardWare
         /// <summary>
         /// 获取采集板配置信息
         /// </summary>
-        public DALVEVIK_CollectBoardManage CollectBoardManage
+        public CTG_CollectBoardManage CollectBoardManage
         {
             get
             {
@@ -61,7 +61,7 @@ namespace BelriZa.HardWare
             }
         }
 
-        public DALVEVIK_ControlBoard ControlBoard
+        public CTG_ControlBoard ControlBoard
         {
             get
             {
@@ -69,10 +69,10 @@ namespace BelriZa.HardWare
             }
         }
 
-        public DALVEVIK_CytometerDeviceConfiguration()
+        public CTG_CytometerDeviceConfiguration()
         {
             IsLoadSuccessed = false;
-            m_version = new DALVEVIK_CytometerDeviceConfigurationVersion();
+            m_version = new CTG_CytometerDeviceConfigurationVersion();
         }
 
         /// <summary>
@@ -82,8 +82,8 @@ namespace BelriZa.HardWare
         /// <returns>当没有对应WDM时，或设置为不使用WDM，返回-1；正常则返回激光ID</returns>
         public EnumLaser_ID WDMIDToLaserID(EnumWDM_ID id)
         {
-            List<DALVEVIK_WDM> listWDM = m_ControlBoard.GetListWDMs();
-            foreach (DALVEVIK_WDM singleWDM in listWDM)
+            List<CTG_WDM> listWDM = m_ControlBoard.GetListWDMs();
+            foreach (CTG_WDM singleWDM in listWDM)
             {
                 if (singleWDM.Use && singleWDM.ID == id)//适配通道监测类型及未知类型的显示
                 {
@@ -105,8 +105,8 @@ namespace BelriZa.HardWare
         /// <returns>当没有对应WDM时，或设置为不使用WDM，返回-1；正常则返回WDM ID</returns>
         public EnumWDM_ID LaserIDToWDMID(EnumLaser_ID id)
         {
-            List<DALVEVIK_WDM> listWDM = m_ControlBoard.GetListWDMs();
-            foreach (DALVEVIK_WDM singleWDM in listWDM)
+            List<CTG_WDM> listWDM = m_ControlBoard.GetListWDMs();
+            foreach (CTG_WDM singleWDM in listWDM)
             {
                 if (singleWDM.Use && singleWDM.Laser == id)
                 {
@@ -121,11 +121,11 @@ namespace BelriZa.HardWare
         /// 获取所有WDM的ID映射的字典表。
         /// </summary>
         /// <returns></returns>
-        public Dictionary<EnumWDM_ID, DALVEVIK_WDM> GetWDMIDMapToWDM()
+        public Dictionary<EnumWDM_ID, CTG_WDM> GetWDMIDMapToWDM()
         {
-            Dictionary<EnumWDM_ID, DALVEVIK_WDM> returedItem = new Dictionary<EnumWDM_ID, DALVEVIK_WDM>();
-            List<DALVEVIK_WDM> listWDM = m_ControlBoard.GetListWDMs();
-            foreach (DALVEVIK_WDM singleWDM in listWDM)
+            Dictionary<EnumWDM_ID, CTG_WDM> returedItem = new Dictionary<EnumWDM_ID, CTG_WDM>();
+            List<CTG_WDM> listWDM = m_ControlBoard.GetListWDMs();
+            foreach (CTG_WDM singleWDM in listWDM)
             {
                 returedItem[singleWDM.ID] = singleWDM;
             }
@@ -150,24 +150,24 @@ namespace BelriZa.HardWare
             IFileChecker fileChecker = CheckerFactory.CreateFileChecker();
             IsLoadSuccessed = true;
 
-            bool LoadSuccess = fileChecker.ConfigFileIsValid(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc);
+            bool LoadSuccess = fileChecker.ConfigFileIsValid(CTG_CytometerConfigDeployment.CytometerConfigFilePath, CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc);
             if (LoadSuccess)
             {
-                LoadSuccess = ReadConfigFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath);
+                LoadSuccess = ReadConfigFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath);
                 if (!LoadSuccess)
                 {
                     //加载失败，文件无效，从备份恢复文件
-                    LoadSuccess = ReadConfigFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup);
+                    LoadSuccess = ReadConfigFile(CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup);
                     if (LoadSuccess)
                     {
                         //文件有效，
                         //拷贝文件到主文件
-                        CopyFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath);
+                        CopyFile(CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup, CTG_CytometerConfigDeployment.CytometerConfigFilePath);
                         //并更新校验码文件
-                        LoadSuccess = fileChecker.SaveCRCFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc);
+                        LoadSuccess = fileChecker.SaveCRCFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath, CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc);
                         if (!LoadSuccess)
                         {
-                            WriteErrorLog("Save file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed when loading configuration.");
+                            WriteErrorLog("Save file " + CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed when loading configuration.");
                         }
                     }
                     else
@@ -180,24 +180,24 @@ namespace BelriZa.HardWare
                             SaveConfigFile();
                         }
                         //加载失败，文件无效，从默认配置生成新文件
-                        WriteErrorLog("Load file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup + " failed.");
+                        WriteErrorLog("Load file " + CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup + " failed.");
                     }
                 }
             }
             else
             {
                 //校验失败，文件无效，从备份恢复文件
-                LoadSuccess = ReadConfigFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup);
+                LoadSuccess = ReadConfigFile(CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup);
                 if (LoadSuccess)
                 {
                     //文件有效，
                     //拷贝文件到主文件
-                    CopyFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath);
+                    CopyFile(CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup, CTG_CytometerConfigDeployment.CytometerConfigFilePath);
                     //并更新校验码文件
-                    LoadSuccess = fileChecker.SaveCRCFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc);
+                    LoadSuccess = fileChecker.SaveCRCFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath, CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc);
                     if (!LoadSuccess)
                     {
-                        WriteErrorLog("Save file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed when loading configuration.");
+                        WriteErrorLog("Save file " + CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed when loading configuration.");
                     }
                 }
                 else
@@ -210,7 +210,7 @@ namespace BelriZa.HardWare
                         SaveConfigFile();
                     }
                     //加载失败，文件无效，从默认配置生成新文件
-                    WriteErrorLog("Load file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup + " failed.");
+                    WriteErrorLog("Load file " + CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup + " failed.");
                 }                
             }  
         }
@@ -246,16 +246,16 @@ namespace BelriZa.HardWare
 
         public bool SaveConfigFile()
         {
-            DALVEVIK_CytometerConfigDeployment.PrepareFolders();
+            CTG_CytometerConfigDeployment.PrepareFolders();
 
             bool re = true;
-            if (File.Exists(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath))
+            if (File.Exists(CTG_CytometerConfigDeployment.CytometerConfigFilePath))
             {
-                File.SetAttributes(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, System.IO.FileAttributes.Normal);
+                File.SetAttributes(CTG_CytometerConfigDeployment.CytometerConfigFilePath, System.IO.FileAttributes.Normal);
             }
             try
             {
-                using (FileStream stream = File.Open(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, FileMode.Create, FileAccess.Write))
+                using (FileStream stream = File.Open(CTG_CytometerConfigDeployment.CytometerConfigFilePath, FileMode.Create, FileAccess.Write))
                 {
                     //创建格式序列化对象
                     IFormatter formatter = new BinaryFormatter();
@@ -268,15 +268,15 @@ namespace BelriZa.HardWare
             catch (Exception)
             {
                 re = false;
-                GetLastError = "Cannot open file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath + ".";
+                GetLastError = "Cannot open file " + CTG_CytometerConfigDeployment.CytometerConfigFilePath + ".";
                 WriteErrorLog(GetLastError);
             }
             if (re)
             {
                 //读取刚才存储的配置，检查是否存储正确
                 // 读不然已存储正确的信息，很可能是保存到错误路径或文件名
-                DALVEVIK_CytometerDeviceConfiguration ConfigCheck = new DALVEVIK_CytometerDeviceConfiguration();
-                re = ConfigCheck.ReadConfigFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath);
+                CTG_CytometerDeviceConfiguration ConfigCheck = new CTG_CytometerDeviceConfiguration();
+                re = ConfigCheck.ReadConfigFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath);
                 if (re)
                 {
                     //比较内存中配置和文件存储的信息，检查比较
@@ -288,31 +288,31 @@ namespace BelriZa.HardWare
                         //比较内存中配置和文件存储的信息一致，则保存校验码和备份文件
                         // 保存校验码
                         IFileChecker fileChecker = CheckerFactory.CreateFileChecker();
-                        re = fileChecker.SaveCRCFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc);
+                        re = fileChecker.SaveCRCFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath, CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc);
                         if (!re)
                         {
-                            GetLastError = "Save file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed.";
+                            GetLastError = "Save file " + CTG_CytometerConfigDeployment.CytometerConfigFilePathcrc + " failed.";
                             WriteErrorLog(GetLastError);
                         }
                         //保存备份文件
-                        CopyFile(DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath, DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePathBackup);
+                        CopyFile(CTG_CytometerConfigDeployment.CytometerConfigFilePath, CTG_CytometerConfigDeployment.CytometerConfigFilePathBackup);
                     }
                     else
                     {
-                        GetLastError = "Check file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
+                        GetLastError = "Check file " + CTG_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
                         WriteErrorLog(GetLastError);
 
                     }                        
                 }
                 else
                 {
-                    GetLastError = "Check file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
+                    GetLastError = "Check file " + CTG_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
                     WriteErrorLog(GetLastError);
                 }
             }
             else
             {
-                GetLastError = "Save file " + DALVEVIK_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
+                GetLastError = "Save file " + CTG_CytometerConfigDeployment.CytometerConfigFilePath + " failed.";
                 WriteErrorLog(GetLastError);
             }
            
@@ -351,21 +351,21 @@ namespace BelriZa.HardWare
             {
                 case 1:
                     {
-                        m_version = new DALVEVIK_CytometerDeviceConfigurationVersion();
+                        m_version = new CTG_CytometerDeviceConfigurationVersion();
                         m_CollectBoardManage.Deserialize(formatter, stream);
                         m_ControlBoard.Deserialize(formatter, stream);
                         break;
                     }
                 case 2:
                     {
-                        m_version = (DALVEVIK_CytometerDeviceConfigurationVersion)formatter.Deserialize(stream);
+                        m_version = (CTG_CytometerDeviceConfigurationVersion)formatter.Deserialize(stream);
                         m_CollectBoardManage.Deserialize(formatter, stream);
                         m_ControlBoard.Deserialize(formatter, stream);
                         break;
                     }
                 case 3:
                     {
-                        m_version = (DALVEVIK_CytometerDeviceConfigurationVersion)formatter.Deserialize(stream);
+                        m_version = (CTG_CytometerDeviceConfigurationVersion)formatter.Deserialize(stream);
                         m_CollectBoardManage.Deserialize(formatter, stream);
                         m_ControlBoard.Deserialize(formatter, stream);
                         m_universalLoader.Deserialize(formatter, stream);
@@ -409,7 +409,7 @@ namespace BelriZa.HardWare
         /// </summary>
         /// <param name="cytDeviceConfig"></param>
         /// <returns></returns>
-        public bool IsEqual(DALVEVIK_CytometerDeviceConfiguration cytDeviceConfig)
+        public bool IsEqual(CTG_CytometerDeviceConfiguration cytDeviceConfig)
         {
             if (!m_CollectBoardManage.IsEqual(cytDeviceConfig.m_CollectBoardManage) ||
                 !m_ControlBoard.IsEqual(cytDeviceConfig.m_ControlBoard)
@@ -425,7 +425,7 @@ namespace BelriZa.HardWare
     /// CTG细胞分析仪设备配置版本信息
     /// </summary>
     [Serializable]
-    public class DALVEVIK_CytometerDeviceConfigurationVersion
+    public class CTG_CytometerDeviceConfigurationVersion
     {
         /// <summary>
         /// 软件配置数据A域，最大只支持值3codeUnit
@@ -449,7 +449,7 @@ namespace BelriZa.HardWare
 
         public override bool Equals(object obj)
         {
-            DALVEVIK_CytometerDeviceConfigurationVersion item = obj as DALVEVIK_CytometerDeviceConfigurationVersion;
+            CTG_CytometerDeviceConfigurationVersion item = obj as CTG_CytometerDeviceConfigurationVersion;
             if (item == null)
             {
                 return false;
@@ -463,7 +463,7 @@ namespace BelriZa.HardWare
     /// <summary>
     /// 激光器管理
     /// </summary>
-    public class DALVEVIK_LaserManage
+    public class CTG_LaserManage
     {
         /// <summary>
         /// 激光器配置类型
@@ -473,12 +473,12 @@ namespace BelriZa.HardWare
         /// <summary>
         /// 激光器数据列表
         /// </summary>
-        public List<DALVEVIK_Cytometer_RDC.HardWare.DALVEVIK_Laser> ListData { get; set; }
+        public List<CTG_Cytometer_RDC.HardWare.CTG_Laser> ListData { get; set; }
 
-        public DALVEVIK_LaserManage()
+        public CTG_LaserManage()
         {
-            ListData = new List<DALVEVIK_Laser>();
-            DeploymentType = EnumLaser_DeploymentType.CacheSorterNoFSC;
+            ListData = new List<CTG_Laser>();
+            DeploymentType = EnumLaser_DeploymentType.LDT_Default;
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace BelriZa.HardWare
         /// </summary>
         /// <param name="laserManage"></param>
         /// <returns></returns>
-        public bool IsEqual(DALVEVIK_LaserManage laserManage)
+        public bool IsEqual(CTG_LaserManage laserManage)
         {
             if (this.ListData.Count != laserManage.ListData.Count)
                 return false;
@@ -506,16 +506,16 @@ namespace BelriZa.HardWare
     /// <summary>
     /// 采样器
     /// </summary>
-    public class DALVEVIK_Sampler
+    public class CTG_Sampler
     {
         /// <summary>
         /// 采样模式
         /// </summary>
         public EnumSamplingMode SamplingMode { get; set; }
 
-        public DALVEVIK_Sampler()
+        public CTG_Sampler()
         {
-            SamplingMode = EnumSamplingMode.HighSampleRate;
+            SamplingMode = EnumSamplingMode.Manual;
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace BelriZa.HardWare
         /// </summary>
         /// <param name="sampler"></param>
         /// <returns></returns>
-        public bool IsEqual(DALVEVIK_Sampler sampler)
+        public bool IsEqual(CTG_Sampler sampler)
         {
             if (this.SamplingMode != sampler.SamplingMode)
             {
@@ -536,23 +536,23 @@ namespace BelriZa.HardWare
     /// <summary>
     /// 样品上下料器
     /// </summary>
-    public class DALVEVIK_UniversalLoader
+    public class CTG_UniversalLoader
     {
-        private DALVEVIK_UniversalLoaderCarouselSetting m_carouselSetting;
-        private readonly List<DALVEVIK_UniversalLoaderPlateSetting> m_plateSettingList = new List<DALVEVIK_UniversalLoaderPlateSetting>();
+        private CTG_UniversalLoaderCarouselSetting m_carouselSetting;
+        private readonly List<CTG_UniversalLoaderPlateSetting> m_plateSettingList = new List<CTG_UniversalLoaderPlateSetting>();
 
-        public List<DALVEVIK_UniversalLoaderSetting> SettingList
+        public List<CTG_UniversalLoaderSetting> SettingList
         {
             get
             {
-                return new List<DALVEVIK_UniversalLoaderSetting>()
+                return new List<CTG_UniversalLoaderSetting>()
                 {
                     m_carouselSetting
                 }.Concat(this.PlateSettingList).ToList();
             }
         }
 
-        public DALVEVIK_UniversalLoaderCarouselSetting CarouselSetting
+        public CTG_UniversalLoaderCarouselSetting CarouselSetting
         {
             get
             {
@@ -560,7 +560,7 @@ namespace BelriZa.HardWare
             }
         }
 
-        public List<DALVEVIK_UniversalLoaderPlateSetting> PlateSettingList
+        public List<CTG_UniversalLoaderPlateSetting> PlateSettingList
         {
             get
             {
@@ -581,7 +581,7 @@ namespace BelriZa.HardWare
                 {
                     return false;
                 }
-                foreach (DALVEVIK_UniversalLoaderPlateSetting setting in m_plateSettingList)
+                foreach (CTG_UniversalLoaderPlateSetting setting in m_plateSettingList)
                 {
                     if (!IsBlankWellSetting(setting.BottomLeft) ||
                         !IsBlankWellSetting(setting.BottomRight) ||
@@ -596,34 +596,34 @@ namespace BelriZa.HardWare
             }
         }
 
-        public DALVEVIK_UniversalLoader()
+        public CTG_UniversalLoader()
         {
-            m_carouselSetting = new DALVEVIK_UniversalLoaderCarouselSetting();
-            m_carouselSetting.SampleCarrierType = EnumSampleCarrierType.Carousel;
+            m_carouselSetting = new CTG_UniversalLoaderCarouselSetting();
+            m_carouselSetting.SampleCarrierType = EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL;
             m_carouselSetting.Use = true;
 
-            DALVEVIK_UniversalLoaderPlateSetting setting = new DALVEVIK_UniversalLoaderPlateSetting();
-            setting.SampleCarrierType = EnumSampleCarrierType.HighSpeedADPlate;
+            CTG_UniversalLoaderPlateSetting setting = new CTG_UniversalLoaderPlateSetting();
+            setting.SampleCarrierType = EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE;
             setting.Use = true;
             m_plateSettingList.Add(setting);
 
-            setting = new DALVEVIK_UniversalLoaderPlateSetting();
-            setting.SampleCarrierType = EnumSampleCarrierType.HighSpeedDEPlate;
+            setting = new CTG_UniversalLoaderPlateSetting();
+            setting.SampleCarrierType = EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE;
             setting.Use = true;
             m_plateSettingList.Add(setting);
 
-            setting = new DALVEVIK_UniversalLoaderPlateSetting();
-            setting.SampleCarrierType = EnumSampleCarrierType.HighThroughputPlate;
+            setting = new CTG_UniversalLoaderPlateSetting();
+            setting.SampleCarrierType = EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE;
             setting.Use = true;
             m_plateSettingList.Add(setting);
 
-            setting = new DALVEVIK_UniversalLoaderPlateSetting();
-            setting.SampleCarrierType = EnumSampleCarrierType.TestTubeRack;
+            setting = new CTG_UniversalLoaderPlateSetting();
+            setting.SampleCarrierType = EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE;
             setting.Use = false;
             m_plateSettingList.Add(setting);
         }
 
-        public DALVEVIK_UniversalLoaderSetting FindSetting(EnumSampleCarrierType type)
+        public CTG_UniversalLoaderSetting FindSetting(EnumSampleCarrierType type)
         {
             return this.SettingList.Find(item =>item.SampleCarrierType == type);
         }
@@ -633,7 +633,7 @@ namespace BelriZa.HardWare
             int version = 1;
             formatter.Serialize(stream, version);
             formatter.Serialize(stream, m_carouselSetting);
-            List<DALVEVIK_UniversalLoaderPlateSetting> tempList = new List<DALVEVIK_UniversalLoaderPlateSetting>(m_plateSettingList.Count);
+            List<CTG_UniversalLoaderPlateSetting> tempList = new List<CTG_UniversalLoaderPlateSetting>(m_plateSettingList.Count);
             tempList.AddRange(m_plateSettingList);
             formatter.Serialize(stream, tempList);
         }
@@ -645,11 +645,11 @@ namespace BelriZa.HardWare
             {
                 case 1:
                     {
-                        m_carouselSetting = (DALVEVIK_UniversalLoaderCarouselSetting)formatter.Deserialize(stream);
-                        List<DALVEVIK_UniversalLoaderPlateSetting> tempList = (List<DALVEVIK_UniversalLoaderPlateSetting>)formatter.Deserialize(stream);
-                        foreach(DALVEVIK_UniversalLoaderPlateSetting setting in m_plateSettingList)
+                        m_carouselSetting = (CTG_UniversalLoaderCarouselSetting)formatter.Deserialize(stream);
+                        List<CTG_UniversalLoaderPlateSetting> tempList = (List<CTG_UniversalLoaderPlateSetting>)formatter.Deserialize(stream);
+                        foreach(CTG_UniversalLoaderPlateSetting setting in m_plateSettingList)
                         {
-                            DALVEVIK_UniversalLoaderPlateSetting temp = tempList.Find(item => item.SampleCarrierType == setting.SampleCarrierType);
+                            CTG_UniversalLoaderPlateSetting temp = tempList.Find(item => item.SampleCarrierType == setting.SampleCarrierType);
                             if (temp != null)
                             {
                                 setting.Copy(temp);
@@ -662,7 +662,7 @@ namespace BelriZa.HardWare
             }
         }
 
-        private bool IsBlankWellSetting(DALVEVIK_WellSetting setting)
+        private bool IsBlankWellSetting(CTG_WellSetting setting)
         {
             if (setting == null)
             {
@@ -679,17 +679,17 @@ namespace BelriZa.HardWare
     /// <summary>
     /// WDMChannel管理
     /// </summary>
-    public class DALVEVIK_WDMChannelManage
+    public class CTG_WDMChannelManage
     {
         /// <summary>
         /// WDM通道数据列表
         /// </summary>
-        public List<DALVEVIK_WDMChannel> ListData { get; set; }
+        public List<CTG_WDMChannel> ListData { get; set; }
         
 
-        public DALVEVIK_WDMChannelManage()
+        public CTG_WDMChannelManage()
         {
-            ListData = new List<DALVEVIK_WDMChannel>();
+            ListData = new List<CTG_WDMChannel>();
             
         }
 
@@ -698,7 +698,7 @@ namespace BelriZa.HardWare
         /// </summary>
         /// <param name="wdmChannelManage"></param>
         /// <returns></returns>
-        public bool IsEqual(DALVEVIK_WDMChannelManage wdmChannelManage)
+        public bool IsEqual(CTG_WDMChannelManage wdmChannelManage)
         {
             if (this.ListData.Count != wdmChannelManage.ListData.Count)
                 return false;
@@ -718,17 +718,17 @@ namespace BelriZa.HardWare
     /// <summary>
     /// WDM管理
     /// </summary>
-    class DALVEVIK_WDMManage
+    class CTG_WDMManage
     {
-        public DALVEVIK_WDMManage()
+        public CTG_WDMManage()
         {
-            ListData = new List<DALVEVIK_WDM>();
+            ListData = new List<CTG_WDM>();
         }
 
         /// <summary>
 		/// WDM  数据列表
 		/// </summary>
-		public List<DALVEVIK_WDM> ListData { get; set; }
+		public List<CTG_WDM> ListData { get; set; }
 
 
         /// <summary>
@@ -736,7 +736,7 @@ namespace BelriZa.HardWare
 		/// </summary>
 		/// <param name="wdmManage"></param>
 		/// <returns></returns>
-		public bool IsEqual(DALVEVIK_WDMManage wdmManage)
+		public bool IsEqual(CTG_WDMManage wdmManage)
         {
             if (this.ListData.Count != wdmManage.ListData.Count)
                 return false;
