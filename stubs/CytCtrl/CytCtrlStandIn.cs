@@ -1,5 +1,5 @@
 /*
- * STAND-IN for the control process CytCtrl and the instrument behind it, for tests only.
+ * STAND-IN for the control process CytCtrl and the instrument behind it, for the tests and the example.
  * It is NOT the real control process and NOT the real instrument: it keeps a little state, answers
  * the driver library's commands from that state and from what it was sent, and produces made-up
  * event and wave data while collecting.
