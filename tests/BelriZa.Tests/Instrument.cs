@@ -31,6 +31,21 @@ namespace BelriZa.Tests
             }
         }
 
+        /// <summary>Connects, powers on and initialises where the instrument is not Ready yet.</summary>
+        public static ICytometer Ready()
+        {
+            ICytometer cytometer = Cytometer;
+            if (cytometer.CytometerStatus != ECytometerStatus.Ready)
+            {
+                Assert.True(cytometer.Connect());
+                cytometer.PowerOn();
+                Assert.Equal(ECytometerStatus.PowerOn, Program.Wait(cytometer, ECytometerStatus.PowerOn));
+                Assert.Equal(0, cytometer.Initialize());
+                Assert.Equal(ECytometerStatus.Ready, Program.Wait(cytometer, ECytometerStatus.Ready));
+            }
+            return cytometer;
+        }
+
         /// <summary>Runs the action and returns the ids of the commands the stand-in received meanwhile.</summary>
         public static List<ReceivedCommand> Sent(Action action)
         {
