@@ -214,7 +214,7 @@ namespace BelriZa
                         }
                         if (listDamagedFileName != null)
                         {
-                            listDamagedFileName.Add(directories[i].Replace(strConfigPath, ""));
+                            listDamagedFileName.Add(Path.GetFileName(directories[i]));
                         }
                         continue;
                     }
@@ -223,7 +223,7 @@ namespace BelriZa
                         m_listFileError.Add(new FileErrorInfo(fileName, FileError.FileDataError));
                         if (listDamagedFileName != null)
                         {
-                            listDamagedFileName.Add(directories[i].Replace(strConfigPath, ""));
+                            listDamagedFileName.Add(Path.GetFileName(directories[i]));
                         }
                         continue;
                     }
@@ -538,7 +538,7 @@ namespace BelriZa
                     bool existFlag = false;
                     for (int j = 0; j < this.ListAllWDMChannelRelationManage.Count; j++)
                     {
-                        if (string.Equals(CTG_CytometerConfigDeployment.WDMConfigFolderPath + this.ListAllWDMChannelRelationManage[j].WDMChannelRelationName, directories[i], StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(this.ListAllWDMChannelRelationManage[j].WDMChannelRelationName, Path.GetFileName(directories[i]), StringComparison.OrdinalIgnoreCase))
                         {
                             existFlag = true;
                             break;

@@ -824,6 +824,7 @@ namespace BelriZa
                 {
                     while (laserPower < targetPower)
                     {
+                        highValMid = highVal;
                         highVal = laser.GetHigherLowCurrent(highVal);
                         if(highVal == -1 || laser.LowValue == highVal)
                         {
@@ -833,7 +834,6 @@ namespace BelriZa
                         if (SetLaserCurrent(laser, ref disconnect))
                         {
                             Thread.Sleep(laser.StabilizationMilliseconds);
-                            highValMid = highVal;
                             lowValMid = lowVal;
                             digPower = laserPower;
                             var result = ReadLaserPowerDirect(laser.ID, out digCur, out lowVal, out highVal, ref disconnect);
@@ -857,7 +857,7 @@ namespace BelriZa
                     if (targetPower - digPower < laserPower - targetPower)
                     {
                         laserPower = digPower;
-                        highVal = highValMid;
+                        laser.LowValue = highVal = highValMid;
                         lowVal = lowValMid;
                     }
                 }
@@ -866,6 +866,7 @@ namespace BelriZa
                 {
                     while (laserPower > targetPower)
                     {
+                        highValMid = highVal;
                         highVal = laser.GetLowerLowCurrent(highVal);
                         if(highVal == -1 || laser.LowValue == highVal)
                         {
@@ -875,7 +876,6 @@ namespace BelriZa
                         if (SetLaserCurrent(laser, ref disconnect))
                         {
                             Thread.Sleep(laser.StabilizationMilliseconds);
-                            highValMid = highVal;
                             lowValMid = lowVal;
                             digPower = laserPower;
                             var result = ReadLaserPowerDirect(laser.ID, out digCur, out lowVal, out highVal, ref disconnect);
@@ -899,7 +899,7 @@ namespace BelriZa
                     if (digPower - targetPower < targetPower - laserPower)
                     {
                         laserPower = digPower;
-                        highVal = highValMid;
+                        laser.LowValue = highVal = highValMid;
                         lowVal = lowValMid;
                     }
                 }

@@ -1719,9 +1719,8 @@ namespace BelriZa.Command
         /// <summary>
         /// Finds this command's position in the list by reference, then builds one Cmd_Laser_Output
         /// [BoardNo, SerialNo, HighValue, LowValue] per used laser that the restriction allows. The
-        /// command for the laser at index 0 replaces the original slot, and the others are inserted
-        /// at the original position plus their laser index, or appended when the command is not in
-        /// the list.
+        /// first such command replaces the original slot, and the others follow it directly, or are
+        /// appended when the command is not in the list.
         /// </summary>
         private CTG_Command PrepareSetLaserCurrentConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
@@ -1738,6 +1737,7 @@ namespace BelriZa.Command
             }
 
             List<CTG_Laser> listLaser = m_CytometerDevice.ControlBoard.GetListLasers(false);
+            int added = 0;
             for (int i = 0; i < listLaser.Count; ++i)
             {
                 CTG_Laser laser = listLaser[i];
@@ -1751,7 +1751,7 @@ namespace BelriZa.Command
                         cmdSetLaser.ListPara.Add(laser.SerialNo);
                         cmdSetLaser.ListPara.Add(laser.HighValue);
                         cmdSetLaser.ListPara.Add(laser.LowValue);
-                        if (i == 0)
+                        if (added++ == 0)
                         {
                             retCmd = cmdSetLaser;
                         }
@@ -1763,7 +1763,7 @@ namespace BelriZa.Command
                             }
                             else
                             {
-                                cmdList.ListCommand.Insert(addToInsertIndex + i, cmdSetLaser);
+                                cmdList.ListCommand.Insert(addToInsertIndex + added - 1, cmdSetLaser);
                             }
                         }
                     }

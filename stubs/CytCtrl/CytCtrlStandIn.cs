@@ -83,12 +83,18 @@ namespace CytCtrl_StandIn
         public bool LaserInputGcomOrder { get; set; }
         /// <summary>Face-plate switch reported in Status part 14 (flip it to simulate a button press).</summary>
         public bool FacePlateSwitchOn { get; set; }
+        /// <summary>Sheath tank low: Status part 20 reports Sheath_Warning instead of Sheath_Normal.</summary>
+        public bool SheathLow { get; set; }
+        /// <summary>Waste tank full: Status part 19 reports Waste_Warning instead of Waste_Normal.</summary>
+        public bool WasteFull { get; set; }
         /// <summary>Sampler type (EnumSamplerMode 1..4); setting it sets both configured and in-use type.</summary>
         public int SamplerType { get { lock (m_state) return m_samplerType; } set { lock (m_state) m_samplerType = m_samplerTypeUsing = value; } }
         /// <summary>Event rate while collecting, events per second.</summary>
         public int EventsPerSecond { get; set; } = 2000;
         /// <summary>How long a sampler/loader move keeps its status poll busy, ms.</summary>
         public int MotionMs { get; set; } = 0;
+        /// <summary>A tube stuck on the probe: PhotoStatus reports the swab sensor covered and the lifter's move status answers 5.</summary>
+        public bool TubeSeized { get; set; }
 
         // ---- state (guarded by m_state) ----
         readonly object m_state = new object();
@@ -139,7 +145,7 @@ namespace CytCtrl_StandIn
                 s.m_waveSend = new EventWaitHandle(false, EventResetMode.ManualReset, WaveSendName);
                 s.m_waveRecv = new EventWaitHandle(false, EventResetMode.ManualReset, WaveRecvName);
                 s.StartThread(s.CommandLoop, "CytCtrlStandIn.Command");
-                s.StartThread(() => s.Produce(() => s.m_paused ? 0 : s.m_dataRun, s.FillEventPacket, s.m_dataMap, DataMapSize, s.m_dataSend, s.m_dataRecv, 50), "CytCtrlStandIn.Data");
+                s.StartThread(() => s.Produce(() => s.m_dataRun, s.FillEventPacket, s.m_dataMap, DataMapSize, s.m_dataSend, s.m_dataRecv, 50), "CytCtrlStandIn.Data");
                 s.StartThread(() => s.Produce(() => s.m_waveRun, s.FillWaveFrame, s.m_waveMap, WaveMapSize, s.m_waveSend, s.m_waveRecv, 100), "CytCtrlStandIn.Wave");
                 return s_instance = s;
             }
@@ -339,6 +345,7 @@ namespace CytCtrl_StandIn
                 case 297: case 324: m_x += P(0); return LoaderMoved(now);
                 case 298: case 323: case 326: m_z += P(0); return LoaderMoved(now);
                 case 325: m_x = P(0); return LoaderMoved(now);
+                case 300: m_y = P(0) != 0 ? -20000 : 0; return LoaderMoved(now);      // FullAuto_InAndOut [1 out to the eject Y | 0 in]
                 case 304: r.AddRange(new[] { now < m_loaderBusyUntil ? 1 : 0, m_y, m_x, m_z }); return ResultOk; // FullAuto_Status
                 case 305: case 327: r.Add(now < m_loaderBusyUntil ? 1 : 0); r.Add(0); return ResultOk;          // *_Status_Exec [busy, fault]
                 case 328: r.Add(TubePresent ? 1 : 0); return ResultOk;                                           // TubePlate_ExistTube
@@ -362,14 +369,14 @@ namespace CytCtrl_StandIn
                 case 411: m_y += P(0); return LoaderMoved(now);
                 case 415: m_z += P(0); return LoaderMoved(now);
                 case 419: m_t += P(0); return LoaderMoved(now);
-                case 408: case 412: case 416: case 420: // MoveStatus: 0 done, 1 busy, 3 cap open
-                    r.Add(CapStatus != 0 ? 3 : now < m_loaderBusyUntil ? 1 : 0); return ResultOk;
+                case 408: case 412: case 416: case 420: // MoveStatus: 0 done, 1 busy, 3 cap open, 5 lifter blocked by a seized tube
+                    r.Add(CapStatus != 0 ? 3 : now < m_loaderBusyUntil ? 1 : id == 420 && TubeSeized ? 5 : 0); return ResultOk;
                 case 409: r.Add(m_x); return ResultOk;
                 case 413: r.Add(m_y); return ResultOk;
                 case 417: r.Add(m_z); return ResultOk;
                 case 421: r.Add(m_t); return ResultOk;
                 case 424: // PhotoStatus: home sensors X,Y,Z,T, tube, swab (0 = nothing seized)
-                    r.AddRange(new[] { m_x == 0 ? 1 : 0, m_y == 0 ? 1 : 0, m_z == 0 ? 1 : 0, m_t == 0 ? 1 : 0, TubePresent ? 1 : 0, 0 });
+                    r.AddRange(new[] { m_x == 0 ? 1 : 0, m_y == 0 ? 1 : 0, m_z == 0 ? 1 : 0, m_t == 0 ? 1 : 0, TubePresent ? 1 : 0, TubeSeized ? 1 : 0 });
                     return ResultOk;
                 case 425: r.Add(TubePresent ? 1 : 0); return ResultOk;                          // TubeStatus
                 case 422: // Write_EEPROM [addr, len, bytes]
@@ -409,7 +416,7 @@ namespace CytCtrl_StandIn
                 Pair(sw[1], m_switches.TryGetValue(sw[0], out var v) && v != 0 ? sw[3] : sw[2]);
             Pair(14, FacePlateSwitchOn ? 46 : 45);
             Pair(18, m_dataRun != 0 ? 48 : 47);
-            Pair(19, 49); Pair(20, 52); Pair(21, 55);   // waste, sheath, wash: normal
+            Pair(19, WasteFull ? 50 : 49); Pair(20, SheathLow ? 53 : 52); Pair(21, 55);   // waste, sheath, wash
             Pair(23, 66);                               // sampler: normal
             Pair(27, PowerOn ? 86 : 87);
             if (m_automationConnected) { Pair(28, CapStatus != 0 ? 88 : 89); Pair(29, 91); }
@@ -461,14 +468,16 @@ namespace CytCtrl_StandIn
             (int thr, int gain)[] ch; int events, lost, id, total, allLost; double dt;
             lock (m_state)
             {
+                // paused: the last packet goes out again unchanged (before the first one: an empty packet, id 0)
+                if (m_paused && m_packageId > 0) return;
                 DateTime now = DateTime.UtcNow;
                 dt = Math.Max(0.001, (now - m_lastPacket).TotalSeconds);
                 m_lastPacket = now;
                 ch = Channels();
-                int due = (int)Math.Min(int.MaxValue, Math.Round(EventsPerSecond * dt));
+                int due = m_paused ? 0 : (int)Math.Min(int.MaxValue, Math.Round(EventsPerSecond * dt));
                 events = Math.Min(due, MaxPayloadInts / ch.Length);
                 lost = due - events;
-                id = ++m_packageId; total = m_total += events; allLost = m_lost += lost;
+                id = m_paused ? m_packageId : ++m_packageId; total = m_total += events; allLost = m_lost += lost;
             }
             var data = new int[events * ch.Length];
             for (int e = 0, k = 0; e < events; e++)

@@ -1,0 +1,539 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using BelriZa.Command;
+using CMN_Patterns.Observer;
+using CTG_Cytometer_RDC;
+using Xunit;
+using static BelriZa.Command.ECommand;
+
+namespace BelriZa.Tests;
+
+// Fluidic operations, stored operates, auto standby, fluid alarm; operates filled through the library's operate manager.
+public class FluidicsOperatesTests
+{
+    private static IOperateManage Om => CTG_Command_Factory.OperateManage;
+    private static CTG_Command C(ECommand id, params int[] p) => D(id, 0, p);
+    private static CTG_Command D(ECommand id, int delay, params int[] p)
+    {
+        CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
+        cmd.ListPara.AddRange(p);
+        cmd.CmdDelay = delay;
+        return cmd;
+    }
+    private static string Show(CTG_Command c) => (int)c.CmdType.CmdID + "[" + string.Join(",", c.ListPara) + "]";
+    private static string[] E(params CTG_Command[] cmds) => cmds.Select(Show).ToArray();
+    private static string[] Shown(ECommand id) => E(Om.GetOperate(id).CmdList.ListCommand.ToArray());
+    private static CTG_CommandList L(params CTG_Command[] cmds) { var l = new CTG_CommandList(); foreach (var c in cmds) l.Add(c); return l; }
+    private static CTG_CommandList Copy(CTG_CommandList from) { var l = new CTG_CommandList(); l.Copy(from); return l; }
+    private static CTG_Command[] A => new[] { C(Cmd_SheathPV, 1), C(Cmd_WashPP, 1), C(Cmd_WashPP, 2) };
+    private static CTG_Command[] B => new[] { C(Cmd_BypassPV, 1), C(Cmd_BypassPV, 0) };
+
+    private static void With(Action body, params (ECommand id, CTG_Command[] cmds)[] operates)
+    {
+        var saved = operates.Select(o => Copy(Om.GetOperate(o.id).CmdList)).ToList();
+        try
+        {
+            foreach (var o in operates) Om.GetOperate(o.id).CmdList.Copy(L(o.cmds));
+            body();
+        }
+        finally
+        {
+            for (int i = 0; i < operates.Length; i++) Om.GetOperate(operates[i].id).CmdList.Copy(saved[i]);
+        }
+    }
+
+    // a waited command queued after everything else returns once all before it ran
+    private static void Drain(ICytometer cyt) => cyt.SendCommand(new CTG_Command(C(Cmd_SoftIsConnect)) { CmdWait = true });
+    private static void Poll(ICytometer cyt) => cyt.SendCommand(new CTG_Command(C(Cmd_Status)) { CmdWait = true });
+
+    private static List<string> Run(ICytometer cyt, Func<int> operation, out int result, Ear ear = null)
+    {
+        int r = 0;
+        if (ear != null) { ear.Heard.Clear(); cyt.Attach(ear); }
+        try
+        {
+            var got = Instrument.Sent(() => { r = operation(); Drain(cyt); });
+            result = r;
+            return got.Where(c => c.Id != (int)Cmd_SoftIsConnect && c.Id != (int)Cmd_Status).Select(c => c.ToString()).ToList();
+        }
+        finally { if (ear != null) cyt.Detach(ear); }
+    }
+
+    private static List<string> Run(ICytometer cyt, Func<int> operation, Ear ear = null)
+    {
+        var got = Run(cyt, operation, out int result, ear);
+        Assert.Equal(0, result);
+        return got;
+    }
+
+    private static void InMode(ICytometer cyt, EnumSamplingMode mode, Action body)
+    {
+        EnumSamplingMode old = cyt.UsedSamplingMode;
+        try { cyt.UsedSamplingMode = mode; Drain(cyt); body(); }
+        finally { cyt.UsedSamplingMode = old; Drain(cyt); }
+    }
+
+    private static bool Until(Func<bool> condition, int ms)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition() && watch.ElapsedMilliseconds < ms) Thread.Sleep(50);
+        return condition();
+    }
+
+    private static void Is(ICytometer cyt, ECytometerStatus status) => Assert.Equal(status, cyt.CytometerStatus);
+
+    private sealed class Ear : IObserver
+    {
+        public readonly List<int> Heard = new List<int>();
+        public readonly List<string> Texts = new List<string>();
+        public void Update(ISubject subject, int message)
+        {
+            lock (Heard) { Heard.Add(message); Texts.Add(((ICytometer)subject).GetCommandFeedback()); }
+        }
+    }
+
+    private const int StatusChange = (int)ECytometerMessage.Send_CytometerStatusChange, OperateEnd = 2410;
+
+    // ---------------- B1-B10 fluidic operations ----------------
+
+    [Fact]
+    public void PrimeSendsThePrimeOperateKeepsReadyAndTellsTheEnd()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() =>
+        {
+            Assert.Equal(E(A), Run(cyt, cyt.Prime, ear));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Equal("Priming completed.", ear.Texts[ear.Heard.IndexOf(OperateEnd)]);
+            Assert.Contains(StatusChange, ear.Heard);
+        }, (Cmd_SoftPrime, A));
+    }
+
+    [Fact]
+    public void SelfCheckSendsItsOperateWithThePrimeWashDelays()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        CTG_Command[] check = { C(Cmd_WashPP, 1), C(Cmd_WashPP, 2) }, prime = { D(Cmd_WashPP, 700, 1), D(Cmd_WashPP, 700, 2) };
+        With(() =>
+        {
+            var watch = Stopwatch.StartNew();
+            Assert.Equal(E(check), Run(cyt, cyt.DoFluidicModuleSelfChecking, ear));
+            Assert.True(watch.ElapsedMilliseconds >= 1300, "prime delays not used: " + watch.ElapsedMilliseconds);
+            Assert.All(Om.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand, c => Assert.Equal(0, c.CmdDelay));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Contains(OperateEnd, ear.Heard);
+        }, (Cmd_FluidicModuleSelfChecking, check), (Cmd_SoftPrime, prime));
+    }
+
+    [Fact]
+    public void DualLaserDeploymentPicksTheLxSelfCheckAndStandby()
+    {
+        ICytometer cyt = Instrument.Ready();
+        EnumLaser_DeploymentType old = cyt.CytometerDevice.ControlBoard.LaserDeploymentType;
+        With(() =>
+        {
+            try
+            {
+                cyt.CytometerDevice.ControlBoard.LaserDeploymentType = EnumLaser_DeploymentType.LDT_Dual;
+                Assert.Equal(E(B), Run(cyt, cyt.DoFluidicModuleSelfChecking));
+                Assert.Equal(E(B), Run(cyt, cyt.StandBy));
+                Is(cyt, ECytometerStatus.StandBy);
+            }
+            finally { cyt.CytometerDevice.ControlBoard.LaserDeploymentType = old; }
+        }, (Cmd_FluidicModuleSelfChecking, A), (Cmd_FluidicModuleSelfChecking_LX, B), (Cmd_SoftStandBy, A), (Cmd_SoftStandby_LX, B));
+    }
+
+    [Fact]
+    public void CleanAndLoadSendTheirOperatesAndKeepTheStatus()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() =>
+        {
+            Assert.Equal(E(A), Run(cyt, cyt.Clean));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Equal(E(B), Run(cyt, cyt.Load, ear));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Contains(OperateEnd, ear.Heard);
+        }, (Cmd_SoftClean, A), (Cmd_SoftLoad, B));
+    }
+
+    [Fact]
+    public void StandByGoesToStandByOrDeepCleanAndVirtualStandbySendsNothing()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() =>
+        {
+            try
+            {
+                Assert.Equal(E(A), Run(cyt, cyt.StandBy));
+                Is(cyt, ECytometerStatus.StandBy);
+                cyt.DeepCleanFlag = true;
+                Assert.Equal(E(B), Run(cyt, () => cyt.StandBy(EnumSamplingMode.SemiAutomatic)));
+                Is(cyt, ECytometerStatus.DeepClean);
+                cyt.DeepCleanFlag = false;
+                Assert.Empty(Run(cyt, cyt.VirtualStandby, ear));
+                Is(cyt, ECytometerStatus.StandBy);
+                Assert.Contains(StatusChange, ear.Heard);
+            }
+            finally { cyt.DeepCleanFlag = false; }
+        }, (Cmd_SoftStandBy, A), (Cmd_SoftStandBy_SAS, B));
+    }
+
+    [Fact]
+    public void WashInGoesToDeepCleanAndPrimeFromThereToStandBy()
+    {
+        ICytometer cyt = Instrument.Ready();
+        With(() =>
+        {
+            Assert.Equal(E(A), Run(cyt, cyt.WashIn));
+            Is(cyt, ECytometerStatus.DeepClean);
+            Assert.Equal(E(B), Run(cyt, cyt.Prime));
+            Is(cyt, ECytometerStatus.StandBy);
+        }, (Cmd_SoftWashIn, A), (Cmd_SoftPrime, B));
+    }
+
+    [Fact]
+    public void DailyCleanStartsAndStopsWithTheIndicatorAndReportsFailures()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() =>
+        {
+            Assert.Equal(E(A).Concat(new[] { "112[1]" }), Run(cyt, cyt.StartDailyClean));
+            Is(cyt, ECytometerStatus.DailyClean);
+            Assert.Equal(E(B).Concat(new[] { "112[0]" }), Run(cyt, cyt.StopDailyClean, ear));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Contains(StatusChange, ear.Heard);
+            try
+            {
+                Instrument.StandIn.FailResult = 3;
+                Run(cyt, cyt.StartDailyClean, out int failed);
+                Assert.Equal(1, failed);
+                Is(cyt, ECytometerStatus.Ready);
+                Instrument.StandIn.FailResult = 5;
+                Run(cyt, cyt.StartDailyClean, out int disconnected);
+                Assert.Equal(2, disconnected);
+            }
+            finally { Instrument.StandIn.FailResult = 0; }
+        }, (Cmd_DailyCleanStart, A), (Cmd_DailyCleanStop, B));
+    }
+
+    [Fact]
+    public void UserOperatesSendTheirOwnOperateOnly()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() =>
+        {
+            var operates = new Func<int>[] { cyt.Operate1, cyt.Operate2, cyt.Operate3, cyt.Operate4 };
+            for (int i = 0; i < 4; i++) Assert.Equal(new[] { "111[" + (i + 1) + "]" }, Run(cyt, operates[i], ear));
+            Is(cyt, ECytometerStatus.Ready);
+            Assert.Empty(ear.Heard);
+        }, (Cmd_SoftOperate1, new[] { C(Cmd_Alarm, 1) }), (Cmd_SoftOperate2, new[] { C(Cmd_Alarm, 2) }),
+           (Cmd_SoftOperate3, new[] { C(Cmd_Alarm, 3) }), (Cmd_SoftOperate4, new[] { C(Cmd_Alarm, 4) }));
+    }
+
+    [Fact]
+    public void SemiAutomaticModePicksTheSasOperatesAndResetStation()
+    {
+        ICytometer cyt = Instrument.Ready();
+        With(() =>
+        {
+            Assert.Empty(Run(cyt, cyt.ResetSampler)); // manual mode: nothing to reset
+            Assert.Empty(Run(cyt, cyt.CleanSwab_Start));
+            InMode(cyt, EnumSamplingMode.SemiAutomatic, () =>
+            {
+                Assert.Equal(E(B), Run(cyt, cyt.Clean));
+                Assert.Empty(Run(cyt, cyt.Load)); // the manager keeps no SoftLoad_SAS operate
+                Assert.Equal(new[] { "117[]" }, Run(cyt, cyt.ResetSampler));
+                Is(cyt, ECytometerStatus.Ready);
+                Run(cyt, cyt.StandBy);
+                Assert.Equal(new[] { "116[2]" }, Run(cyt, cyt.ResetSampler));
+                Is(cyt, ECytometerStatus.StandBy);
+            });
+        }, (Cmd_SoftClean, A), (Cmd_SoftClean_SAS, B), (Cmd_SoftLoad, A),
+           (Cmd_Reset_P0_SAS, new[] { C(Cmd_Sampler_Reset) }), (Cmd_Reset_P2_SAS, new[] { C(Cmd_Sampler_Status, 2) }));
+    }
+
+    [Fact]
+    public void PlateLoaderModePicksTheFasOperatesSwabCleanAndPlateReset()
+    {
+        ICytometer cyt = Instrument.Ready();
+        var ear = new Ear();
+        With(() => InMode(cyt, EnumSamplingMode.SIPPER_CARRIER_TUBES, () =>
+        {
+            Assert.Equal(E(B), Run(cyt, cyt.Clean, ear));
+            Assert.Contains((int)ECytometerMessage.Send_SampleCarrierOperateNotify, ear.Heard);
+            Assert.Empty(Run(cyt, cyt.Load));
+            Assert.Equal(E(A), Run(cyt, cyt.CleanSwab_Start));
+            Assert.Equal(E(B), Run(cyt, cyt.CleanSwab_Stop));
+            Assert.Equal(E(A), Run(cyt, cyt.StartDailyClean));
+            Is(cyt, ECytometerStatus.DailyClean);
+            Assert.Equal(E(B), Run(cyt, cyt.StopDailyClean));
+            Assert.Equal(new[] { "319[]", "327[]" }, Run(cyt, cyt.ResetSampler));
+            Is(cyt, ECytometerStatus.Ready);
+        }), (Cmd_SoftClean, A), (Cmd_SoftClean_FAS, B), (Cmd_SoftLoad, A), (Cmd_Operate_CleanSwab_Start_FAS, A),
+            (Cmd_Operate_CleanSwab_Stop_FAS, B), (Cmd_DailyCleanStart_FAS, A), (Cmd_DailyCleanStop_FAS, B));
+    }
+
+    // ---------------- G11 stored operates ----------------
+
+    private static string WorkFile(string name) => Path.Combine(Directory.GetCurrentDirectory(), name);
+
+    private static void WriteFile(string path, params object[] parts)
+    {
+        using (var stream = File.Create(path))
+            foreach (object part in parts) new BinaryFormatter().Serialize(stream, part);
+    }
+
+    // keeps the whole operate manager and the working directory's operate files as they were
+    private static void Guarded(Action body)
+    {
+        Instrument.Cytometer.ToString();
+        List<CTG_Operate> list = Om.ListOperate;
+        var saved = list.Select(o => Copy(o.CmdList)).ToList();
+        CTG_OperateManagerVersion v = Om.Version;
+        var version = (v.OperateVersion, v.CommandVersion, v.CommandParameterVersion);
+        var flags = (Om.IsFluidicModuleSelfCheckingEnabled, Om.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, Om.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms);
+        var files = new[] { "OperCmdList.ocl", "OperCmdList.tmp" }.ToDictionary(WorkFile, f => File.Exists(WorkFile(f)) ? File.ReadAllBytes(WorkFile(f)) : null);
+        try { body(); }
+        finally
+        {
+            Om.UseTempCfgFile = false;
+            Om.ListOperate = list;
+            for (int i = 0; i < list.Count; i++) list[i].CmdList.Copy(saved[i]);
+            (Om.Version.OperateVersion, Om.Version.CommandVersion, Om.Version.CommandParameterVersion) = version;
+            (Om.IsFluidicModuleSelfCheckingEnabled, Om.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, Om.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms) = flags;
+            foreach (var f in files)
+                if (f.Value != null) File.WriteAllBytes(f.Key, f.Value);
+                else if (File.Exists(f.Key)) File.Delete(f.Key);
+        }
+    }
+
+    [Fact]
+    public void OperatesSaveToTheWorkingDirectoryAndLoadBack()
+    {
+        Guarded(() =>
+        {
+            string file = WorkFile("OperCmdList.ocl");
+            var a = L(C(Cmd_SheathPV, 1), D(Cmd_WashPP, 250, 2));
+            Om.GetOperate(Cmd_SoftOperate1).CmdList.Copy(a);
+            Om.IsFluidicModuleSelfCheckingEnabled = true;
+            Om.Save();
+            using (var stream = File.OpenRead(file)) Assert.Equal(4, new BinaryFormatter().Deserialize(stream));
+            Om.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand.Clear();
+            Om.IsFluidicModuleSelfCheckingEnabled = false;
+            Om.Load();
+            Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate1));
+            Assert.Equal(250, Om.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand[1].CmdDelay);
+            Assert.True(Om.IsFluidicModuleSelfCheckingEnabled);
+
+            // older files: version 1 (ids by name, every other operate emptied) and version 3 (with a version record)
+            var old = new CTG_Operate(Cmd_SoftOperate2, EnumOperateSampler.Common, EnumOperateLaser.Common, "Operate2", "") { CmdList = a };
+            WriteFile(file, 1, new List<CTG_Operate> { old });
+            Om.Load();
+            Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate2));
+            Assert.Empty(Shown(Cmd_SoftOperate1));
+            old.OperateID = Cmd_SoftOperate3;
+            WriteFile(file, 3, new CTG_OperateManagerVersion { OperateVersion = 1, CommandVersion = 2, CommandParameterVersion = 15 }, new List<CTG_Operate> { old });
+            Om.Load();
+            Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate3));
+            Assert.Equal("001.002.015", Om.Version.ToString());
+
+            // a file of an unknown version
+            WriteFile(file, 9);
+            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => Om.Load()).Message);
+            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => Om.Load(file)).Message);
+
+            // no file: every operate gets its (empty) default list
+            File.Delete(file);
+            Om.Load();
+            Assert.Empty(Shown(Cmd_SoftOperate2));
+        });
+    }
+
+    [Fact]
+    public void OperatesSaveToAGivenPathAndToTheTemporaryFile()
+    {
+        Guarded(() =>
+        {
+            var om = (CTG_OperateManage)Om;
+            string path = Path.Combine(Path.GetTempPath(), "FluidicsOperates-" + Guid.NewGuid() + ".ocl");
+            try
+            {
+                om.GetOperate(Cmd_SoftOperate4).CmdList.Copy(L(C(Cmd_Alarm, 4)));
+                om.Save(path);
+                om.GetOperate(Cmd_SoftOperate4).CmdList.ListCommand.Clear();
+                om.Load(path);
+                Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
+            }
+            finally { File.Delete(path); }
+
+            om.UseTempCfgFile = true;
+            om.Save();
+            Assert.True(File.Exists(WorkFile("OperCmdList.tmp")));
+            om.GetOperate(Cmd_SoftOperate4).CmdList.ListCommand.Clear();
+            om.Load();
+            Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
+            Assert.True(om.DeleteTempCfgFile());
+            Assert.False(File.Exists(WorkFile("OperCmdList.tmp")));
+        });
+    }
+
+    [Fact]
+    public void PrimeWashDelaysAndWashLookupsFollowTheStoredOperates()
+    {
+        Guarded(() =>
+        {
+            CTG_Command W(int direction, int delay) => D(Cmd_WashPP, delay, direction);
+            Om.GetOperate(Cmd_SoftPrime).CmdList.Copy(L(W(1, 100), W(2, 200)));
+            Om.GetOperate(Cmd_SoftWashIn).CmdList.Copy(L(C(Cmd_SheathPV, 1), W(1, 7)));
+            foreach (ECommand id in new[] { Cmd_FluidicModuleSelfChecking, Cmd_FluidicModuleSelfChecking_LX })
+                Om.GetOperate(id).CmdList.Copy(L(W(1, 1), W(2, 2), W(1, 3), W(2, 4), W(1, 0), W(2, 0)));
+            List<CTG_Command> check = Om.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand;
+            List<CTG_Command> prime = Om.GetOperate(Cmd_SoftPrime).CmdList.ListCommand;
+
+            Om.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters();
+            Assert.Equal(new[] { 1, 2, 3, 4, 100, 200 }, check.Select(c => c.CmdDelay));
+            Assert.Equal(new[] { 1, 2, 3, 4, 100, 200 }, Om.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand.Select(c => c.CmdDelay));
+            check[4].CmdDelay = 300;
+            Om.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters(Cmd_FluidicModuleSelfChecking);
+            Assert.Equal(new[] { 300, 200 }, prime.Select(c => c.CmdDelay));
+            Assert.Equal(300, Om.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand[4].CmdDelay);
+
+            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromFluidicModuleSelfChecking(Om, out var t1, out var t2, out var t3));
+            Assert.Same(check[0], t1);
+            Assert.Same(check[2], t2);
+            Assert.Same(check[3], t3);
+            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(Om, out var run, out var back, out var deep));
+            Assert.Same(prime[0], run);
+            Assert.Same(prime[1], back);
+            Assert.Equal(7, deep.CmdDelay);
+            Om.GetOperate(Cmd_SoftWashIn).CmdList.ListCommand.Clear();
+            Assert.False(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(Om, out run, out back, out deep));
+            Assert.Null(deep);
+        });
+    }
+
+    // ---------------- L1 auto standby, E4 fluid alarm ----------------
+
+    private static void FluidsNormal(ICytometer cyt)
+    {
+        Instrument.StandIn.SheathLow = Instrument.StandIn.WasteFull = false;
+        Poll(cyt);
+        Thread.Sleep(700);
+        Drain(cyt);
+    }
+
+    [Fact]
+    public void AutoStandbyAsksTheHostAfterIdleAndOnFluidWarnings()
+    {
+        ICytometer cyt = Instrument.Ready();
+        int idle = cyt.IdleTimeOut, sheath = cyt.SheathWarningTimeOut, waste = cyt.WasteWarningTimeOut;
+        int calls = 0;
+        try
+        {
+            cyt.OnAutoStandBy = () => Interlocked.Increment(ref calls);
+            cyt.IdleTimeOut = 1;
+            var sent = Instrument.Sent(() =>
+            {
+                Run(cyt, cyt.Clean); // an operate's end starts the idle timer
+                Assert.True(Until(() => calls > 0, 4000), "idle");
+            });
+            Assert.DoesNotContain(sent, c => c.Id != (int)Cmd_SoftIsConnect); // the library sends no standby itself
+            Is(cyt, ECytometerStatus.Ready);
+
+            cyt.IdleTimeOut = 600;
+            Run(cyt, cyt.Clean);
+            Thread.Sleep(1200);
+            calls = 0;
+            Instrument.StandIn.SheathLow = true;
+            Poll(cyt);
+            Assert.True(Until(() => calls > 0, 2500), "sheath in Ready");
+            FluidsNormal(cyt);
+
+            cyt.WasteWarningTimeOut = 2;
+            Assert.Equal(0, cyt.StartDailyClean());
+            Instrument.StandIn.WasteFull = true;
+            Poll(cyt);
+            calls = 0;
+            Thread.Sleep(1000);
+            Assert.Equal(0, calls);
+            Assert.True(Until(() => calls > 0, 4000), "waste in daily clean");
+            Is(cyt, ECytometerStatus.DailyClean);
+        }
+        finally
+        {
+            cyt.OnAutoStandBy = null;
+            cyt.IdleTimeOut = idle; cyt.SheathWarningTimeOut = sheath; cyt.WasteWarningTimeOut = waste;
+            FluidsNormal(cyt);
+            if (cyt.CytometerStatus == ECytometerStatus.DailyClean) cyt.StopDailyClean();
+        }
+    }
+
+    [Fact]
+    public void FluidAlarmRingsMutesAndSwitchesTheInstrumentAlarm()
+    {
+        ICytometer cyt = Instrument.Ready();
+        ICytometerAlerter alerter = cyt.CytometerAlerter;
+        int rings = 0, mutes = 0;
+        IEnumerable<string> Alarms(List<CytCtrl_StandIn.ReceivedCommand> got) => got.Where(c => c.Id == (int)Cmd_AlarmEnable).Select(c => c.ToString());
+        try
+        {
+            alerter.AlerterRingEvent = () => Interlocked.Increment(ref rings);
+            alerter.AlerterMuteEvent = () => Interlocked.Increment(ref mutes);
+            alerter.AutoMuteAfterAlarm = 1;
+            Assert.Empty(Instrument.Sent(alerter.MuteAlerter)); // nothing pending: nothing sent, no mute
+            Assert.Equal(0, mutes);
+
+            var sent = Instrument.Sent(() =>
+            {
+                Instrument.StandIn.WasteFull = true;
+                Poll(cyt);
+                Assert.True(Until(() => rings == 1, 2000), "ring");
+                Assert.Equal(EFluidStatus.FluidWarning, cyt.FluidStatus);
+                Assert.True(Until(() => mutes == 1, 3000), "auto mute");
+                Drain(cyt);
+            });
+            Assert.Equal(new[] { "121[1]", "121[0]" }, Alarms(sent));
+
+            alerter.AutoMuteAfterAlarm = 30;
+            FluidsNormal(cyt); // the warning goes: alarm enabled again, mute heard
+            Assert.Equal(2, mutes);
+            Instrument.StandIn.SheathLow = true;
+            Poll(cyt);
+            Assert.True(Until(() => rings == 2, 2000), "second ring");
+            Drain(cyt);
+            sent = Instrument.Sent(() => { alerter.MuteAlerter(); Drain(cyt); });
+            Assert.Equal(new[] { "121[0]" }, Alarms(sent));
+            Assert.Equal(3, mutes);
+            FluidsNormal(cyt);
+
+            InMode(cyt, EnumSamplingMode.SIPPER_CARRIER_TUBES, () =>
+            {
+                mutes = 0;
+                sent = Instrument.Sent(() => { Instrument.StandIn.WasteFull = true; Poll(cyt); Thread.Sleep(1200); FluidsNormal(cyt); });
+                Assert.Empty(Alarms(sent)); // auto-sample mode: no ring, no mute, no alarm commands
+                Assert.Equal(2, rings);
+                Assert.Equal(0, mutes);
+            });
+        }
+        finally
+        {
+            alerter.AlerterRingEvent = null;
+            alerter.AlerterMuteEvent = null;
+            alerter.AutoMuteAfterAlarm = 30;
+            FluidsNormal(cyt);
+        }
+    }
+}
