@@ -17,18 +17,19 @@ namespace BelriZa.Example
         {
             CytCtrlStandIn.Start();
             ICytometer cytometer = Start();
+            Console.WriteLine("Channels: " + string.Join(", ", cytometer.CytometerInfo.ListChannels.ConvertAll(c => c.Channel.ChannelName)));
             Console.WriteLine("Connect: " + cytometer.Connect());
             Console.WriteLine("PowerOn: " + cytometer.PowerOn() + ", status " + Wait(cytometer, ECytometerStatus.PowerOn));
             Console.WriteLine("Initialize: " + cytometer.Initialize() + ", status " + Wait(cytometer, ECytometerStatus.Ready));
             Console.WriteLine("CollectRun: " + cytometer.CollectRun() + ", status " + Wait(cytometer, ECytometerStatus.Collecting));
             int[] events = new int[0];
-            long eventCount = 0;
+            long valueCount = 0;
             for (int i = 0; i < 20; i++)
             {
-                eventCount += cytometer.CollectEvent(ref events);
+                valueCount += cytometer.CollectEvent(ref events);
                 Thread.Sleep(25);
             }
-            Console.WriteLine("Events read: " + eventCount + ", Total " + cytometer.Total + ", Speed " + cytometer.Speed);
+            Console.WriteLine("Event values read: " + valueCount + ", Total events " + cytometer.Total + ", Speed " + cytometer.Speed);
             Console.WriteLine("CollectStop: " + cytometer.CollectStop() + ", status " + Wait(cytometer, ECytometerStatus.Ready));
 
             bool read = cytometer.ReadLaserPower(EnumLaser_ID.EnumLaser_ID_1, out int power, out int high, out int low, 100);
@@ -66,8 +67,8 @@ namespace BelriZa.Example
         }
 
         /// <summary>
-        /// Names FSC and the first four channels of the first WDM (SSC, FL1-FL3), gives them their
-        /// own AD and DA numbers, and saves both configurations.
+        /// Names FSC and the first four channels of the first WDM (SSC, FL1-FL3, each with its
+        /// filter), gives them their own AD and DA numbers, and saves both configurations.
         /// </summary>
         private static void CreateDetectorConfiguration(CTG_CytometerInfo_Adaptor adaptor)
         {
@@ -75,12 +76,14 @@ namespace BelriZa.Example
             CTG_WDMChannelRelationManage relations = new CTG_WDMChannelRelationManage { WDMChannelRelationName = "Default" };
             relations.ConstructDefaultDatas(board);
             string[] names = { "SSC", "FL1", "FL2", "FL3" };
+            string[] filters = { "488/8", "525/40", "585/42", "690/50" };
             int next = 0;
             foreach (CTG_WDMChannelReleation relation in relations.ListWDMChannelReleation)
             {
                 if (relation.WDM_ID == EnumWDM_ID.EnumWDM_ID_1 && next < names.Length)
                 {
-                    relation.ChannelName = names[next++];
+                    relation.FluorescenceName = names[next];
+                    relation.Filter = filters[next++];
                 }
                 else if (relation.ChannelName != "FSC")
                 {
