@@ -19,14 +19,6 @@ namespace BelriZa.Tests
     {
         public const int SetThresholds = 21, SetDelays = 23, SetDeltas = 25, SetTIAs = 27, SetTriggerLogic = 47, Marker = 29;
 
-        public static CTG_Command Cmd(ECommand id, bool wait, params int[] p)
-        {
-            CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
-            cmd.CmdWait = wait;
-            cmd.ListPara.AddRange(p);
-            return cmd;
-        }
-
         // what the stand-in received during the action, less the status polls and alarm switches that may interleave
         public static List<ReceivedCommand> Received(Action action) => Instrument.Sent(action).Where(c => c.Id != 180 && c.Id != 121).ToList();
 
@@ -55,7 +47,7 @@ namespace BelriZa.Tests
                     CTG_CommandList keep = new CTG_CommandList(), marked = new CTG_CommandList();
                     keep.Copy(operate.CmdList);
                     saved.Add((operate, keep));
-                    marked.Add(Cmd(ECommand.Cmd_SetSimCell, false, (int)id));
+                    marked.Add(Instrument.Command(ECommand.Cmd_SetSimCell, (int)id));
                     operate.CmdList.Copy(marked);
                 }
                 body();
@@ -304,21 +296,21 @@ namespace BelriZa.Tests
                 StandIn.EventsPerSecond = rate;
 
                 // a paused device sends its last packet again: counted once, its figures still taken
-                c.SendCommand(Cmd(ECommand.Cmd_SoftPause, true));
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftPause));
                 long last = -1;
                 for (int i = 0; i < 5 && last != 0; i++) last = c.CollectEvent(ref data);
                 total = c.Total;
                 Assert.Equal(0, last);
                 Assert.Equal(0, c.CollectEvent(ref data));
                 Assert.True(c.Total == total && c.Speed > 0 && c.CollectStatus == ECollectStatus.CollectRun);
-                c.SendCommand(Cmd(ECommand.Cmd_SoftContinue, true));
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftContinue));
                 for (int i = 0; i < 5 && last == 0; i++) last = c.CollectEvent(ref data);
                 Assert.True(last > 0 && c.Total > total);
             }
             finally
             {
                 StandIn.EventsPerSecond = rate;
-                c.SendCommand(Cmd(ECommand.Cmd_SoftContinue, true));
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftContinue));
                 Stop(c);
             }
         }
@@ -333,12 +325,12 @@ namespace BelriZa.Tests
             var wave = new short[2048 * 16];
             try
             {
-                c.SendCommand(Cmd(ECommand.Cmd_WaveCollectStop, true));
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_WaveCollectStop));
                 bool got = true;
                 for (int i = 0; i < 5 && got; i++) got = c.ReceiveWaveData(ref wave);   // a frame written before the stop may wait
                 Assert.False(got);
 
-                c.SendCommand(Cmd(ECommand.Cmd_WaveCollectStart, true));
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_WaveCollectStart));
                 Assert.True(c.ReceiveWaveData(ref wave) || c.ReceiveWaveData(ref wave));
                 // every channel holds a pulse: its middle sample stands above its first
                 Assert.True(wave[1024] > wave[0] && wave[15 * 2048 + 1024] > wave[15 * 2048]);
@@ -347,7 +339,7 @@ namespace BelriZa.Tests
                 Assert.False(c.ReceiveWaveData(ref small));
                 Assert.False(c.ReceiveWaveData(ref none));
             }
-            finally { c.SendCommand(Cmd(ECommand.Cmd_WaveCollectStop, true)); }
+            finally { c.SendCommand(Instrument.Waited(ECommand.Cmd_WaveCollectStop)); }
         }
     }
 
@@ -409,7 +401,7 @@ namespace BelriZa.Tests
                         (ECommand.Cmd_SetTriggerLogicConfig, SetThresholds) };
                     foreach (var (id, last) in sends)
                     {
-                        CTG_Command cmd = Cmd(id, false);
+                        CTG_Command cmd = Instrument.Command(id);
                         first.Gain += 100; first.Delay += 2f; first.Delta += 1; first.RingsongThresHold_User += 50; first.DownThresHold += 40;
                         info.TimeScale = 0.5f;
                         info.CytometerTriggerLogic = new CytometerTriggerLogic { PrimaryChannelName = first.Channel.ChannelName, SecondChannelName = "FLacq",
@@ -442,7 +434,7 @@ namespace BelriZa.Tests
                     heard.Clear();
                     StandIn.ClearReceivedCommands();
                     StandIn.FailResult = 4;
-                    c.SendCommand(Cmd(ECommand.Cmd_SetDeltaConfig, false));
+                    c.SendCommand(Instrument.Command(ECommand.Cmd_SetDeltaConfig));
                     WaitFor(SetDeltas);
                     Thread.Sleep(200);
                     StandIn.FailResult = 0;

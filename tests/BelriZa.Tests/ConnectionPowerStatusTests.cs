@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelriZa.Command;
 using BelriZa.Example;
-using CMN_Patterns.Observer;
 using CTG_Cytometer_RDC;
 using CTG_Cytometer_RDC.HardWare;
 using Xunit;
@@ -24,27 +23,8 @@ namespace BelriZa.Tests
         private const int SetDeviceType = 367, SetLaserType = 361, SamplerTypeSet = 331, SoftDisconnect = 273;
         private const int AutomationConnect = 384, AutomationIsConnect = 385;
 
-        /// <summary>Records what the instrument notifies, with the feedback text at that moment.</summary>
-        private sealed class Recorder : IObserver
-        {
-            public readonly List<(int code, string text)> Heard = new List<(int, string)>();
-            public void Update(ISubject subject, int message)
-            {
-                lock (Heard) Heard.Add((message, ((ICytometer)subject).GetCommandFeedback()));
-            }
-            public int[] Codes { get { lock (Heard) return Heard.Select(h => h.code).ToArray(); } }
-        }
-
         internal static int[] Ids(IEnumerable<CytCtrl_StandIn.ReceivedCommand> sent, params int[] only)
             => sent.Where(c => only.Contains(c.Id)).Select(c => c.Id).ToArray();
-
-        private static CTG_Command Waited(ECommand id, params int[] para)
-        {
-            CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
-            cmd.ListPara.AddRange(para);
-            cmd.CmdWait = true;
-            return cmd;
-        }
 
         [Fact]
         public void CreateInstrumentGivesTheInstrumentOnlyForCytometer()
@@ -86,7 +66,7 @@ namespace BelriZa.Tests
         public void PowerCycleIsHeardAndPowerOnRunsConnected()
         {
             ICytometer cytometer = Instrument.Ready();
-            var recorder = new Recorder();
+            var recorder = new Notifications();
             string standInKey = Instrument.StandIn.DongleKey;
             bool dongleExist = CTG_CytometerBaseInfo.IsDongleExist;
             string dongleKey = CTG_CytometerBaseInfo.DongleKey, serial = CTG_CytometerBaseInfo.SerialNo, model = CTG_CytometerBaseInfo.Model;
@@ -102,7 +82,7 @@ namespace BelriZa.Tests
 
                 Instrument.StandIn.DongleKey = "XY9";
                 CTG_CytometerBaseInfo.SerialNo = CTG_CytometerBaseInfo.Model = "";
-                recorder.Heard.Clear();
+                recorder.Clear();
                 var sent = Instrument.Sent(() =>
                 {
                     Assert.Equal(0, cytometer.PowerOn());
@@ -158,8 +138,7 @@ namespace BelriZa.Tests
             List<CTG_Laser> lasers = cytometer.CytometerDevice.ControlBoard.GetListLasers(false);
             CTG_Laser unused = lasers[2], off = lasers[1];
             ECommand switch1 = cytometer.GetLaserSwitchCmd(lasers[0].ID), switch2 = cytometer.GetLaserSwitchCmd(off.ID);
-            CTG_Command on1 = Waited(switch1, 1), on2 = Waited(switch2, 1);
-            on1.CmdWait = on2.CmdWait = false;
+            CTG_Command on1 = Instrument.Command(switch1, 1), on2 = Instrument.Command(switch2, 1);
             bool unusedUse = unused.Use, offOn = off.On;
             try
             {
@@ -190,8 +169,8 @@ namespace BelriZa.Tests
                 operate.CmdList.ListCommand.Remove(on2);
                 unused.Use = unusedUse;
                 off.On = offOn;
-                cytometer.SendCommand(Waited(switch1, 0));
-                cytometer.SendCommand(Waited(switch2, 0));
+                cytometer.SendCommand(Instrument.Waited(switch1, 0));
+                cytometer.SendCommand(Instrument.Waited(switch2, 0));
             }
         }
 
@@ -269,7 +248,7 @@ namespace BelriZa.Tests
         public void FailedAndDisconnectedRepliesAreReportedAndMarked()
         {
             ICytometer cytometer = Instrument.Ready();
-            var recorder = new Recorder();
+            var recorder = new Notifications();
             cytometer.Attach(recorder);
             try
             {
@@ -282,7 +261,7 @@ namespace BelriZa.Tests
 
                 Instrument.StandIn.FailResult = 5;
                 Assert.Equal(2, cytometer.StartSystemStartupProgram());
-                CTG_Command indicator = Waited(ECommand.Cmd_Indicator, 0);
+                CTG_Command indicator = Instrument.Waited(ECommand.Cmd_Indicator, 0);
                 cytometer.SendCommand(indicator);
                 Assert.True(indicator.IsDisconnect);
                 Assert.False(cytometer.IsConnect());
@@ -303,14 +282,14 @@ namespace BelriZa.Tests
         public void LostLinkAndReconnectRunConnectedOnlyForTheMatchingType()
         {
             ICytometer cytometer = Instrument.Ready();
-            var recorder = new Recorder();
+            var recorder = new Notifications();
             cytometer.Attach(recorder);
             try
             {
                 foreach (CytometerType type in new[] { CytometerType.Cytometer, CytometerType.FlowVision })
                 {
-                    recorder.Heard.Clear();
-                    cytometer.SendCommand(Waited(ECommand.Cmd_SoftDisconnect));
+                    recorder.Clear();
+                    cytometer.SendCommand(Instrument.Waited(ECommand.Cmd_SoftDisconnect));
                     Assert.False(cytometer.IsConnect());
                     Assert.Equal(ECytometerStatus.Disconnect, Program.Wait(cytometer, ECytometerStatus.Disconnect));
                     Assert.Equal(ECytometerConnect.Disconnect, cytometer.CytometerConnect);
@@ -349,7 +328,7 @@ namespace BelriZa.Tests
             try
             {
                 Assert.False(cytometer.IsRestartRequired);
-                cytometer.SendCommand(Waited(ECommand.Cmd_SamplerType_Set, samplerType == 3 ? 4 : 3));
+                cytometer.SendCommand(Instrument.Waited(ECommand.Cmd_SamplerType_Set, samplerType == 3 ? 4 : 3));
                 cytometer.ResetIsRestartRequired();
                 Assert.True(cytometer.IsRestartRequired);
             }

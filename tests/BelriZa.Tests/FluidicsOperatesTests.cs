@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using BelriZa.Command;
-using CMN_Patterns.Observer;
 using CTG_Cytometer_RDC;
 using Xunit;
 using static BelriZa.Command.ECommand;
@@ -17,45 +16,43 @@ namespace BelriZa.Tests;
 // Fluidic operations, stored operates, auto standby, fluid alarm; operates filled through the library's operate manager.
 public class FluidicsOperatesTests
 {
-    private static IOperateManage Om => CTG_Command_Factory.OperateManage;
-    private static CTG_Command C(ECommand id, params int[] p) => D(id, 0, p);
-    private static CTG_Command D(ECommand id, int delay, params int[] p)
+    private static IOperateManage OperateManage => CTG_Command_Factory.OperateManage;
+    private static CTG_Command Delayed(ECommand id, int delay, params int[] parameters)
     {
-        CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
-        cmd.ListPara.AddRange(p);
+        CTG_Command cmd = Instrument.Command(id, parameters);
         cmd.CmdDelay = delay;
         return cmd;
     }
     private static string Show(CTG_Command c) => (int)c.CmdType.CmdID + "[" + string.Join(",", c.ListPara) + "]";
-    private static string[] E(params CTG_Command[] cmds) => cmds.Select(Show).ToArray();
-    private static string[] Shown(ECommand id) => E(Om.GetOperate(id).CmdList.ListCommand.ToArray());
-    private static CTG_CommandList L(params CTG_Command[] cmds) { var l = new CTG_CommandList(); foreach (var c in cmds) l.Add(c); return l; }
+    private static string[] Shown(params CTG_Command[] cmds) => cmds.Select(Show).ToArray();
+    private static string[] Shown(ECommand id) => Shown(OperateManage.GetOperate(id).CmdList.ListCommand.ToArray());
+    private static CTG_CommandList ListOf(params CTG_Command[] cmds) { var l = new CTG_CommandList(); foreach (var c in cmds) l.Add(c); return l; }
     private static CTG_CommandList Copy(CTG_CommandList from) { var l = new CTG_CommandList(); l.Copy(from); return l; }
-    private static CTG_Command[] A => new[] { C(Cmd_SheathPV, 1), C(Cmd_WashPP, 1), C(Cmd_WashPP, 2) };
-    private static CTG_Command[] B => new[] { C(Cmd_BypassPV, 1), C(Cmd_BypassPV, 0) };
+    private static CTG_Command[] WashSteps => new[] { Instrument.Command(Cmd_SheathPV, 1), Instrument.Command(Cmd_WashPP, 1), Instrument.Command(Cmd_WashPP, 2) };
+    private static CTG_Command[] BypassSteps => new[] { Instrument.Command(Cmd_BypassPV, 1), Instrument.Command(Cmd_BypassPV, 0) };
 
     private static void With(Action body, params (ECommand id, CTG_Command[] cmds)[] operates)
     {
-        var saved = operates.Select(o => Copy(Om.GetOperate(o.id).CmdList)).ToList();
+        var saved = operates.Select(o => Copy(OperateManage.GetOperate(o.id).CmdList)).ToList();
         try
         {
-            foreach (var o in operates) Om.GetOperate(o.id).CmdList.Copy(L(o.cmds));
+            foreach (var o in operates) OperateManage.GetOperate(o.id).CmdList.Copy(ListOf(o.cmds));
             body();
         }
         finally
         {
-            for (int i = 0; i < operates.Length; i++) Om.GetOperate(operates[i].id).CmdList.Copy(saved[i]);
+            for (int i = 0; i < operates.Length; i++) OperateManage.GetOperate(operates[i].id).CmdList.Copy(saved[i]);
         }
     }
 
     // a waited command queued after everything else returns once all before it ran
-    private static void Drain(ICytometer cyt) => cyt.SendCommand(new CTG_Command(C(Cmd_SoftIsConnect)) { CmdWait = true });
-    private static void Poll(ICytometer cyt) => cyt.SendCommand(new CTG_Command(C(Cmd_Status)) { CmdWait = true });
+    private static void Drain(ICytometer cyt) => cyt.SendCommand(Instrument.Waited(Cmd_SoftIsConnect));
+    private static void Poll(ICytometer cyt) => cyt.SendCommand(Instrument.Waited(Cmd_Status));
 
-    private static List<string> Run(ICytometer cyt, Func<int> operation, out int result, Ear ear = null)
+    private static List<string> Run(ICytometer cyt, Func<int> operation, out int result, Notifications ear = null)
     {
         int r = 0;
-        if (ear != null) { ear.Heard.Clear(); cyt.Attach(ear); }
+        if (ear != null) { ear.Clear(); cyt.Attach(ear); }
         try
         {
             var got = Instrument.Sent(() => { r = operation(); Drain(cyt); });
@@ -65,7 +62,7 @@ public class FluidicsOperatesTests
         finally { if (ear != null) cyt.Detach(ear); }
     }
 
-    private static List<string> Run(ICytometer cyt, Func<int> operation, Ear ear = null)
+    private static List<string> Run(ICytometer cyt, Func<int> operation, Notifications ear = null)
     {
         var got = Run(cyt, operation, out int result, ear);
         Assert.Equal(0, result);
@@ -86,17 +83,7 @@ public class FluidicsOperatesTests
         return condition();
     }
 
-    private static void Is(ICytometer cyt, ECytometerStatus status) => Assert.Equal(status, cyt.CytometerStatus);
-
-    private sealed class Ear : IObserver
-    {
-        public readonly List<int> Heard = new List<int>();
-        public readonly List<string> Texts = new List<string>();
-        public void Update(ISubject subject, int message)
-        {
-            lock (Heard) { Heard.Add(message); Texts.Add(((ICytometer)subject).GetCommandFeedback()); }
-        }
-    }
+    private static void StatusIs(ICytometer cyt, ECytometerStatus status) => Assert.Equal(status, cyt.CytometerStatus);
 
     private const int StatusChange = (int)ECytometerMessage.Send_CytometerStatusChange, OperateEnd = 2410;
 
@@ -106,30 +93,30 @@ public class FluidicsOperatesTests
     public void PrimeSendsThePrimeOperateKeepsReadyAndTellsTheEnd()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() =>
         {
-            Assert.Equal(E(A), Run(cyt, cyt.Prime, ear));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Equal("Priming completed.", ear.Texts[ear.Heard.IndexOf(OperateEnd)]);
-            Assert.Contains(StatusChange, ear.Heard);
-        }, (Cmd_SoftPrime, A));
+            Assert.Equal(Shown(WashSteps), Run(cyt, cyt.Prime, ear));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Equal("Priming completed.", ear.Heard.First(h => h.code == OperateEnd).text);
+            Assert.Contains(StatusChange, ear.Codes);
+        }, (Cmd_SoftPrime, WashSteps));
     }
 
     [Fact]
     public void SelfCheckSendsItsOperateWithThePrimeWashDelays()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
-        CTG_Command[] check = { C(Cmd_WashPP, 1), C(Cmd_WashPP, 2) }, prime = { D(Cmd_WashPP, 700, 1), D(Cmd_WashPP, 700, 2) };
+        var ear = new Notifications();
+        CTG_Command[] check = { Instrument.Command(Cmd_WashPP, 1), Instrument.Command(Cmd_WashPP, 2) }, prime = { Delayed(Cmd_WashPP, 700, 1), Delayed(Cmd_WashPP, 700, 2) };
         With(() =>
         {
             var watch = Stopwatch.StartNew();
-            Assert.Equal(E(check), Run(cyt, cyt.DoFluidicModuleSelfChecking, ear));
+            Assert.Equal(Shown(check), Run(cyt, cyt.DoFluidicModuleSelfChecking, ear));
             Assert.True(watch.ElapsedMilliseconds >= 1300, "prime delays not used: " + watch.ElapsedMilliseconds);
-            Assert.All(Om.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand, c => Assert.Equal(0, c.CmdDelay));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Contains(OperateEnd, ear.Heard);
+            Assert.All(OperateManage.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand, c => Assert.Equal(0, c.CmdDelay));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Contains(OperateEnd, ear.Codes);
         }, (Cmd_FluidicModuleSelfChecking, check), (Cmd_SoftPrime, prime));
     }
 
@@ -143,50 +130,50 @@ public class FluidicsOperatesTests
             try
             {
                 cyt.CytometerDevice.ControlBoard.LaserDeploymentType = EnumLaser_DeploymentType.LDT_Dual;
-                Assert.Equal(E(B), Run(cyt, cyt.DoFluidicModuleSelfChecking));
-                Assert.Equal(E(B), Run(cyt, cyt.StandBy));
-                Is(cyt, ECytometerStatus.StandBy);
+                Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.DoFluidicModuleSelfChecking));
+                Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.StandBy));
+                StatusIs(cyt, ECytometerStatus.StandBy);
             }
             finally { cyt.CytometerDevice.ControlBoard.LaserDeploymentType = old; }
-        }, (Cmd_FluidicModuleSelfChecking, A), (Cmd_FluidicModuleSelfChecking_LX, B), (Cmd_SoftStandBy, A), (Cmd_SoftStandby_LX, B));
+        }, (Cmd_FluidicModuleSelfChecking, WashSteps), (Cmd_FluidicModuleSelfChecking_LX, BypassSteps), (Cmd_SoftStandBy, WashSteps), (Cmd_SoftStandby_LX, BypassSteps));
     }
 
     [Fact]
     public void CleanAndLoadSendTheirOperatesAndKeepTheStatus()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() =>
         {
-            Assert.Equal(E(A), Run(cyt, cyt.Clean));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Equal(E(B), Run(cyt, cyt.Load, ear));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Contains(OperateEnd, ear.Heard);
-        }, (Cmd_SoftClean, A), (Cmd_SoftLoad, B));
+            Assert.Equal(Shown(WashSteps), Run(cyt, cyt.Clean));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Load, ear));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Contains(OperateEnd, ear.Codes);
+        }, (Cmd_SoftClean, WashSteps), (Cmd_SoftLoad, BypassSteps));
     }
 
     [Fact]
     public void StandByGoesToStandByOrDeepCleanAndVirtualStandbySendsNothing()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() =>
         {
             try
             {
-                Assert.Equal(E(A), Run(cyt, cyt.StandBy));
-                Is(cyt, ECytometerStatus.StandBy);
+                Assert.Equal(Shown(WashSteps), Run(cyt, cyt.StandBy));
+                StatusIs(cyt, ECytometerStatus.StandBy);
                 cyt.DeepCleanFlag = true;
-                Assert.Equal(E(B), Run(cyt, () => cyt.StandBy(EnumSamplingMode.SemiAutomatic)));
-                Is(cyt, ECytometerStatus.DeepClean);
+                Assert.Equal(Shown(BypassSteps), Run(cyt, () => cyt.StandBy(EnumSamplingMode.SemiAutomatic)));
+                StatusIs(cyt, ECytometerStatus.DeepClean);
                 cyt.DeepCleanFlag = false;
                 Assert.Empty(Run(cyt, cyt.VirtualStandby, ear));
-                Is(cyt, ECytometerStatus.StandBy);
-                Assert.Contains(StatusChange, ear.Heard);
+                StatusIs(cyt, ECytometerStatus.StandBy);
+                Assert.Contains(StatusChange, ear.Codes);
             }
             finally { cyt.DeepCleanFlag = false; }
-        }, (Cmd_SoftStandBy, A), (Cmd_SoftStandBy_SAS, B));
+        }, (Cmd_SoftStandBy, WashSteps), (Cmd_SoftStandBy_SAS, BypassSteps));
     }
 
     [Fact]
@@ -195,52 +182,52 @@ public class FluidicsOperatesTests
         ICytometer cyt = Instrument.Ready();
         With(() =>
         {
-            Assert.Equal(E(A), Run(cyt, cyt.WashIn));
-            Is(cyt, ECytometerStatus.DeepClean);
-            Assert.Equal(E(B), Run(cyt, cyt.Prime));
-            Is(cyt, ECytometerStatus.StandBy);
-        }, (Cmd_SoftWashIn, A), (Cmd_SoftPrime, B));
+            Assert.Equal(Shown(WashSteps), Run(cyt, cyt.WashIn));
+            StatusIs(cyt, ECytometerStatus.DeepClean);
+            Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Prime));
+            StatusIs(cyt, ECytometerStatus.StandBy);
+        }, (Cmd_SoftWashIn, WashSteps), (Cmd_SoftPrime, BypassSteps));
     }
 
     [Fact]
     public void DailyCleanStartsAndStopsWithTheIndicatorAndReportsFailures()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() =>
         {
-            Assert.Equal(E(A).Concat(new[] { "112[1]" }), Run(cyt, cyt.StartDailyClean));
-            Is(cyt, ECytometerStatus.DailyClean);
-            Assert.Equal(E(B).Concat(new[] { "112[0]" }), Run(cyt, cyt.StopDailyClean, ear));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Contains(StatusChange, ear.Heard);
+            Assert.Equal(Shown(WashSteps).Concat(new[] { "112[1]" }), Run(cyt, cyt.StartDailyClean));
+            StatusIs(cyt, ECytometerStatus.DailyClean);
+            Assert.Equal(Shown(BypassSteps).Concat(new[] { "112[0]" }), Run(cyt, cyt.StopDailyClean, ear));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Contains(StatusChange, ear.Codes);
             try
             {
                 Instrument.StandIn.FailResult = 3;
                 Run(cyt, cyt.StartDailyClean, out int failed);
                 Assert.Equal(1, failed);
-                Is(cyt, ECytometerStatus.Ready);
+                StatusIs(cyt, ECytometerStatus.Ready);
                 Instrument.StandIn.FailResult = 5;
                 Run(cyt, cyt.StartDailyClean, out int disconnected);
                 Assert.Equal(2, disconnected);
             }
             finally { Instrument.StandIn.FailResult = 0; }
-        }, (Cmd_DailyCleanStart, A), (Cmd_DailyCleanStop, B));
+        }, (Cmd_DailyCleanStart, WashSteps), (Cmd_DailyCleanStop, BypassSteps));
     }
 
     [Fact]
     public void UserOperatesSendTheirOwnOperateOnly()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() =>
         {
             var operates = new Func<int>[] { cyt.Operate1, cyt.Operate2, cyt.Operate3, cyt.Operate4 };
             for (int i = 0; i < 4; i++) Assert.Equal(new[] { "111[" + (i + 1) + "]" }, Run(cyt, operates[i], ear));
-            Is(cyt, ECytometerStatus.Ready);
-            Assert.Empty(ear.Heard);
-        }, (Cmd_SoftOperate1, new[] { C(Cmd_Alarm, 1) }), (Cmd_SoftOperate2, new[] { C(Cmd_Alarm, 2) }),
-           (Cmd_SoftOperate3, new[] { C(Cmd_Alarm, 3) }), (Cmd_SoftOperate4, new[] { C(Cmd_Alarm, 4) }));
+            StatusIs(cyt, ECytometerStatus.Ready);
+            Assert.Empty(ear.Codes);
+        }, (Cmd_SoftOperate1, new[] { Instrument.Command(Cmd_Alarm, 1) }), (Cmd_SoftOperate2, new[] { Instrument.Command(Cmd_Alarm, 2) }),
+           (Cmd_SoftOperate3, new[] { Instrument.Command(Cmd_Alarm, 3) }), (Cmd_SoftOperate4, new[] { Instrument.Command(Cmd_Alarm, 4) }));
     }
 
     [Fact]
@@ -253,37 +240,37 @@ public class FluidicsOperatesTests
             Assert.Empty(Run(cyt, cyt.CleanSwab_Start));
             InMode(cyt, EnumSamplingMode.SemiAutomatic, () =>
             {
-                Assert.Equal(E(B), Run(cyt, cyt.Clean));
+                Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Clean));
                 Assert.Empty(Run(cyt, cyt.Load)); // the manager keeps no SoftLoad_SAS operate
                 Assert.Equal(new[] { "117[]" }, Run(cyt, cyt.ResetSampler));
-                Is(cyt, ECytometerStatus.Ready);
+                StatusIs(cyt, ECytometerStatus.Ready);
                 Run(cyt, cyt.StandBy);
                 Assert.Equal(new[] { "116[2]" }, Run(cyt, cyt.ResetSampler));
-                Is(cyt, ECytometerStatus.StandBy);
+                StatusIs(cyt, ECytometerStatus.StandBy);
             });
-        }, (Cmd_SoftClean, A), (Cmd_SoftClean_SAS, B), (Cmd_SoftLoad, A),
-           (Cmd_Reset_P0_SAS, new[] { C(Cmd_Sampler_Reset) }), (Cmd_Reset_P2_SAS, new[] { C(Cmd_Sampler_Status, 2) }));
+        }, (Cmd_SoftClean, WashSteps), (Cmd_SoftClean_SAS, BypassSteps), (Cmd_SoftLoad, WashSteps),
+           (Cmd_Reset_P0_SAS, new[] { Instrument.Command(Cmd_Sampler_Reset) }), (Cmd_Reset_P2_SAS, new[] { Instrument.Command(Cmd_Sampler_Status, 2) }));
     }
 
     [Fact]
     public void PlateLoaderModePicksTheFasOperatesSwabCleanAndPlateReset()
     {
         ICytometer cyt = Instrument.Ready();
-        var ear = new Ear();
+        var ear = new Notifications();
         With(() => InMode(cyt, EnumSamplingMode.SIPPER_CARRIER_TUBES, () =>
         {
-            Assert.Equal(E(B), Run(cyt, cyt.Clean, ear));
-            Assert.Contains((int)ECytometerMessage.Send_SampleCarrierOperateNotify, ear.Heard);
+            Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Clean, ear));
+            Assert.Contains((int)ECytometerMessage.Send_SampleCarrierOperateNotify, ear.Codes);
             Assert.Empty(Run(cyt, cyt.Load));
-            Assert.Equal(E(A), Run(cyt, cyt.CleanSwab_Start));
-            Assert.Equal(E(B), Run(cyt, cyt.CleanSwab_Stop));
-            Assert.Equal(E(A), Run(cyt, cyt.StartDailyClean));
-            Is(cyt, ECytometerStatus.DailyClean);
-            Assert.Equal(E(B), Run(cyt, cyt.StopDailyClean));
+            Assert.Equal(Shown(WashSteps), Run(cyt, cyt.CleanSwab_Start));
+            Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.CleanSwab_Stop));
+            Assert.Equal(Shown(WashSteps), Run(cyt, cyt.StartDailyClean));
+            StatusIs(cyt, ECytometerStatus.DailyClean);
+            Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.StopDailyClean));
             Assert.Equal(new[] { "319[]", "327[]" }, Run(cyt, cyt.ResetSampler));
-            Is(cyt, ECytometerStatus.Ready);
-        }), (Cmd_SoftClean, A), (Cmd_SoftClean_FAS, B), (Cmd_SoftLoad, A), (Cmd_Operate_CleanSwab_Start_FAS, A),
-            (Cmd_Operate_CleanSwab_Stop_FAS, B), (Cmd_DailyCleanStart_FAS, A), (Cmd_DailyCleanStop_FAS, B));
+            StatusIs(cyt, ECytometerStatus.Ready);
+        }), (Cmd_SoftClean, WashSteps), (Cmd_SoftClean_FAS, BypassSteps), (Cmd_SoftLoad, WashSteps), (Cmd_Operate_CleanSwab_Start_FAS, WashSteps),
+            (Cmd_Operate_CleanSwab_Stop_FAS, BypassSteps), (Cmd_DailyCleanStart_FAS, WashSteps), (Cmd_DailyCleanStop_FAS, BypassSteps));
     }
 
     // ---------------- G11 stored operates ----------------
@@ -300,20 +287,20 @@ public class FluidicsOperatesTests
     private static void Guarded(Action body)
     {
         Instrument.Cytometer.ToString();
-        List<CTG_Operate> list = Om.ListOperate;
+        List<CTG_Operate> list = OperateManage.ListOperate;
         var saved = list.Select(o => Copy(o.CmdList)).ToList();
-        CTG_OperateManagerVersion v = Om.Version;
+        CTG_OperateManagerVersion v = OperateManage.Version;
         var version = (v.OperateVersion, v.CommandVersion, v.CommandParameterVersion);
-        var flags = (Om.IsFluidicModuleSelfCheckingEnabled, Om.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, Om.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms);
+        var flags = (OperateManage.IsFluidicModuleSelfCheckingEnabled, OperateManage.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, OperateManage.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms);
         var files = new[] { "OperCmdList.ocl", "OperCmdList.tmp" }.ToDictionary(WorkFile, f => File.Exists(WorkFile(f)) ? File.ReadAllBytes(WorkFile(f)) : null);
         try { body(); }
         finally
         {
-            Om.UseTempCfgFile = false;
-            Om.ListOperate = list;
+            OperateManage.UseTempCfgFile = false;
+            OperateManage.ListOperate = list;
             for (int i = 0; i < list.Count; i++) list[i].CmdList.Copy(saved[i]);
-            (Om.Version.OperateVersion, Om.Version.CommandVersion, Om.Version.CommandParameterVersion) = version;
-            (Om.IsFluidicModuleSelfCheckingEnabled, Om.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, Om.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms) = flags;
+            (OperateManage.Version.OperateVersion, OperateManage.Version.CommandVersion, OperateManage.Version.CommandParameterVersion) = version;
+            (OperateManage.IsFluidicModuleSelfCheckingEnabled, OperateManage.FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, OperateManage.FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms) = flags;
             foreach (var f in files)
                 if (f.Value != null) File.WriteAllBytes(f.Key, f.Value);
                 else if (File.Exists(f.Key)) File.Delete(f.Key);
@@ -326,38 +313,38 @@ public class FluidicsOperatesTests
         Guarded(() =>
         {
             string file = WorkFile("OperCmdList.ocl");
-            var a = L(C(Cmd_SheathPV, 1), D(Cmd_WashPP, 250, 2));
-            Om.GetOperate(Cmd_SoftOperate1).CmdList.Copy(a);
-            Om.IsFluidicModuleSelfCheckingEnabled = true;
-            Om.Save();
+            var a = ListOf(Instrument.Command(Cmd_SheathPV, 1), Delayed(Cmd_WashPP, 250, 2));
+            OperateManage.GetOperate(Cmd_SoftOperate1).CmdList.Copy(a);
+            OperateManage.IsFluidicModuleSelfCheckingEnabled = true;
+            OperateManage.Save();
             using (var stream = File.OpenRead(file)) Assert.Equal(4, new BinaryFormatter().Deserialize(stream));
-            Om.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand.Clear();
-            Om.IsFluidicModuleSelfCheckingEnabled = false;
-            Om.Load();
+            OperateManage.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand.Clear();
+            OperateManage.IsFluidicModuleSelfCheckingEnabled = false;
+            OperateManage.Load();
             Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate1));
-            Assert.Equal(250, Om.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand[1].CmdDelay);
-            Assert.True(Om.IsFluidicModuleSelfCheckingEnabled);
+            Assert.Equal(250, OperateManage.GetOperate(Cmd_SoftOperate1).CmdList.ListCommand[1].CmdDelay);
+            Assert.True(OperateManage.IsFluidicModuleSelfCheckingEnabled);
 
             // older files: version 1 (ids by name, every other operate emptied) and version 3 (with a version record)
             var old = new CTG_Operate(Cmd_SoftOperate2, EnumOperateSampler.Common, EnumOperateLaser.Common, "Operate2", "") { CmdList = a };
             WriteFile(file, 1, new List<CTG_Operate> { old });
-            Om.Load();
+            OperateManage.Load();
             Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate2));
             Assert.Empty(Shown(Cmd_SoftOperate1));
             old.OperateID = Cmd_SoftOperate3;
             WriteFile(file, 3, new CTG_OperateManagerVersion { OperateVersion = 1, CommandVersion = 2, CommandParameterVersion = 15 }, new List<CTG_Operate> { old });
-            Om.Load();
+            OperateManage.Load();
             Assert.Equal(new[] { "105[1]", "108[2]" }, Shown(Cmd_SoftOperate3));
-            Assert.Equal("001.002.015", Om.Version.ToString());
+            Assert.Equal("001.002.015", OperateManage.Version.ToString());
 
             // a file of an unknown version
             WriteFile(file, 9);
-            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => Om.Load()).Message);
-            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => Om.Load(file)).Message);
+            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => OperateManage.Load()).Message);
+            Assert.Equal("Unreadable data version.", Assert.Throws<SerializationException>(() => OperateManage.Load(file)).Message);
 
             // no file: every operate gets its (empty) default list
             File.Delete(file);
-            Om.Load();
+            OperateManage.Load();
             Assert.Empty(Shown(Cmd_SoftOperate2));
         });
     }
@@ -367,11 +354,11 @@ public class FluidicsOperatesTests
     {
         Guarded(() =>
         {
-            var om = (CTG_OperateManage)Om;
+            var om = (CTG_OperateManage)OperateManage;
             string path = Path.Combine(Path.GetTempPath(), "FluidicsOperates-" + Guid.NewGuid() + ".ocl");
             try
             {
-                om.GetOperate(Cmd_SoftOperate4).CmdList.Copy(L(C(Cmd_Alarm, 4)));
+                om.GetOperate(Cmd_SoftOperate4).CmdList.Copy(ListOf(Instrument.Command(Cmd_Alarm, 4)));
                 om.Save(path);
                 om.GetOperate(Cmd_SoftOperate4).CmdList.ListCommand.Clear();
                 om.Load(path);
@@ -395,32 +382,32 @@ public class FluidicsOperatesTests
     {
         Guarded(() =>
         {
-            CTG_Command W(int direction, int delay) => D(Cmd_WashPP, delay, direction);
-            Om.GetOperate(Cmd_SoftPrime).CmdList.Copy(L(W(1, 100), W(2, 200)));
-            Om.GetOperate(Cmd_SoftWashIn).CmdList.Copy(L(C(Cmd_SheathPV, 1), W(1, 7)));
+            CTG_Command Wash(int direction, int delay) => Delayed(Cmd_WashPP, delay, direction);
+            OperateManage.GetOperate(Cmd_SoftPrime).CmdList.Copy(ListOf(Wash(1, 100), Wash(2, 200)));
+            OperateManage.GetOperate(Cmd_SoftWashIn).CmdList.Copy(ListOf(Instrument.Command(Cmd_SheathPV, 1), Wash(1, 7)));
             foreach (ECommand id in new[] { Cmd_FluidicModuleSelfChecking, Cmd_FluidicModuleSelfChecking_LX })
-                Om.GetOperate(id).CmdList.Copy(L(W(1, 1), W(2, 2), W(1, 3), W(2, 4), W(1, 0), W(2, 0)));
-            List<CTG_Command> check = Om.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand;
-            List<CTG_Command> prime = Om.GetOperate(Cmd_SoftPrime).CmdList.ListCommand;
+                OperateManage.GetOperate(id).CmdList.Copy(ListOf(Wash(1, 1), Wash(2, 2), Wash(1, 3), Wash(2, 4), Wash(1, 0), Wash(2, 0)));
+            List<CTG_Command> check = OperateManage.GetOperate(Cmd_FluidicModuleSelfChecking).CmdList.ListCommand;
+            List<CTG_Command> prime = OperateManage.GetOperate(Cmd_SoftPrime).CmdList.ListCommand;
 
-            Om.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters();
+            OperateManage.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters();
             Assert.Equal(new[] { 1, 2, 3, 4, 100, 200 }, check.Select(c => c.CmdDelay));
-            Assert.Equal(new[] { 1, 2, 3, 4, 100, 200 }, Om.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand.Select(c => c.CmdDelay));
+            Assert.Equal(new[] { 1, 2, 3, 4, 100, 200 }, OperateManage.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand.Select(c => c.CmdDelay));
             check[4].CmdDelay = 300;
-            Om.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters(Cmd_FluidicModuleSelfChecking);
+            OperateManage.UpdatePrimeParametersAndFluidicModuleSelfCheckingParameters(Cmd_FluidicModuleSelfChecking);
             Assert.Equal(new[] { 300, 200 }, prime.Select(c => c.CmdDelay));
-            Assert.Equal(300, Om.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand[4].CmdDelay);
+            Assert.Equal(300, OperateManage.GetOperate(Cmd_FluidicModuleSelfChecking_LX).CmdList.ListCommand[4].CmdDelay);
 
-            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromFluidicModuleSelfChecking(Om, out var t1, out var t2, out var t3));
+            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromFluidicModuleSelfChecking(OperateManage, out var t1, out var t2, out var t3));
             Assert.Same(check[0], t1);
             Assert.Same(check[2], t2);
             Assert.Same(check[3], t3);
-            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(Om, out var run, out var back, out var deep));
+            Assert.True(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(OperateManage, out var run, out var back, out var deep));
             Assert.Same(prime[0], run);
             Assert.Same(prime[1], back);
             Assert.Equal(7, deep.CmdDelay);
-            Om.GetOperate(Cmd_SoftWashIn).CmdList.ListCommand.Clear();
-            Assert.False(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(Om, out run, out back, out deep));
+            OperateManage.GetOperate(Cmd_SoftWashIn).CmdList.ListCommand.Clear();
+            Assert.False(CTG_CommandList_Utilities.GetWashPPCmdsFromPrimeAndDeepClean(OperateManage, out run, out back, out deep));
             Assert.Null(deep);
         });
     }
@@ -451,7 +438,7 @@ public class FluidicsOperatesTests
                 Assert.True(Until(() => calls > 0, 4000), "idle");
             });
             Assert.DoesNotContain(sent, c => c.Id != (int)Cmd_SoftIsConnect); // the library sends no standby itself
-            Is(cyt, ECytometerStatus.Ready);
+            StatusIs(cyt, ECytometerStatus.Ready);
 
             cyt.IdleTimeOut = 600;
             Run(cyt, cyt.Clean);
@@ -470,7 +457,7 @@ public class FluidicsOperatesTests
             Thread.Sleep(1000);
             Assert.Equal(0, calls);
             Assert.True(Until(() => calls > 0, 4000), "waste in daily clean");
-            Is(cyt, ECytometerStatus.DailyClean);
+            StatusIs(cyt, ECytometerStatus.DailyClean);
         }
         finally
         {

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelriZa.Command;
 using BelriZa.Example;
+using CMN_Patterns.Observer;
 using CytCtrl_StandIn;
 using Xunit;
 
@@ -53,5 +55,51 @@ namespace BelriZa.Tests
             action();
             return StandIn.GetReceivedCommands().ToList();
         }
+
+        /// <summary>A command by id with these parameters.</summary>
+        public static CTG_Command Command(ECommand id, params int[] parameters)
+        {
+            CTG_Command command = CTG_Command_Factory.CreateCommand(id);
+            command.ListPara.AddRange(parameters);
+            return command;
+        }
+
+        /// <summary>A command by id with these parameters that its sender waits for.</summary>
+        public static CTG_Command Waited(ECommand id, params int[] parameters)
+        {
+            CTG_Command command = Command(id, parameters);
+            command.CmdWait = true;
+            return command;
+        }
+
+        /// <summary>Sends a waited command through the instrument and checks it succeeded.</summary>
+        public static CTG_Command SendWaited(ECommand id, params int[] parameters)
+        {
+            CTG_Command command = Waited(id, parameters);
+            Cytometer.SendCommand(command);
+            Assert.True(command.IsSuccess(), id + " failed: " + command.CmdResult);
+            return command;
+        }
+    }
+
+    /// <summary>Records what the instrument notifies, with the feedback text at that moment.</summary>
+    internal sealed class Notifications : IObserver
+    {
+        private readonly List<(int code, string text)> m_heard = new List<(int, string)>();
+
+        public void Update(ISubject subject, int message)
+        {
+            lock (m_heard) m_heard.Add((message, ((ICytometer)subject).GetCommandFeedback()));
+        }
+
+        /// <summary>What was heard so far, in order.</summary>
+        public (int code, string text)[] Heard { get { lock (m_heard) return m_heard.ToArray(); } }
+
+        public int[] Codes { get { lock (m_heard) return m_heard.Select(h => h.code).ToArray(); } }
+
+        public void Clear() { lock (m_heard) m_heard.Clear(); }
+
+        /// <summary>What was heard so far; forgotten in the same step.</summary>
+        public (int code, string text)[] Take() { lock (m_heard) { var taken = m_heard.ToArray(); m_heard.Clear(); return taken; } }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using BelriZa.Command;
-using CMN_Patterns.Observer;
 using CTG_Cytometer_RDC;
 using CTG_Cytometer_RDC.HardWare;
 using CytCtrl_StandIn;
@@ -24,7 +23,7 @@ namespace BelriZa.Tests
         {
             Guarded((cyt, l1) =>
             {
-                Send(cyt, ECommand.Cmd_Laser_Output, 1, 0, 3, 90);
+                Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 0, 3, 90);
                 int p = 0, h = 0, lo = 0;
                 bool ok = false;
                 var sent = Instrument.Sent(() => ok = cyt.ReadLaserPower(EnumLaser_ID.EnumLaser_ID_1, out p, out h, out lo, 0));
@@ -51,7 +50,7 @@ namespace BelriZa.Tests
                 CTG_Laser l2 = Laser(cyt, 2);
                 l2.PD = EnumPD_ID.EnumPD_ID_1;
                 l2.SerialNo = 1;
-                Send(cyt, ECommand.Cmd_Laser_Output, 1, 1, 5, 100);
+                Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 1, 5, 100);
                 bool disc = true;
                 var sent = Instrument.Sent(() => Assert.True(cyt.BeginReadLaserPower(EnumLaser_ID.EnumLaser_ID_2, ref disc)));
                 Assert.False(disc);
@@ -65,7 +64,7 @@ namespace BelriZa.Tests
                 sent = Instrument.Sent(() => Assert.True(cyt.EndReadLaserPower(EnumLaser_ID.EnumLaser_ID_2, ref disc)));
                 Assert.Equal("149[1,0," + l1.HighValue + "," + l1.LowValue + "]", sent[0].ToString());
                 Assert.Contains(sent, c => c.Id == BlueSw && c.Params[0] == 1);
-                Send(cyt, ECommand.Cmd_Laser_Output, 1, 1, 0, 0);
+                Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 1, 0, 0);
             });
         }
 
@@ -84,7 +83,7 @@ namespace BelriZa.Tests
                 // A GCOM laser is switched on alone, answers low, high, power and stays on unless closed.
                 l1.LaserType = EnumLaserType.GCOM;
                 Instrument.StandIn.LaserInputGcomOrder = true;
-                Send(cyt, ECommand.Cmd_Laser_Output, 1, 0, 7, 60);
+                Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 0, 7, 60);
                 Assert.Equal(new[] { "102[1]" }, Instrument.Sent(() => Assert.True(cyt.BeginReadLaserPower(EnumLaser_ID.EnumLaser_ID_1, ref disc))).Select(c => c.ToString()));
                 Assert.True(cyt.ReadLaserPowerDirect(EnumLaser_ID.EnumLaser_ID_1, out p, out h, out lo, ref disc));
                 Assert.Equal((60, 7, 60), (p, h, lo));
@@ -121,7 +120,7 @@ namespace BelriZa.Tests
                 foreach (float target in new[] { start - 3f, start + 3f })
                 {
                     l1.LowValue = start;
-                    Send(cyt, ECommand.Cmd_Laser_Output, 1, 0, l1.HighValue, start);
+                    Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 0, l1.HighValue, start);
                     sent = Instrument.Sent(() => Assert.Equal((float)start, cyt.AdaptLaserPower(l1, target)));
                     Assert.Contains(sent, c => c.Id == Output && c.Params[3] == (target < start ? start - 16 : start + 16));
                     Assert.Equal(start, l1.LowValue);
@@ -181,7 +180,7 @@ namespace BelriZa.Tests
                     Assert.Equal(new[] { "364[1,0]" }, Instrument.Sent(() => Assert.True(cyt.ReadLaserPDGain(l1, out int gain))).Select(c => c.ToString()));
                     Assert.True(cyt.ReadLaserPDGain(l1, out int after));
                     Assert.Equal(7, after);
-                    Send(cyt, ECommand.Cmd_Laser_Output, 1, 0, 0, 250);
+                    Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, 0, 0, 250);
                     Assert.True(cyt.ReadLaserTemperature(l1, out int t));
                     Assert.Equal(27, t);   // the stand-in warms 1 degree per 100 of output
                     Instrument.StandIn.FailResult = 1;
@@ -337,10 +336,15 @@ namespace BelriZa.Tests
                 {
                     lasers[i].SerialNo = i;          // tell the lasers apart by board and serial
                     lasers[i].RatedPower = 100f;     // below 80 % warns, below 50 % is an error
-                    Send(cyt, ECommand.Cmd_Laser_Output, 1, i, 0, 128);
+                    Instrument.SendWaited(ECommand.Cmd_Laser_Output, 1, i, 0, 128);
                 }
-                var seen = new Recorder();
+                var seen = new Notifications();
                 cyt.Attach(seen);
+                // code and first six characters of the 2405 and 2408 texts heard since the last call, those starting 0000
+                string[] Take() => seen.Take().Where(h => h.code == 2405 || h.code == 2408)
+                    .Select(h => (h.code, text: h.text ?? ""))
+                    .Select(h => h.code + " " + (h.text.Length >= 6 ? h.text.Substring(0, 6) : h.text))
+                    .Where(s => s.Contains(" 0000")).ToArray();
                 bool flag = cyt.CheckLaserPowerFlag;
                 try
                 {
@@ -355,12 +359,12 @@ namespace BelriZa.Tests
                     Read(1, 0.5);                    // 64 of 100: warning
                     Read(4, 0.2);                    // not among the first three: nothing
                     Read(2, 0.2);                    // 26 of 100: error
-                    Assert.Equal(new[] { "2408 00002 ", "2405 00005 " }, seen.Take());
+                    Assert.Equal(new[] { "2408 00002 ", "2405 00005 " }, Take());
                     Assert.Equal(64, lasers[0].Power);
                     Read(2, 0.2);                    // unchanged: nothing
                     cyt.CheckLaserPowerFlag = false;
                     Read(3, 0.2);
-                    Assert.Empty(seen.Take());
+                    Assert.Empty(Take());
                 }
                 finally
                 {
@@ -371,30 +375,8 @@ namespace BelriZa.Tests
             });
         }
 
-        private sealed class Recorder : IObserver
-        {
-            private readonly List<string> m_seen = new List<string>();
-            public void Update(ISubject subject, int message)
-            {
-                string text = ((ICytometer)subject).GetCommandFeedback() ?? "";
-                if (message == 2405 || message == 2408)
-                    lock (m_seen) m_seen.Add(message + " " + (text.Length >= 6 ? text.Substring(0, 6) : text));
-            }
-            public void Clear() { lock (m_seen) m_seen.Clear(); }
-            public string[] Take() { lock (m_seen) { var r = m_seen.Where(s => s.Contains(" 0000")).ToArray(); m_seen.Clear(); return r; } }
-        }
-
         // ---- helpers ----
         private static CTG_Laser Laser(ICytometer cyt, int n) => cyt.CytometerDevice.ControlBoard.FindLaser((EnumLaser_ID)(n - 1));
-
-        private static void Send(ICytometer cyt, ECommand id, params int[] para)
-        {
-            CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
-            cmd.ListPara.AddRange(para);
-            cmd.CmdWait = true;
-            cyt.SendCommand(cmd);
-            Assert.True(cmd.IsSuccess(), id + " failed");
-        }
 
         /// <summary>
         /// Runs the body on the Ready instrument, then puts back every laser property of the shared
@@ -414,9 +396,9 @@ namespace BelriZa.Tests
                 for (int i = 0; i < lasers.Count; i++)
                     for (int j = 0; j < props.Length; j++) props[j].SetValue(lasers[i], saved[i][j]);
                 foreach (CTG_Laser l in lasers.Where(l => l.Use).Reverse())
-                    Send(cyt, ECommand.Cmd_Laser_Output, l.BoardNo, l.SerialNo, l.HighValue, l.LowValue);
+                    Instrument.SendWaited(ECommand.Cmd_Laser_Output, l.BoardNo, l.SerialNo, l.HighValue, l.LowValue);
                 foreach (int sw in new[] { RedSw, BlueSw, VioletSw, UVSw })
-                    Send(cyt, (ECommand)sw, 1);
+                    Instrument.SendWaited((ECommand)sw, 1);
             }
         }
     }

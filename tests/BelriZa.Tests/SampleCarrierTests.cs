@@ -6,12 +6,11 @@ using System.IO;
 using System.Linq;
 using BelriZa.Command;
 using BelriZa.HardWare;
-using CMN_Patterns.Observer;
 using CTG_Cytometer_RDC;
 using CTG_Cytometer_RDC.HardWare;
 using CytCtrl_StandIn;
 using Xunit;
-using M = CTG_Cytometer_RDC.EnumSamplingMode;
+using Mode = CTG_Cytometer_RDC.EnumSamplingMode;
 
 namespace BelriZa.Tests;
 
@@ -30,27 +29,27 @@ public class SampleCarrierTests
         ICytometer c = rig.Cyt;
         var handled = new List<EnumSamplerMode>();
         c.DeviceSamplerModeChangedHandle = m => handled.Add(m);
-        rig.Hardware = M.SemiAutomatic;
-        c.UsedSamplingMode = M.Manual;
-        lock (rig.Seen) rig.Seen.Clear();
+        rig.Hardware = Mode.SemiAutomatic;
+        c.UsedSamplingMode = Mode.Manual;
+        rig.Seen.Clear();
         // Manual -> semi-automatic on a semi-automatic sampler: motor lock [1]; the device type 4 already fits.
-        Assert.Equal("122[1] 332[] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = M.SemiAutomatic)));
+        Assert.Equal("122[1] 332[] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = Mode.SemiAutomatic)));
         Assert.Equal(1, rig.Count(2412));
         // The same mode again: sent again, not notified again.
-        Assert.Equal("122[1] 332[] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = M.SemiAutomatic)));
+        Assert.Equal("122[1] 332[] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = Mode.SemiAutomatic)));
         Assert.Equal(1, rig.Count(2412));
         Assert.Equal(" False SemiAutomatic SemiAutomatic", $"{Join(handled)} {c.IsAutoSampleMode} {c.HardwareSamplingMode} {c.GetSamplingModeUsing()}");
 
         // Plate loader with a well-plate carrier: type 1 is set; the type in use stays 4 until a restart,
         // so the handler hears of the mismatch.
-        Ok(c.LoadCustomerPlateConfig);
-        rig.Hardware = M.SIPPER_CARRIER_TUBES;
-        Assert.Equal("332[] 331[1] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = M.SIPPER_CARRIER_TUBES)));
+        Succeeds(c.LoadCustomerPlateConfig);
+        rig.Hardware = Mode.SIPPER_CARRIER_TUBES;
+        Assert.Equal("332[] 331[1] 349[]", Text(Instrument.Sent(() => c.UsedSamplingMode = Mode.SIPPER_CARRIER_TUBES)));
         Assert.Equal("Semi_Automatic True True", $"{Join(handled)} {c.IsAutoSampleMode} {c.IsRestartRequired}");
 
         // Universal loader: no device command; the sampler slot shows the carousel; the mode in use is the one set.
-        rig.Hardware = M.Automatic;
-        Assert.Empty(Instrument.Sent(() => c.UsedSamplingMode = M.SipperTube_15));
+        rig.Hardware = Mode.Automatic;
+        Assert.Empty(Instrument.Sent(() => c.UsedSamplingMode = Mode.SipperTube_15));
         Assert.Equal("Status_Sampler_UniversalLoader_Carousel SipperTube_15 True", $"{c.ListStatus[24]} {c.GetSamplingModeUsing()} {c.IsAutoSampleMode}");
     }
 
@@ -63,27 +62,27 @@ public class SampleCarrierTests
         rig.DeleteCarrierFiles();
         rig.Board.ListSampleCarrierSamplerSetting.ForEach(s => s.Use = false);
         // No system plate in use: the first three are switched on and the device configuration is saved.
-        Ok(c.VersionCompatibility);
+        Succeeds(c.VersionCompatibility);
         Assert.Equal("True,True,True,False", Join(Reloaded().ControlBoard.ListSampleCarrierSamplerSetting.Select(s => s.Use)));
         // Missing file: the customer list is copied from the system settings in use, and saved.
-        Ok(c.LoadCustomerPlateConfig);
+        Succeeds(c.LoadCustomerPlateConfig);
         Assert.Equal("1_5_ML_TUBE,2_ML_TUBE,96_WELL_PLATE", Join(c.CustomerSampleCarrierSetting.Select(s => s.SampleCarrierType)));
         Assert.True(File.Exists(Rig.CarrierFile("SampleCarrier.crc")) && File.Exists(Rig.CarrierFile("SampleCarrier.bak")));
 
         // A customer calibration is read back, and goes to the system copy on request.
         c.CustomerSampleCarrierSetting[2].TopLeft.X = 1234;
-        Ok(c.SaveCustomerPlateConfig);
-        Ok(c.LoadCustomerPlateConfig);
+        Succeeds(c.SaveCustomerPlateConfig);
+        Succeeds(c.LoadCustomerPlateConfig);
         Assert.Equal(1234, c.CustomerSampleCarrierSetting[2].TopLeft.X);
         Assert.Equal(0, rig.Board.FindSampleCarrierSamplerSetting(Plate96).TopLeft.X);
-        Ok(c.SaveSystemPlateConfig);
+        Succeeds(c.SaveSystemPlateConfig);
         Assert.Equal(1234, Reloaded().ControlBoard.FindSampleCarrierSamplerSetting(Plate96).TopLeft.X);
 
         // A bad CRC rebuilds the customer list from the system settings.
         c.CustomerSampleCarrierSetting[2].TopLeft.X = 777;
-        Ok(c.SaveCustomerPlateConfig);
+        Succeeds(c.SaveCustomerPlateConfig);
         File.WriteAllText(Rig.CarrierFile("SampleCarrier.crc"), "0");
-        Ok(c.LoadCustomerPlateConfig);
+        Succeeds(c.LoadCustomerPlateConfig);
         Assert.Equal(1234, c.CustomerSampleCarrierSetting[2].TopLeft.X);
 
         // Another version with a good CRC cannot be read.
@@ -103,17 +102,17 @@ public class SampleCarrierTests
         rig.DeleteCarrierFiles();
         List<CTG_UniversalLoaderSetting> system = c.CytometerDevice.UniversalLoader.SettingList;
         system.ForEach(s => s.Use = false);
-        Ok(c.RepairUniLoaderSystemConfig);
+        Succeeds(c.RepairUniLoaderSystemConfig);
         Assert.Equal("True,True,True,True,False", Join(system.Select(s => s.Use)));
-        Ok(c.LoadUniLoaderCustomerConfig);
+        Succeeds(c.LoadUniLoaderCustomerConfig);
         Assert.Equal("UNIVERSALLOADERCAROUSEL,1_5_ML_TUBE,2_ML_TUBE,96_WELL_PLATE", Join(c.UniLoaderCustomerSettingList.Select(s => s.SampleCarrierType)));
         Assert.True(File.Exists(Rig.CarrierFile("UniversalLoader.crc")) && File.Exists(Rig.CarrierFile("UniversalLoader.bak")));
 
         var plate = LoaderPlate(c);
         plate.Center = new Point(100, 5000);
         plate.TopLeft.X = 300;
-        Ok(c.SaveUniLoaderCustomerConfig);
-        Ok(c.LoadUniLoaderCustomerConfig);
+        Succeeds(c.SaveUniLoaderCustomerConfig);
+        Succeeds(c.LoadUniLoaderCustomerConfig);
         Assert.Equal(300, LoaderPlate(c).TopLeft.X);
 
         // To the system: nothing asked -> nothing done; the hub centre only; then the whole calibration.
@@ -128,9 +127,9 @@ public class SampleCarrierTests
 
         // A bad CRC: rebuilt from the system.
         LoaderPlate(c).TopLeft.X = 777;
-        Ok(c.SaveUniLoaderCustomerConfig);
+        Succeeds(c.SaveUniLoaderCustomerConfig);
         File.WriteAllText(Rig.CarrierFile("UniversalLoader.crc"), "0");
-        Ok(c.LoadUniLoaderCustomerConfig);
+        Succeeds(c.LoadUniLoaderCustomerConfig);
         Assert.Equal(300, LoaderPlate(c).TopLeft.X);
 
         // No carousel in the customer list.
@@ -145,13 +144,13 @@ public class SampleCarrierTests
         using var rig = new Rig();
         ICytometer c = rig.Cyt;
         rig.LoadCarriers();
-        rig.Hardware = M.Manual;
+        rig.Hardware = Mode.Manual;
         Assert.Equal("False False True", $"{c.SetSampleCarrier(Plate96)} {c.IsSupportByCytometer(Plate96)} {c.IsMatchLoader(Plate96)}");
-        rig.Hardware = M.SIPPER_CARRIER_TUBES;
+        rig.Hardware = Mode.SIPPER_CARRIER_TUBES;
         Assert.Equal("True True CTG_WellPlate 2_ML_TUBE", $"{c.IsSupportByCytometer(Tube2)} {c.SetSampleCarrier(Tube2)} {Carrier(c)}");
         // A carrier not in use on this instrument (a harmless mistake): refused, the carrier stays.
         Assert.Equal("False False False CTG_WellPlate 2_ML_TUBE", $"{c.IsSupportByCytometer(Plate384)} {c.SetSampleCarrier(Plate384)} {c.SetSampleCarrier(Carousel)} {Carrier(c)}");
-        rig.Hardware = M.Automatic;
+        rig.Hardware = Mode.Automatic;
         Assert.Equal("True CTG_UniversalLoader_Carousel UNIVERSALLOADERCAROUSEL", $"{c.SetSampleCarrier(Carousel)} {Carrier(c)}");
         Assert.Equal("True CTG_UniversalLoader_Plate 96_WELL_PLATE", $"{c.SetSampleCarrier(Plate96)} {Carrier(c)}");
 
@@ -185,11 +184,11 @@ public class SampleCarrierTests
         ICytometer c = rig.Cyt;
         rig.LoadCarriers();
         CTG_SampleCarrierSetting setting = c.CustomerSampleCarrierSetting[2];
-        setting.TopLeft = W(1000, 2000, 5000); setting.TopRight = W(12000, 2000, 5000);
-        setting.BottomLeft = W(1000, 9000, 5000); setting.BottomRight = W(12000, 9000, 5000);
+        setting.TopLeft = Well(1000, 2000, 5000); setting.TopRight = Well(12000, 2000, 5000);
+        setting.BottomLeft = Well(1000, 9000, 5000); setting.BottomRight = Well(12000, 9000, 5000);
         setting.MixingPosition_Offset = 800; setting.SamplingPositionShift = 100;
-        Ok(c.SaveCustomerPlateConfig);
-        rig.Hardware = M.SIPPER_CARRIER_TUBES;
+        Succeeds(c.SaveCustomerPlateConfig);
+        rig.Hardware = Mode.SIPPER_CARRIER_TUBES;
         Assert.True(c.SetSampleCarrier(Plate96));
         ISampleCarrierOperate p = c.CurrentSampleCarrier;
 
@@ -211,8 +210,8 @@ public class SampleCarrierTests
         Assert.Equal("304[] | 304[] 300[0] 305[]", rig.Runs(p.Eject, p.Load));
         Assert.Equal(EnumGateStatus.LOAD, p.GateStatus);
 
-        rig.Operate(ECommand.Cmd_SoftBoost_FAS, Cmd(ECommand.Cmd_SheathVM, 1));
-        rig.Operate(ECommand.Cmd_SoftClean_FAS, Cmd(ECommand.Cmd_SamplePP, 1), Cmd(ECommand.Cmd_SamplePP, 2));
+        rig.Operate(ECommand.Cmd_SoftBoost_FAS, Instrument.Command(ECommand.Cmd_SheathVM, 1));
+        rig.Operate(ECommand.Cmd_SoftClean_FAS, Instrument.Command(ECommand.Cmd_SamplePP, 1), Instrument.Command(ECommand.Cmd_SamplePP, 2));
         Assert.Equal("304[] 124[1] | 304[] 103[1] 103[2]", rig.Runs(p.Boost, () => p.Clean(30)));
         Assert.Equal("0,30", Join(rig.Last.ListCommand.Select(cmd => cmd.CmdDelay)));
 
@@ -247,7 +246,7 @@ public class SampleCarrierTests
         Assert.Equal("394[] 394[] 407[-100] 408[] 411[800] 412[] 392[]", rig.Run(p.ReadUniversalLoaderBayStatus));
         Assert.Equal(EUniversalLoaderBayStatus.Plate, Status.BayStatus);
         // Clean: the stored operate without its lifter steps, the clean time on SamplePP[2].
-        rig.Operate(ECommand.Cmd_SoftClean_Automation, Cmd(ECommand.Cmd_Automation_ResetE), Cmd(ECommand.Cmd_SamplePP, 2), Cmd(ECommand.Cmd_Automation_MoveStatusE));
+        rig.Operate(ECommand.Cmd_SoftClean_Automation, Instrument.Command(ECommand.Cmd_Automation_ResetE), Instrument.Command(ECommand.Cmd_SamplePP, 2), Instrument.Command(ECommand.Cmd_Automation_MoveStatusE));
         Assert.Equal("394[] 103[2]", rig.Run(() => p.Clean(20)));
         Assert.Equal(20, rig.Last.ListCommand.Single().CmdDelay);
     }
@@ -279,8 +278,8 @@ public class SampleCarrierTests
         Assert.Equal("394[]", rig.Run(p.GetAutoLoaderAxisStatus));
         Assert.Equal(new CTG_AutoLoaderAxisStatus(500, 1800, 650, 300), Status.AutoloaderAxisStatus);
         Assert.Equal("386[] | 426[2] | 467[] | 394[] 424[]", rig.Runs(p.SelfInspection, () => p.SetUserMode(2), p.RelaxMotor, p.ReadSwabPhotoStatus));
-        rig.Operate(ECommand.Cmd_Automation_TurnOnWastePump, Cmd(ECommand.Cmd_SamplePP, 3));
-        rig.Operate(ECommand.Cmd_Automation_CleanInProcess_BeforeResetLifter, Cmd(ECommand.Cmd_SamplePP, 4));
+        rig.Operate(ECommand.Cmd_Automation_TurnOnWastePump, Instrument.Command(ECommand.Cmd_SamplePP, 3));
+        rig.Operate(ECommand.Cmd_Automation_CleanInProcess_BeforeResetLifter, Instrument.Command(ECommand.Cmd_SamplePP, 4));
         Assert.Equal("394[] 103[3] | 394[] | 394[] 103[4]", rig.Runs(() => p.OperateWastePump(true), () => p.OperateWastePump(false), p.Clean_BeforeResetLifter));
 
         Assert.Equal(EnumGateStatus.LOAD, p.GateStatus);
@@ -311,7 +310,7 @@ public class SampleCarrierTests
 
     private delegate bool Saving(out string errorMsg);
 
-    private static void Ok(Saving call)
+    private static void Succeeds(Saving call)
     {
         Assert.True(call(out string err), err);
     }
@@ -322,14 +321,7 @@ public class SampleCarrierTests
 
     private static string Join<TValue>(IEnumerable<TValue> values) => string.Join(",", values).Replace("ENUM_SampleCarrierType_", "");
 
-    private static CTG_WellSetting W(int x, int y, int z) => new CTG_WellSetting { X = x, Y = y, SamplingPosition_Z = z };
-
-    private static CTG_Command Cmd(ECommand id, params int[] parameters)
-    {
-        CTG_Command cmd = CTG_Command_Factory.CreateCommand(id);
-        cmd.ListPara.AddRange(parameters);
-        return cmd;
-    }
+    private static CTG_WellSetting Well(int x, int y, int z) => new CTG_WellSetting { X = x, Y = y, SamplingPosition_Z = z };
 
     /// <summary>Class and carrier type of the current carrier (the classes are internal).</summary>
     private static string Carrier(ICytometer c)
@@ -347,11 +339,11 @@ public class SampleCarrierTests
     }
 
     /// <summary>The shared instrument with carrier handlers and an observer; Dispose restores all the tests change.</summary>
-    private sealed class Rig : IDisposable, IObserver
+    private sealed class Rig : IDisposable
     {
         public readonly ICytometer Cyt = Instrument.Ready();
         public readonly CytCtrlStandIn StandIn = Instrument.StandIn;
-        public readonly List<int> Seen = new List<int>();
+        public readonly Notifications Seen = new Notifications();
         public readonly List<ErrorType> Errors = new List<ErrorType>();
         public CTG_CommandList Last;
         private readonly BlockingCollection<CTG_CommandList> m_done = new BlockingCollection<CTG_CommandList>();
@@ -359,7 +351,7 @@ public class SampleCarrierTests
 
         public CTG_ControlBoard Board => Cyt.CytometerDevice.ControlBoard;
 
-        public M Hardware { set => Board.Sampler.SamplingMode = value; }
+        public Mode Hardware { set => Board.Sampler.SamplingMode = value; }
 
         public static string CarrierFile(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleCarrier", name);
 
@@ -382,7 +374,7 @@ public class SampleCarrierTests
             m_undo.Add(() =>
             {
                 s.FailResult = 0; s.TubeSeized = false; s.CapStatus = cap; s.MotionMs = motion; s.BayMode = bay; s.SamplerType = type;
-                c.Detach(this);
+                c.Detach(Seen);
                 c.CheckStatusFrequency = frequency;
                 c.SampleCarrierOperateFinished = finished; c.SampleCarrierOperateError = error; c.DeviceSamplerModeChangedHandle = changed;
                 Board.Sampler.SamplingMode = hw;
@@ -400,18 +392,10 @@ public class SampleCarrierTests
             s.SamplerType = 4;
             c.SampleCarrierOperateFinished = list => m_done.Add(list);
             c.SampleCarrierOperateError = (list, kind) => { lock (Errors) Errors.Add(kind); };
-            c.Attach(this);
+            c.Attach(Seen);
         }
 
-        public void Update(ISubject subject, int message)
-        {
-            lock (Seen) Seen.Add(message);
-        }
-
-        public int Count(int message)
-        {
-            lock (Seen) return Seen.Count(m => m == message);
-        }
+        public int Count(int message) => Seen.Codes.Count(m => m == message);
 
         public void DeleteCarrierFiles()
         {
@@ -423,8 +407,8 @@ public class SampleCarrierTests
         public void LoadCarriers()
         {
             DeleteCarrierFiles();
-            Ok(Cyt.LoadCustomerPlateConfig);
-            Ok(Cyt.LoadUniLoaderCustomerConfig);
+            Succeeds(Cyt.LoadCustomerPlateConfig);
+            Succeeds(Cyt.LoadUniLoaderCustomerConfig);
         }
 
         /// <summary>Gives a stored operate these commands for the test.</summary>
@@ -447,9 +431,9 @@ public class SampleCarrierTests
             carousel.Sampling_ProbeFallStep = 700; carousel.Sampling_TubeLiftingStep = 300; carousel.ReadBarcode_TubeLiftingStep = 200;
             var plate = LoaderPlate(Cyt);
             plate.Center = new Point(100, 5000);
-            plate.TopLeft = W(300, 1000, 600); plate.TopRight = W(700, 1000, 600); plate.BottomLeft = W(300, 3000, 900); plate.BottomRight = W(700, 3000, 900);
-            Ok(Cyt.SaveUniLoaderCustomerConfig);
-            Board.Sampler.SamplingMode = M.Automatic;
+            plate.TopLeft = Well(300, 1000, 600); plate.TopRight = Well(700, 1000, 600); plate.BottomLeft = Well(300, 3000, 900); plate.BottomRight = Well(700, 3000, 900);
+            Succeeds(Cyt.SaveUniLoaderCustomerConfig);
+            Board.Sampler.SamplingMode = Mode.Automatic;
             Assert.True(Cyt.SetSampleCarrier(type));
             return Cyt.CurrentSampleCarrier;
         }

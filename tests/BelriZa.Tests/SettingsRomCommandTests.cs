@@ -7,35 +7,18 @@ using BelriZa.Command;
 using CTG_Cytometer_RDC;
 using CytCtrl_StandIn;
 using Xunit;
-using U = BelriZa.CTG_AcqSettingConfigurationInfoUtils;
-using F = BelriZa.Command.CTG_Command_Factory;
+using SettingUtils = BelriZa.CTG_AcqSettingConfigurationInfoUtils;
 using State = BelriZa.AcqSettingConfigurationImportResultInfo.ChannelState;
 
 namespace BelriZa.Tests
 {
-    /// <summary>Resource texts (the resource classes are internal) and raw commands.</summary>
-    internal static class Res
+    /// <summary>Resource texts (the resource classes are internal).</summary>
+    internal static class Texts
     {
         private static readonly System.Resources.ResourceManager s_texts = new System.Resources.ResourceManager("BelriZa.Properties.Resources", typeof(ICytometer).Assembly);
         private static readonly System.Resources.ResourceManager s_device = new System.Resources.ResourceManager("BelriZa.SRDeviceErrorCommon", typeof(ICytometer).Assembly);
         public static string Get(string key) => s_texts.GetString(key);
         public static string Device(string key) => s_device.GetString(key);
-
-        public static CTG_Command Cmd(ECommand id, bool wait, params int[] parameters)
-        {
-            CTG_Command cmd = F.CreateCommand(id);
-            cmd.CmdWait = wait;
-            cmd.ListPara.AddRange(parameters);
-            return cmd;
-        }
-
-        /// <summary>Sends a waited command through the shared instrument and checks it succeeded.</summary>
-        public static CTG_Command Send(CTG_Command cmd)
-        {
-            Instrument.Cytometer.SendCommand(cmd);
-            Assert.Equal(CommandResult.Cmd_Success, cmd.CmdResult);
-            return cmd;
-        }
     }
 
     /// <summary>I1-I3: acquisition setting catalog, setting files and import analysis.</summary>
@@ -59,7 +42,7 @@ namespace BelriZa.Tests
             return info;
         }
 
-        private static string G(CTG_ChannelNameGainInfo g) => g.ChannelName + ":" + g.Gain;
+        private static string NameAndGain(CTG_ChannelNameGainInfo g) => g.ChannelName + ":" + g.Gain;
 
         private static IEnumerable<string> Mine(CTG_AcqSettingCatalog catalog, string name) =>
             catalog.ListAcqSettingCatalogIndexor.Select(i => i.AcqSettingName).Where(n => n.StartsWith(name, StringComparison.OrdinalIgnoreCase));
@@ -74,7 +57,7 @@ namespace BelriZa.Tests
             try
             {
                 var catalog = new CTG_AcqSettingCatalog();
-                var setting = U.ConstructAcqSettingConfigurationInfo(info);
+                var setting = SettingUtils.ConstructAcqSettingConfigurationInfo(info);
                 catalog.AddConfig(name, setting);
                 catalog.AddConfig(name, "Det A", setting);
                 catalog.AddConfig(name.ToLowerInvariant(), setting);
@@ -102,7 +85,7 @@ namespace BelriZa.Tests
                 Assert.Equal("Det B", catalog.ListAcqSettingCatalogIndexor.Single(i => i.AcqSettingName == name).DetectorConfiguration);
                 // Update of an absent one adds it.
                 catalog.UpdateConfig(name + "_new", "Det C", channelNames, new List<int> { 1, 2 }, info);
-                Assert.Equal(new[] { "FSC:1", "FLX:2" }, catalog.LoadAcqSettingInfo(name + "_new").ListChannelNameGain.Select(G));
+                Assert.Equal(new[] { "FSC:1", "FLX:2" }, catalog.LoadAcqSettingInfo(name + "_new").ListChannelNameGain.Select(NameAndGain));
                 Assert.Null(catalog.LoadAcqSettingInfo(name + "_9"));
 
                 catalog.DeleteConfig(name + "_1");
@@ -128,47 +111,47 @@ namespace BelriZa.Tests
         {
             Instrument.Cytometer.ToString();
             CytometerInfo info = MadeInfo();
-            var all = U.ConstructAcqSettingConfigurationInfo(info);
-            Assert.Equal(new[] { "FSC:100", "SSC:200", "FL1:300" }, all.ListChannelNameGain.Select(G));
+            var all = SettingUtils.ConstructAcqSettingConfigurationInfo(info);
+            Assert.Equal(new[] { "FSC:100", "SSC:200", "FL1:300" }, all.ListChannelNameGain.Select(NameAndGain));
             Assert.Equal(new object[] { "SSC", 10, 1000, true, 11, 1001, false, "FSC" },
                 new object[] { all.TriggerLogic.SecondChannelName, all.PrimaryAutoThreshold, all.PrimaryManuThreshold, all.PrimaryManuThresholdUseHeight,
                     all.SecondaryAutoThreshold, all.SecondaryManuThreshold, all.SecondaryManuThresholdUseHeight, all.WidthChannelName });
 
             info.CytometerTriggerLogic = new CytometerTriggerLogic { PrimaryChannelName = "FL2", SecondChannelName = "none" };
-            var some = U.ConstructAcqSettingConfigurationInfo(new List<string> { "SSC", "FL2" }, new List<int> { 7, 8 }, info);
-            Assert.Equal(new[] { "SSC:7", "FL2:8" }, some.ListChannelNameGain.Select(G));
+            var some = SettingUtils.ConstructAcqSettingConfigurationInfo(new List<string> { "SSC", "FL2" }, new List<int> { 7, 8 }, info);
+            Assert.Equal(new[] { "SSC:7", "FL2:8" }, some.ListChannelNameGain.Select(NameAndGain));
             Assert.Equal(new object[] { 13, 1003, false, 64, 10000, true },
                 new object[] { some.PrimaryAutoThreshold, some.PrimaryManuThreshold, some.PrimaryManuThresholdUseHeight,
                     some.SecondaryAutoThreshold, some.SecondaryManuThreshold, some.SecondaryManuThresholdUseHeight });
-            Assert.ThrowsAny<ArgumentException>(() => U.ConstructAcqSettingConfigurationInfo(new List<string> { "SSC", "FL2" }, new List<int> { 7 }, info));
+            Assert.ThrowsAny<ArgumentException>(() => SettingUtils.ConstructAcqSettingConfigurationInfo(new List<string> { "SSC", "FL2" }, new List<int> { 7 }, info));
 
-            U.UpdateAcqSettingConfigurationInfo(all, new List<string> { "ssc", "FL9" }, new List<int> { 5, 6 }, info);
-            Assert.Equal(new[] { "FSC:100", "SSC:5", "FL1:300", "FL9:6" }, all.ListChannelNameGain.Select(G));
+            SettingUtils.UpdateAcqSettingConfigurationInfo(all, new List<string> { "ssc", "FL9" }, new List<int> { 5, 6 }, info);
+            Assert.Equal(new[] { "FSC:100", "SSC:5", "FL1:300", "FL9:6" }, all.ListChannelNameGain.Select(NameAndGain));
             Assert.Equal(new object[] { "FL2", 13, 64 }, new object[] { all.TriggerLogic.PrimaryChannelName, all.PrimaryAutoThreshold, all.SecondaryAutoThreshold });
 
             string path = Acq("SRC" + Guid.NewGuid().ToString("N").Substring(0, 8));
             try
             {
-                U.SaveInfo(path, all);
-                U.SaveInfo(path, some);
-                var back = U.LoadAcqSettingConfigurationInfo(path);
-                Assert.Equal(new[] { "SSC:7", "FL2:8" }, back.ListChannelNameGain.Select(G));
-                U.DeleteInfo(path);
+                SettingUtils.SaveInfo(path, all);
+                SettingUtils.SaveInfo(path, some);
+                var back = SettingUtils.LoadAcqSettingConfigurationInfo(path);
+                Assert.Equal(new[] { "SSC:7", "FL2:8" }, back.ListChannelNameGain.Select(NameAndGain));
+                SettingUtils.DeleteInfo(path);
                 Assert.False(File.Exists(path));
-                Assert.Null(U.LoadAcqSettingConfigurationInfo(path));
-                Assert.ThrowsAny<IOException>(() => U.SaveInfo(path + "\\no folder\\x.acq", some));
+                Assert.Null(SettingUtils.LoadAcqSettingConfigurationInfo(path));
+                Assert.ThrowsAny<IOException>(() => SettingUtils.SaveInfo(path + "\\no folder\\x.acq", some));
             }
-            finally { U.DeleteInfo(path); }
+            finally { SettingUtils.DeleteInfo(path); }
         }
 
         [Fact]
         public void ImportAnalysisReportsGainsChannelsThresholdsAndLogic()
         {
             CytometerInfo info = MadeInfo();
-            var source = U.ConstructAcqSettingConfigurationInfo(info);
-            var target = U.ConstructAcqSettingConfigurationInfo(info);
+            var source = SettingUtils.ConstructAcqSettingConfigurationInfo(info);
+            var target = SettingUtils.ConstructAcqSettingConfigurationInfo(info);
 
-            var same = U.AnalyzeImportResult(source, target);
+            var same = SettingUtils.AnalyzeImportResult(source, target);
             Assert.Empty(same.ListChannelNameImport_OK);
             Assert.Empty(same.ListChannelNameImport_NO);
             Assert.Equal(new[] { State.Unchanged, State.Unchanged, State.Unchanged }, new[] { same.PrimaryChannelState, same.SecondaryChannelState, same.WidthChannelState });
@@ -181,7 +164,7 @@ namespace BelriZa.Tests
             target.PrimaryManuThreshold = 2000;
             target.TriggerLogic = new CytometerTriggerLogic { PrimaryChannelName = "FSC", SecondChannelName = "FSC", TriggerLogic = EnumTriggerLogicDefine.OR };
             target.WidthChannelName = "SSC";
-            var changed = U.AnalyzeImportResult(source, target);
+            var changed = SettingUtils.AnalyzeImportResult(source, target);
             Assert.Equal(new[] { "FSC" }, changed.ListChannelNameImport_OK);
             Assert.Equal(new[] { "FL1" }, changed.ListChannelNameImport_NO);
             Assert.Equal(new[] { State.Changed, State.Changed, State.Changed }, new[] { changed.PrimaryChannelState, changed.SecondaryChannelState, changed.WidthChannelState });
@@ -190,7 +173,7 @@ namespace BelriZa.Tests
 
             // Source trigger and width channels that the target lacks.
             target.ListChannelNameGain.RemoveAll(g => g.ChannelName != "FL2");
-            var missing = U.AnalyzeImportResult(source, target);
+            var missing = SettingUtils.AnalyzeImportResult(source, target);
             Assert.Equal(new[] { State.NotFound, State.NotFound, State.NotFound }, new[] { missing.PrimaryChannelState, missing.SecondaryChannelState, missing.WidthChannelState });
             Assert.False(missing.IsThresholdOk);
         }
@@ -202,19 +185,19 @@ namespace BelriZa.Tests
         private static readonly AutoLoaderROMContentV1 s_content = new AutoLoaderROMContentV1 { X_Center = 1200, X_C = -35, Y_CB = 7, Y_T1 = 880, T_RB = 42, T_A = -1, Z = int.MaxValue };
 
         private static byte[] ReadRom(int address, int length) =>
-            Res.Send(Res.Cmd(ECommand.Cmd_Automation_Read_EEPROM, true, address, length)).Result.ListResultPara.Select(v => (byte)v).ToArray();
+            Instrument.SendWaited(ECommand.Cmd_Automation_Read_EEPROM, address, length).Result.ListResultPara.Select(v => (byte)v).ToArray();
 
         private static void WriteRom(int address, byte[] bytes) =>
-            Res.Send(Res.Cmd(ECommand.Cmd_Automation_Write_EEPROM, true, new[] { address, bytes.Length }.Concat(bytes.Select(b => (int)b)).ToArray()));
+            Instrument.SendWaited(ECommand.Cmd_Automation_Write_EEPROM, new[] { address, bytes.Length }.Concat(bytes.Select(b => (int)b)).ToArray());
 
         [Fact]
         public void SaveWritesTheImageAndRestoreGivesTheContentBack()
         {
             var accessor = new AutoLoaderROMAccessor();
             Assert.False(accessor.Save(s_content, out string msg));
-            Assert.Equal(Res.Get("STRING_Autoloader_Disconnected"), msg);
+            Assert.Equal(Texts.Get("STRING_Autoloader_Disconnected"), msg);
             Assert.False(accessor.Restore(out AutoLoaderROMContentV1 content, out msg));
-            Assert.Equal(Res.Get("STRING_Autoloader_Disconnected"), msg);
+            Assert.Equal(Texts.Get("STRING_Autoloader_Disconnected"), msg);
 
             accessor.Cytometer = Instrument.Ready();
             bool done = false;
@@ -256,7 +239,7 @@ namespace BelriZa.Tests
                 {
                     WriteRom(c.address, c.bytes);
                     Assert.False(accessor.Restore(out AutoLoaderROMContentV1 content, out msg));
-                    Assert.Equal(Res.Get(c.message), msg);
+                    Assert.Equal(Texts.Get(c.message), msg);
                     Assert.Null(content);
                     WriteRom(c.address, image.Skip(c.address).Take(c.bytes.Length).ToArray());
                 }
@@ -264,7 +247,7 @@ namespace BelriZa.Tests
 
                 Instrument.StandIn.FailResult = 1;
                 Assert.False(accessor.Restore(out _, out msg));
-                Assert.Equal(Res.Get("STRING_Executing_Command_Error"), msg);
+                Assert.Equal(Texts.Get("STRING_Executing_Command_Error"), msg);
             }
             finally
             {
@@ -284,17 +267,17 @@ namespace BelriZa.Tests
         [Fact]
         public void ErrorTextsComeFromTheResources()
         {
-            IErrorCode codes = F.ErrorCode;
-            Assert.Equal(Res.Get("STRING_ERRORLIST_5"), codes.GetError(5));
-            Assert.Equal(Res.Get("STRING_ERRORLIST_3082"), codes.GetError(0x0C0A));
-            Assert.Equal(Res.Get("STRING_UNKNOWN_ERROR"), codes.GetError(0x0C01));
+            IErrorCode codes = CTG_Command_Factory.ErrorCode;
+            Assert.Equal(Texts.Get("STRING_ERRORLIST_5"), codes.GetError(5));
+            Assert.Equal(Texts.Get("STRING_ERRORLIST_3082"), codes.GetError(0x0C0A));
+            Assert.Equal(Texts.Get("STRING_UNKNOWN_ERROR"), codes.GetError(0x0C01));
 
             var dictionary = CTG_CommandInfoDictionary.Default;
-            string colon = Res.Get("PunctuationColon");
-            Assert.False(string.IsNullOrEmpty(Res.Device("Error20011")));
-            Assert.Equal("20011" + colon + Res.Device("Error20011"), dictionary.GetMessage(ECommand.Cmd_RedLaser, "1"));
-            Assert.Equal("20015" + colon + Res.Get("STRING_Command_CommunicationError"), dictionary.GetMessage(ECommand.Cmd_RedLaser, "5"));
-            Assert.Equal("10000" + colon + Res.Get("STRING_USB_CommunicationError"), dictionary.GetMessage(ECommand.Cmd_SoftRun, "1"));
+            string colon = Texts.Get("PunctuationColon");
+            Assert.False(string.IsNullOrEmpty(Texts.Device("Error20011")));
+            Assert.Equal("20011" + colon + Texts.Device("Error20011"), dictionary.GetMessage(ECommand.Cmd_RedLaser, "1"));
+            Assert.Equal("20015" + colon + Texts.Get("STRING_Command_CommunicationError"), dictionary.GetMessage(ECommand.Cmd_RedLaser, "5"));
+            Assert.Equal("10000" + colon + Texts.Get("STRING_USB_CommunicationError"), dictionary.GetMessage(ECommand.Cmd_SoftRun, "1"));
         }
     }
 
@@ -307,13 +290,13 @@ namespace BelriZa.Tests
         public void CommandsAreCreatedAndSentSinglyAsListsAndAsOperates()
         {
             ICytometer cytometer = Instrument.Ready();
-            var type = F.CommandTypeManage.GetCommandType(ECommand.Cmd_SamplerType_Get);
-            var byType = F.CreateCommand(type);
+            var type = CTG_Command_Factory.CommandTypeManage.GetCommandType(ECommand.Cmd_SamplerType_Get);
+            var byType = CTG_Command_Factory.CreateCommand(type);
             Assert.Same(type, byType.CmdType);
-            Assert.Null(F.CreateCommand(ECommand.Cmd_BtnPower));
-            Assert.Null(F.CreateCommand((CTG_CommandType)null));
+            Assert.Null(CTG_Command_Factory.CreateCommand(ECommand.Cmd_BtnPower));
+            Assert.Null(CTG_Command_Factory.CreateCommand((CTG_CommandType)null));
 
-            var power = Res.Cmd(ECommand.Cmd_Cytometer_PowerStatus, true);
+            var power = Instrument.Waited(ECommand.Cmd_Cytometer_PowerStatus);
             var sent = Instrument.Sent(() => Assert.Equal(new[] { 0, 0 }, new[] { cytometer.SendCommand(null), cytometer.SendCommand(power) }));
             Assert.Equal(CommandResult.Cmd_Success, power.CmdResult);
             Assert.Equal(new[] { 1 }, power.Result.ListResultPara);
@@ -321,14 +304,14 @@ namespace BelriZa.Tests
 
             var list = new CTG_CommandList { CmdListWait = true };
             list.Add(byType);
-            list.Add(Res.Cmd(ECommand.Cmd_Cytometer_PowerStatus, false));
+            list.Add(Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus));
             sent = Instrument.Sent(() => Assert.Equal(0, cytometer.SendCommandList(list)));
             Assert.Equal(new[] { "332[]", "360[]" }, Ids(sent));
             Assert.Equal(new[] { Instrument.StandIn.SamplerType }, byType.Result.ListResultPara);
 
             var operate = new CTG_Operate("SettingsRomCommand operate");
-            operate.CmdList.Add(Res.Cmd(ECommand.Cmd_Cytometer_PowerStatus, false));
-            operate.CmdList.Add(Res.Cmd(ECommand.Cmd_SamplerType_Get, false));
+            operate.CmdList.Add(Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus));
+            operate.CmdList.Add(Instrument.Command(ECommand.Cmd_SamplerType_Get));
             // The operate is sent as a copy and not waited for: watch the stand-in.
             sent = Instrument.Sent(() =>
             {
@@ -343,19 +326,19 @@ namespace BelriZa.Tests
         public void DuplicatesQueuedBehindABusyWorkerAreDroppedAndDoNotWait()
         {
             ICytometer cytometer = Instrument.Ready();
-            var duplicate = Res.Cmd(ECommand.Cmd_Laser_Input, true, 1, 1);
-            var last = Res.Cmd(ECommand.Cmd_SamplerType_Get, true);
+            var duplicate = Instrument.Waited(ECommand.Cmd_Laser_Input, 1, 1);
+            var last = Instrument.Waited(ECommand.Cmd_SamplerType_Get);
             var sent = Instrument.Sent(() =>
             {
                 // The worker sleeps 800 ms after this command, so what follows stays queued.
-                var busy = Res.Cmd(ECommand.Cmd_Cytometer_PowerStatus, false);
+                var busy = Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus);
                 busy.CmdDelay = 800;
                 cytometer.SendCommand(busy);
                 for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 360); i++) Thread.Sleep(10);
-                cytometer.SendCommand(Res.Cmd(ECommand.Cmd_Laser_Input, false, 1, 1));
+                cytometer.SendCommand(Instrument.Command(ECommand.Cmd_Laser_Input, 1, 1));
                 cytometer.SendCommand(duplicate);
                 Assert.Equal(CommandResult.Cmd_None, duplicate.CmdResult);
-                cytometer.SendCommand(Res.Cmd(ECommand.Cmd_Laser_Input, false, 1, 2));
+                cytometer.SendCommand(Instrument.Command(ECommand.Cmd_Laser_Input, 1, 2));
                 cytometer.SendCommand(last);
             });
             Assert.Equal(CommandResult.Cmd_Success, last.CmdResult);
@@ -368,13 +351,13 @@ namespace BelriZa.Tests
         {
             ICytometer cytometer = Instrument.Ready();
             string file = Path.Combine(Environment.CurrentDirectory, "DelayStatistics.txt");
-            List<int> Delays() => Res.Send(Res.Cmd(ECommand.Cmd_GetActualDelay, true)).Result.ListResultPara;
+            List<int> Delays() => Instrument.SendWaited(ECommand.Cmd_GetActualDelay).Result.ListResultPara;
             List<int> before = Delays();
             Assert.False(File.Exists(file));
             int ad0 = before.Count > 1 && before[0] == 0 ? before[1] : 0;
             try
             {
-                Res.Send(Res.Cmd(ECommand.Cmd_SetDelay, true, 0, 37));
+                Instrument.SendWaited(ECommand.Cmd_SetDelay, 0, 37);
                 cytometer.OutputDelayToFile = true;
                 List<int> pairs = Delays();
                 Assert.Equal(37, pairs[pairs.IndexOf(0) + 1]);
@@ -391,7 +374,7 @@ namespace BelriZa.Tests
             {
                 cytometer.OutputDelayToFile = false;
                 File.Delete(file);
-                Res.Send(Res.Cmd(ECommand.Cmd_SetDelay, true, 0, ad0));
+                Instrument.SendWaited(ECommand.Cmd_SetDelay, 0, ad0);
             }
         }
 
@@ -399,18 +382,18 @@ namespace BelriZa.Tests
         public void CommandTypesAreRenamedFromAnXmlFile()
         {
             Instrument.Cytometer.ToString();
-            var power = F.CommandTypeManage.GetCommandType(ECommand.Cmd_Cytometer_PowerStatus);
-            var sampler = F.CommandTypeManage.GetCommandType(ECommand.Cmd_SamplerType_Get);
+            var power = CTG_Command_Factory.CommandTypeManage.GetCommandType(ECommand.Cmd_Cytometer_PowerStatus);
+            var sampler = CTG_Command_Factory.CommandTypeManage.GetCommandType(ECommand.Cmd_SamplerType_Get);
             string[] saved = { power.CmdName, power.CmdNote, sampler.CmdName, sampler.CmdNote };
             string xml = Path.Combine(Path.GetTempPath(), "SettingsRomCommand" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(xml, "<Commands><Command><ID>Cmd_Cytometer_PowerStatus</ID><Name>Power?</Name><Note>Is it on</Note></Command>"
                 + "<Command><ID>Cmd_BtnPower</ID><Name>Button</Name><Note>no type</Note></Command></Commands>");
             try
             {
-                ICytometerCommandConfigManage manage = F.CreateCytometerCommandConfigManage();
+                ICytometerCommandConfigManage manage = CTG_Command_Factory.CreateCytometerCommandConfigManage();
                 manage.ReadCytomererCommandType(xml);
                 Assert.Equal(new[] { "Power?", "Is it on", saved[2], saved[3] }, new[] { power.CmdName, power.CmdNote, sampler.CmdName, sampler.CmdNote });
-                Assert.StartsWith("Power?", F.CreateCommand(ECommand.Cmd_Cytometer_PowerStatus).GetCmdDetail());
+                Assert.StartsWith("Power?", CTG_Command_Factory.CreateCommand(ECommand.Cmd_Cytometer_PowerStatus).GetCmdDetail());
                 // An unreadable file changes nothing.
                 manage.ReadCytomererCommandType(xml + ".missing");
                 Assert.Equal("Power?", power.CmdName);
