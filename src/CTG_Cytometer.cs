@@ -525,7 +525,7 @@ namespace BelriZa
         //     true:success false:failed
         public bool SetSampleCarrier(CTG_Cytometer_RDC.EnumSampleCarrierType type)
         {
-            // Only the FAS_PL and UniLoader_S3e hardware modes have carrier lists. Any other mode
+            // Only the SIPPER_CARRIER_TUBES and Automatic hardware modes have carrier lists. Any other mode
             // returns false and leaves CurrentSampleCarrier unchanged.
             bool result = false;
             if (HardwareSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)
@@ -618,8 +618,8 @@ namespace BelriZa
                 CmdListWait = true
             };
             BelriZa.Command.CTG_Operate operate = null;
-            // The stored operate is chosen by m_UsedSamplingMode: No, SAS and FAS_PL each have
-            // their own, and the three FAS automation modes share one. Any other mode leaves
+            // The stored operate is chosen by m_UsedSamplingMode: Manual, SemiAutomatic and SIPPER_CARRIER_TUBES each have
+            // their own, and the three SipperTube automation modes share one. Any other mode leaves
             // operate null, so only the indicator commands, if any, are sent.
             if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.Manual)
             {
@@ -1103,7 +1103,7 @@ namespace BelriZa
                 CmdListWait = true
             };
             BelriZa.Command.CTG_Operate operate = null;
-            // Only FAS_PL and the three FAS automation modes have swab-cleaning operates. In any
+            // Only SIPPER_CARRIER_TUBES and the three SipperTube modes have swab-cleaning operates. In any
             // other mode the list is sent with no commands, and no indicator commands are ever
             // added.
             if (m_UsedSamplingMode == CTG_Cytometer_RDC.EnumSamplingMode.SIPPER_CARRIER_TUBES)

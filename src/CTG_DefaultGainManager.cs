@@ -152,7 +152,7 @@ namespace BelriZa
                 m_AcqSettingConfigurationInfo.ListChannelNameGain = new List<CTG_ChannelNameGainInfo>();
             }
 
-            //OnePFilter, FSC, Height, 10000
+            //TriggerLogic_Single, FSC, Height, 10000
             CytometerTriggerLogic logic = m_AcqSettingConfigurationInfo.TriggerLogic;
 
             logic.PrimaryChannelName = CONST_FSC;

@@ -337,8 +337,8 @@ namespace BelriZa
             }
             else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
             {
-                // Only a CTG_WellPlate carrier of type Carousel384, Carousel384_3_PiezoTips
-                // or Plate384 produces parameter 1; any other carrier sends nothing, and only the
+                // Only a CTG_WellPlate carrier of the 1.5 ml tube, 2 ml tube
+                // or 96-well plate type produces parameter 1; any other carrier sends nothing, and only the
                 // well-plate case logs a warning.
                 if(CurrentSampleCarrier is CTG_WellPlate)
                 {
@@ -450,7 +450,7 @@ namespace BelriZa
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_FluidicModuleSelfChecking", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_CompletedFluidicModuleSelfChecking", m_Culture);
             ECommand eCmd = ECommand.Cmd_FluidicModuleSelfChecking;
-            // A LuXao laser deployment uses the _LX self-check operate; any other deployment uses
+            // An LDT_Dual laser deployment uses the _LX self-check operate; any other deployment uses
             // the default one.
             if(m_CytometerDevice.ControlBoard.LaserDeploymentType==EnumLaser_DeploymentType.LDT_Dual)
             {
@@ -539,7 +539,7 @@ namespace BelriZa
             cmdlist.BeginInfo = m_ResManager.GetString("STRING_Instrumentreadystandby", m_Culture);
             cmdlist.EndInfo = m_ResManager.GetString("STRING_Instrumentstandby", m_Culture);
             CTG_Operate v = null;
-            // BD_Lx instruments use the _LX standby operates; otherwise the plain ones are used,
+            // FlowVision instruments use the _LX standby operates; otherwise the plain ones are used,
             // with the same branch for each sampling mode.
             if (this.CytometerConfigurationType == CytometerType.FlowVision)
             {

@@ -30,8 +30,8 @@ namespace BelriZa
         #region ICytometer 成员
 
         /// <summary>
-        /// Falls back to SamplingMode_Pickup whenever the device, its control board or its sampler
-        /// is still null, so reading this before the hardware tree is built yields Pickup instead
+        /// Falls back to Manual whenever the device, its control board or its sampler
+        /// is still null, so reading this before the hardware tree is built yields Manual instead
         /// of throwing.
         /// </summary>
         public EnumSamplingMode HardwareSamplingMode

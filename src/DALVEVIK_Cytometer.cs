@@ -190,8 +190,8 @@ namespace BelriZa
         }
 
         /// <summary>
-        /// Derives the type from how the control board deploys its lasers: NotSet and Horizontal
-        /// both give VISION, and Vertical gives GALDEREN. It throws when CytometerDevice is null or
+        /// Derives the type from how the control board deploys its lasers: LDT_Default and LDT_Configurable
+        /// both give Cytometer, and LDT_Dual gives FlowVision. It throws when CytometerDevice is null or
         /// the deployment value is not one of these.
         /// </summary>
         public CytometerType CytometerConfigurationType

@@ -1,7 +1,7 @@
 /*
  * Finds pump wash steps (Cmd_WashPP) inside stored command sequences, telling forward from reverse
  * by the first parameter. Two methods take three wash steps from the fluidic self-check sequence,
- * choosing its laser variant when the laser deployment type is Type_Force. Another takes prime's
+ * choosing its laser variant when the laser deployment type is LDT_Dual. Another takes prime's
  * forward and reverse steps plus deep clean's forward step. The last three methods pair prime's
  * wash steps with the self-check's last ones and copy their delays across. Found commands are the
  * list's own objects, so changing them changes the stored sequence.
@@ -27,7 +27,7 @@ namespace BelriZa.Command
         public static bool GetWashPPCmdsFromFluidicModuleSelfChecking(IOperateManage operMng, out CTG_Command cmdT1, out CTG_Command cmdT2, out CTG_Command cmdT3)
         {
             ECommand cmdFluidicSelfChecking = ECommand.Cmd_FluidicModuleSelfChecking;
-            // Type_Force hardware keeps its self-check steps under the _LX operation; every other
+            // LDT_Dual hardware keeps its self-check steps under the _LX operation; every other
             // type uses the standard one.
             if (CTG_CytometerInfo_Adaptor.Current_CytometerInfo_Adaptor.HardWareSetup.ControlBoard.LaserDeploymentType == CTG_Cytometer_RDC.EnumLaser_DeploymentType.LDT_Dual)
             {
