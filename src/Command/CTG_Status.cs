@@ -287,11 +287,11 @@ namespace BelriZa.Command
             bool bRet = false;
             for (int i = 0; i < m_ListStatus.Count; i++)
             {
-                // A slot is checked when the stored and given values differ. The Waste slot and
-                // every slot after it in EPartment order are checked even when they match, so
-                // fluid warnings and errors are always evaluated. For example, stored SamplePP
+                // A slot is checked when the stored and given values differ. The Waste, Sheath and
+                // Wash slots are checked even when they match, so fluid warnings and errors are
+                // always evaluated. For example, stored SamplePP
                 // Stop against a given Run adds Err_SamplePP, while Stop against Stop is skipped.
-                if (m_ListStatus[i] != listStatus[i] || i >= (int)EPartment.Part_Waste)  //Waste/Sheath/Wash必須チェック
+                if (m_ListStatus[i] != listStatus[i] || (i >= (int)EPartment.Part_Waste && i <= (int)EPartment.Part_Wash))  //Waste/Sheath/Wash必須チェック
                 {
                     // The value handed on is the one from the given list, not the stored one, so
                     // the warning and error tests for Waste, Sheath and Wash look at the caller's

@@ -227,6 +227,8 @@ namespace BelriZa.Command {
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftStop, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Stop", "Stop acquisition"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftClean, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Backflush", "Backward clean"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftLoad, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Boost", "Load sample in high speed "));            
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftPause, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Pause", "Pause acquisition"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftContinue, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Continue", "Continue acquisition"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftRun_FlowSpeedCheck, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Run-FlowSpeedCheck", "Start flow speed calibration"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftStop_FlowSpeedCheck, EnumOperateSampler.Manual, EnumOperateLaser.Common, "Stop-FlowSpeedCheck", "Stop flow speed calibration"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SystemStartupProgramStart, EnumOperateSampler.Manual, EnumOperateLaser.Common, "SystemStartupProgramStart", "Start daily Startup"));
@@ -248,8 +250,14 @@ namespace BelriZa.Command {
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftRun_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Run-SAS", "Start acquisition"));
             // 半自动菜单中，没有混匀的获取按键
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftRunWithoutMix_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "RunWithoutMix-SAS", "Start acquisition without mix"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftRunWithoutBoost_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "RunWithoutBoost-SAS", "Start acquisition without boost"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftRunWithoutMixBoost_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "RunWithoutMixBoost-SAS", "Start acquisition without mix and boost"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftStop_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Stop-SAS", "Stop acquisition"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftStopWithoutBackflush_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "StopWithoutBackflush-SAS", "Stop acquisition without backflush"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftClean_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Backflush-SAS", "Backward clean"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftLoad_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Boost-SAS", "Load sample in high speed"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftPause_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Pause-SAS", "Pause acquisition"));
+            m_listOperate.Add(new CTG_Operate(ECommand.Cmd_SoftContinue_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Continue-SAS", "Continue acquisition"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_Reset_P0_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Reset(P0)-SAS", "Reset sampler to P0"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_Reset_P2_SAS, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Reset(P2)-SAS", "Reset sampler to P2"));
             m_listOperate.Add(new CTG_Operate(ECommand.Cmd_Operate_Test_SAS_Mix, EnumOperateSampler.SemiAutomatic, EnumOperateLaser.Common, "Mixing test-SAS", "Start mix"));

@@ -161,18 +161,18 @@ namespace BelriZa.Tests
                 c.UsedSamplingMode = EnumSamplingMode.SemiAutomatic;
                 WithMarkers(() =>
                 {
-                    // WithoutBoost_SAS, WithoutMixBoost_SAS and WithoutBackflush_SAS are no stored operates: nothing of theirs is sent
                     foreach (var (m, b, expected) in new[] { (true, true, ECommand.Cmd_SoftRun_SAS), (false, true, ECommand.Cmd_SoftRunWithoutMix_SAS),
-                                                              (true, false, (ECommand)0), (false, false, (ECommand)0) })
+                                                              (true, false, ECommand.Cmd_SoftRunWithoutBoost_SAS), (false, false, ECommand.Cmd_SoftRunWithoutMixBoost_SAS) })
                     {
                         c.SAS_Switch_Mix = m; c.SAS_Switch_Boost = b; c.SAS_Switch_Backflush = b;
                         var run = Received(() => Assert.Equal(0, c.CollectRun()));
-                        Assert.Equal(expected == 0 ? new int[0] : new[] { (int)expected },
-                            run.Where(x => x.Id == Marker).SelectMany(x => x.Params).ToArray());
+                        Assert.Equal(new[] { (int)expected }, run.Where(x => x.Id == Marker).SelectMany(x => x.Params).ToArray());
                         var stop = Received(() => Assert.Equal(0, c.CollectStop()));
-                        Assert.Equal(b ? new[] { 258, 29, 112 } : new[] { 258, 112 }, Ids(stop));
+                        Assert.Equal(new[] { "258[]", "29[" + (int)(b ? ECommand.Cmd_SoftStop_SAS : ECommand.Cmd_SoftStopWithoutBackflush_SAS) + "]", "112[0]" },
+                            stop.Select(x => x.ToString()));
                     }
-                }, ECommand.Cmd_SoftRun_SAS, ECommand.Cmd_SoftRunWithoutMix_SAS, ECommand.Cmd_SoftStop_SAS);
+                }, ECommand.Cmd_SoftRun_SAS, ECommand.Cmd_SoftRunWithoutMix_SAS, ECommand.Cmd_SoftRunWithoutBoost_SAS,
+                   ECommand.Cmd_SoftRunWithoutMixBoost_SAS, ECommand.Cmd_SoftStop_SAS, ECommand.Cmd_SoftStopWithoutBackflush_SAS);
             }
             finally
             {
@@ -215,22 +215,39 @@ namespace BelriZa.Tests
     public class AcquisitionPauseTests
     {
         [Fact]
-        public void PauseAndContinueSendNoOperateAndCollectingGoesOn()
+        public void PauseAndContinueSendTheirStoredOperates()
         {
             ICytometer c = Ready();
+            CTG_Operate pause = CTG_Command_Factory.OperateManage.GetOperate(ECommand.Cmd_SoftPause);
+            CTG_Operate resume = CTG_Command_Factory.OperateManage.GetOperate(ECommand.Cmd_SoftContinue);
+            CTG_CommandList keepPause = new CTG_CommandList(), keepResume = new CTG_CommandList();
+            keepPause.Copy(pause.CmdList);
+            keepResume.Copy(resume.CmdList);
             try
             {
+                pause.CmdList.ListCommand.Clear();
+                pause.CmdList.Add(Instrument.Command(ECommand.Cmd_SoftPause));
+                resume.CmdList.ListCommand.Clear();
+                resume.CmdList.Add(Instrument.Command(ECommand.Cmd_SoftContinue));
                 Assert.Equal(0, c.CollectRun());
                 Assert.Equal(Status.Collecting, Program.Wait(c, Status.Collecting));
-                Assert.Empty(Received(() => Assert.Equal(0, c.CollectPause())));
-                Assert.Empty(Received(() => Assert.Equal(0, c.CollectContinue())));
                 int[] data = null;
-                long events = 0;
+                long events = -1;
+                Assert.Equal(new[] { 259, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectPause()); c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftIsConnect)); })));
+                for (int i = 0; i < 5 && events != 0; i++) events = c.CollectEvent(ref data);
+                Assert.Equal(0, events);
+                Assert.Equal(new[] { 260, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectContinue()); c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftIsConnect)); })));
                 for (int i = 0; i < 10 && events == 0; i++) events = c.CollectEvent(ref data);
                 Assert.True(events > 0);
                 Assert.Equal(Status.Collecting, c.CytometerStatus);
             }
-            finally { Stop(c); }
+            finally
+            {
+                pause.CmdList.Copy(keepPause);
+                resume.CmdList.Copy(keepResume);
+                c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftContinue));
+                Stop(c);
+            }
         }
     }
 

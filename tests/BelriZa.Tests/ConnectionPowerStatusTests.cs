@@ -273,6 +273,26 @@ namespace BelriZa.Tests
             }
         }
 
+        /// <summary>The instrument's own list with normal fluids passes; a sheath warning gives Warn_Sheath alone.</summary>
+        [Fact]
+        public void CheckStatusRaisesOnlyTheFluidWarningOnTheInstrumentsOwnList()
+        {
+            ICytometer cytometer = Instrument.Ready();
+            List<ErrorCode> codes = cytometer.ListErrCode;
+            try
+            {
+                cytometer.ListErrCode = new List<ErrorCode>();
+                List<EStatus> own = cytometer.ListStatus.ToList();
+                Assert.Equal(EStatus.Status_Sheath_Normal, own[(int)EPartment.Part_Sheath]);
+                Assert.False(CTG_Command_Factory.Status.CheckStatus(own));
+                Assert.Empty(cytometer.ListErrCode);
+                own[(int)EPartment.Part_Sheath] = EStatus.Status_Sheath_Warning;
+                Assert.True(CTG_Command_Factory.Status.CheckStatus(own));
+                Assert.Equal("Warn_Sheath", string.Join(",", cytometer.ListErrCode));
+            }
+            finally { cytometer.ListErrCode = codes; }
+        }
+
         /// <summary>
         /// A lost link shows in IsConnect and the status (2407), and counts as a configuration
         /// match. Reconnecting runs Connected() when the instrument's type matches the

@@ -241,14 +241,14 @@ public class FluidicsOperatesTests
             InMode(cyt, EnumSamplingMode.SemiAutomatic, () =>
             {
                 Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Clean));
-                Assert.Empty(Run(cyt, cyt.Load)); // the manager keeps no SoftLoad_SAS operate
+                Assert.Equal(Shown(WashSteps), Run(cyt, cyt.Load));
                 Assert.Equal(new[] { "117[]" }, Run(cyt, cyt.ResetSampler));
                 StatusIs(cyt, ECytometerStatus.Ready);
                 Run(cyt, cyt.StandBy);
                 Assert.Equal(new[] { "116[2]" }, Run(cyt, cyt.ResetSampler));
                 StatusIs(cyt, ECytometerStatus.StandBy);
             });
-        }, (Cmd_SoftClean, WashSteps), (Cmd_SoftClean_SAS, BypassSteps), (Cmd_SoftLoad, WashSteps),
+        }, (Cmd_SoftClean, WashSteps), (Cmd_SoftClean_SAS, BypassSteps), (Cmd_SoftLoad, BypassSteps), (Cmd_SoftLoad_SAS, WashSteps),
            (Cmd_Reset_P0_SAS, new[] { Instrument.Command(Cmd_Sampler_Reset) }), (Cmd_Reset_P2_SAS, new[] { Instrument.Command(Cmd_Sampler_Status, 2) }));
     }
 
