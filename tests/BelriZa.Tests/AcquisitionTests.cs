@@ -36,24 +36,8 @@ namespace BelriZa.Tests
         }
 
         // each operate holds one marker, SetSimCell[operate id], during the body
-        public static void WithMarkers(Action body, params ECommand[] operates)
-        {
-            var saved = new List<(CTG_Operate, CTG_CommandList)>();
-            try
-            {
-                foreach (ECommand id in operates)
-                {
-                    CTG_Operate operate = CTG_Command_Factory.OperateManage.GetOperate(id);
-                    CTG_CommandList keep = new CTG_CommandList(), marked = new CTG_CommandList();
-                    keep.Copy(operate.CmdList);
-                    saved.Add((operate, keep));
-                    marked.Add(Instrument.Command(ECommand.Cmd_SetSimCell, (int)id));
-                    operate.CmdList.Copy(marked);
-                }
-                body();
-            }
-            finally { foreach (var (operate, keep) in saved) operate.CmdList.Copy(keep); }
-        }
+        public static void WithMarkers(Action body, params ECommand[] operates) =>
+            Instrument.WithOperates(body, operates.Select(id => (id, new[] { Instrument.Command(ECommand.Cmd_SetSimCell, (int)id) })).ToArray());
 
         // restores the CytometerInfo values the body may change
         public static void KeepingChannels(ICytometer c, Action body)
@@ -218,33 +202,26 @@ namespace BelriZa.Tests
         public void PauseAndContinueSendTheirStoredOperates()
         {
             ICytometer c = Ready();
-            CTG_Operate pause = CTG_Command_Factory.OperateManage.GetOperate(ECommand.Cmd_SoftPause);
-            CTG_Operate resume = CTG_Command_Factory.OperateManage.GetOperate(ECommand.Cmd_SoftContinue);
-            CTG_CommandList keepPause = new CTG_CommandList(), keepResume = new CTG_CommandList();
-            keepPause.Copy(pause.CmdList);
-            keepResume.Copy(resume.CmdList);
             try
             {
-                pause.CmdList.ListCommand.Clear();
-                pause.CmdList.Add(Instrument.Command(ECommand.Cmd_SoftPause));
-                resume.CmdList.ListCommand.Clear();
-                resume.CmdList.Add(Instrument.Command(ECommand.Cmd_SoftContinue));
-                Assert.Equal(0, c.CollectRun());
-                Assert.Equal(Status.Collecting, Program.Wait(c, Status.Collecting));
-                int[] data = null;
-                long events = -1;
-                Assert.Equal(new[] { 259, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectPause()); c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftIsConnect)); })));
-                for (int i = 0; i < 5 && events != 0; i++) events = c.CollectEvent(ref data);
-                Assert.Equal(0, events);
-                Assert.Equal(new[] { 260, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectContinue()); c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftIsConnect)); })));
-                for (int i = 0; i < 10 && events == 0; i++) events = c.CollectEvent(ref data);
-                Assert.True(events > 0);
-                Assert.Equal(Status.Collecting, c.CytometerStatus);
+                Instrument.WithOperates(() =>
+                {
+                    Assert.Equal(0, c.CollectRun());
+                    Assert.Equal(Status.Collecting, Program.Wait(c, Status.Collecting));
+                    int[] data = null;
+                    long events = -1;
+                    Assert.Equal(new[] { 259, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectPause()); Instrument.Drain(c); })));
+                    for (int i = 0; i < 5 && events != 0; i++) events = c.CollectEvent(ref data);
+                    Assert.Equal(0, events);
+                    Assert.Equal(new[] { 260, 306 }, Ids(Received(() => { Assert.Equal(0, c.CollectContinue()); Instrument.Drain(c); })));
+                    for (int i = 0; i < 10 && events == 0; i++) events = c.CollectEvent(ref data);
+                    Assert.True(events > 0);
+                    Assert.Equal(Status.Collecting, c.CytometerStatus);
+                }, (ECommand.Cmd_SoftPause, new[] { Instrument.Command(ECommand.Cmd_SoftPause) }),
+                   (ECommand.Cmd_SoftContinue, new[] { Instrument.Command(ECommand.Cmd_SoftContinue) }));
             }
             finally
             {
-                pause.CmdList.Copy(keepPause);
-                resume.CmdList.Copy(keepResume);
                 c.SendCommand(Instrument.Waited(ECommand.Cmd_SoftContinue));
                 Stop(c);
             }

@@ -31,22 +31,6 @@ public class FluidicsOperatesTests
     private static CTG_Command[] WashSteps => new[] { Instrument.Command(Cmd_SheathPV, 1), Instrument.Command(Cmd_WashPP, 1), Instrument.Command(Cmd_WashPP, 2) };
     private static CTG_Command[] BypassSteps => new[] { Instrument.Command(Cmd_BypassPV, 1), Instrument.Command(Cmd_BypassPV, 0) };
 
-    private static void With(Action body, params (ECommand id, CTG_Command[] cmds)[] operates)
-    {
-        var saved = operates.Select(o => Copy(OperateManage.GetOperate(o.id).CmdList)).ToList();
-        try
-        {
-            foreach (var o in operates) OperateManage.GetOperate(o.id).CmdList.Copy(ListOf(o.cmds));
-            body();
-        }
-        finally
-        {
-            for (int i = 0; i < operates.Length; i++) OperateManage.GetOperate(operates[i].id).CmdList.Copy(saved[i]);
-        }
-    }
-
-    // a waited command queued after everything else returns once all before it ran
-    private static void Drain(ICytometer cyt) => cyt.SendCommand(Instrument.Waited(Cmd_SoftIsConnect));
     private static void Poll(ICytometer cyt) => cyt.SendCommand(Instrument.Waited(Cmd_Status));
 
     private static List<string> Run(ICytometer cyt, Func<int> operation, out int result, Notifications ear = null)
@@ -55,7 +39,7 @@ public class FluidicsOperatesTests
         if (ear != null) { ear.Clear(); cyt.Attach(ear); }
         try
         {
-            var got = Instrument.Sent(() => { r = operation(); Drain(cyt); });
+            var got = Instrument.Sent(() => { r = operation(); Instrument.Drain(cyt); });
             result = r;
             return got.Where(c => c.Id != (int)Cmd_SoftIsConnect && c.Id != (int)Cmd_Status).Select(c => c.ToString()).ToList();
         }
@@ -72,8 +56,8 @@ public class FluidicsOperatesTests
     private static void InMode(ICytometer cyt, EnumSamplingMode mode, Action body)
     {
         EnumSamplingMode old = cyt.UsedSamplingMode;
-        try { cyt.UsedSamplingMode = mode; Drain(cyt); body(); }
-        finally { cyt.UsedSamplingMode = old; Drain(cyt); }
+        try { cyt.UsedSamplingMode = mode; Instrument.Drain(cyt); body(); }
+        finally { cyt.UsedSamplingMode = old; Instrument.Drain(cyt); }
     }
 
     private static bool Until(Func<bool> condition, int ms)
@@ -94,7 +78,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             Assert.Equal(Shown(WashSteps), Run(cyt, cyt.Prime, ear));
             StatusIs(cyt, ECytometerStatus.Ready);
@@ -109,7 +93,7 @@ public class FluidicsOperatesTests
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
         CTG_Command[] check = { Instrument.Command(Cmd_WashPP, 1), Instrument.Command(Cmd_WashPP, 2) }, prime = { Delayed(Cmd_WashPP, 700, 1), Delayed(Cmd_WashPP, 700, 2) };
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             var watch = Stopwatch.StartNew();
             Assert.Equal(Shown(check), Run(cyt, cyt.DoFluidicModuleSelfChecking, ear));
@@ -125,7 +109,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         EnumLaser_DeploymentType old = cyt.CytometerDevice.ControlBoard.LaserDeploymentType;
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             try
             {
@@ -143,7 +127,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             Assert.Equal(Shown(WashSteps), Run(cyt, cyt.Clean));
             StatusIs(cyt, ECytometerStatus.Ready);
@@ -158,7 +142,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             try
             {
@@ -180,7 +164,7 @@ public class FluidicsOperatesTests
     public void WashInGoesToDeepCleanAndPrimeFromThereToStandBy()
     {
         ICytometer cyt = Instrument.Ready();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             Assert.Equal(Shown(WashSteps), Run(cyt, cyt.WashIn));
             StatusIs(cyt, ECytometerStatus.DeepClean);
@@ -194,7 +178,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             Assert.Equal(Shown(WashSteps).Concat(new[] { "112[1]" }), Run(cyt, cyt.StartDailyClean));
             StatusIs(cyt, ECytometerStatus.DailyClean);
@@ -220,7 +204,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             var operates = new Func<int>[] { cyt.Operate1, cyt.Operate2, cyt.Operate3, cyt.Operate4 };
             for (int i = 0; i < 4; i++) Assert.Equal(new[] { "111[" + (i + 1) + "]" }, Run(cyt, operates[i], ear));
@@ -234,7 +218,7 @@ public class FluidicsOperatesTests
     public void SemiAutomaticModePicksTheSasOperatesAndResetStation()
     {
         ICytometer cyt = Instrument.Ready();
-        With(() =>
+        Instrument.WithOperates(() =>
         {
             Assert.Empty(Run(cyt, cyt.ResetSampler)); // manual mode: nothing to reset
             Assert.Empty(Run(cyt, cyt.CleanSwab_Start));
@@ -257,7 +241,7 @@ public class FluidicsOperatesTests
     {
         ICytometer cyt = Instrument.Ready();
         var ear = new Notifications();
-        With(() => InMode(cyt, EnumSamplingMode.SIPPER_CARRIER_TUBES, () =>
+        Instrument.WithOperates(() => InMode(cyt, EnumSamplingMode.SIPPER_CARRIER_TUBES, () =>
         {
             Assert.Equal(Shown(BypassSteps), Run(cyt, cyt.Clean, ear));
             Assert.Contains((int)ECytometerMessage.Send_SampleCarrierOperateNotify, ear.Codes);
@@ -419,7 +403,7 @@ public class FluidicsOperatesTests
         Instrument.StandIn.SheathLow = Instrument.StandIn.WasteFull = false;
         Poll(cyt);
         Thread.Sleep(700);
-        Drain(cyt);
+        Instrument.Drain(cyt);
     }
 
     [Fact]
@@ -490,7 +474,7 @@ public class FluidicsOperatesTests
                 Assert.True(Until(() => rings == 1, 2000), "ring");
                 Assert.Equal(EFluidStatus.FluidWarning, cyt.FluidStatus);
                 Assert.True(Until(() => mutes == 1, 3000), "auto mute");
-                Drain(cyt);
+                Instrument.Drain(cyt);
             });
             Assert.Equal(new[] { "121[1]", "121[0]" }, Alarms(sent));
 
@@ -500,8 +484,8 @@ public class FluidicsOperatesTests
             Instrument.StandIn.SheathLow = true;
             Poll(cyt);
             Assert.True(Until(() => rings == 2, 2000), "second ring");
-            Drain(cyt);
-            sent = Instrument.Sent(() => { alerter.MuteAlerter(); Drain(cyt); });
+            Instrument.Drain(cyt);
+            sent = Instrument.Sent(() => { alerter.MuteAlerter(); Instrument.Drain(cyt); });
             Assert.Equal(new[] { "121[0]" }, Alarms(sent));
             Assert.Equal(3, mutes);
             FluidsNormal(cyt);

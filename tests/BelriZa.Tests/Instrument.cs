@@ -64,6 +64,30 @@ namespace BelriZa.Tests
             return command;
         }
 
+        /// <summary>A waited command queued after everything else returns once all before it ran.</summary>
+        public static void Drain(ICytometer cytometer) => cytometer.SendCommand(Waited(ECommand.Cmd_SoftIsConnect));
+
+        /// <summary>Gives stored operates these commands during the body, then their own lists back.</summary>
+        public static void WithOperates(Action body, params (ECommand id, CTG_Command[] commands)[] operates)
+        {
+            IOperateManage manage = CTG_Command_Factory.OperateManage;
+            var saved = operates.Select(o => { var keep = new CTG_CommandList(); keep.Copy(manage.GetOperate(o.id).CmdList); return keep; }).ToList();
+            try
+            {
+                foreach (var o in operates)
+                {
+                    var given = new CTG_CommandList();
+                    foreach (CTG_Command command in o.commands) given.Add(command);
+                    manage.GetOperate(o.id).CmdList.Copy(given);
+                }
+                body();
+            }
+            finally
+            {
+                for (int i = 0; i < operates.Length; i++) manage.GetOperate(operates[i].id).CmdList.Copy(saved[i]);
+            }
+        }
+
         /// <summary>A command by id with these parameters that its sender waits for.</summary>
         public static CTG_Command Waited(ECommand id, params int[] parameters)
         {
