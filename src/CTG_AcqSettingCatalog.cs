@@ -69,7 +69,7 @@ namespace BelriZa {
         public void UpdateConfig(string configName, string detectorConfiguration, List<string> listChannelNames, List<int> listGains, CytometerInfo cytometerInfo) {
             CTG_AcqSettingConfigurationInfo info = this.LoadAcqSettingInfo(configName);
             if (info != null) {
-                var item = this.ListAcqSettingCatalogIndexor.FirstOrDefault(a => a.AcqSettingName == configName);
+                var item = this.ListAcqSettingCatalogIndexor.FirstOrDefault(a => string.Equals(a.AcqSettingName, configName, StringComparison.OrdinalIgnoreCase));
                 if (item != null) {
                     item.CustomStore = true;
                     item.AcqSettingCreateDate_DateTime = DateTime.Now;
@@ -171,7 +171,7 @@ namespace BelriZa {
                 if (File.Exists(CTG_CytometerConfigDeployment.AcqSettingCatalogIndexFilePath)) {
                     File.SetAttributes(CTG_CytometerConfigDeployment.AcqSettingCatalogIndexFilePath, FileAttributes.Normal);
                 }
-                using (FileStream stream = File.Open(CTG_CytometerConfigDeployment.AcqSettingCatalogIndexFilePath, FileMode.OpenOrCreate)) {
+                using (FileStream stream = File.Open(CTG_CytometerConfigDeployment.AcqSettingCatalogIndexFilePath, FileMode.Create)) {
                     IFormatter formatter = new BinaryFormatter();
                     formatter.Serialize(stream, this.ListAcqSettingCatalogIndexor);
                     stream.Close();
