@@ -15,7 +15,7 @@ namespace BelriZa {
                 if (File.Exists(path)) {
                     File.SetAttributes(path, FileAttributes.Normal);
                 }
-                using (FileStream stream = File.Open(path, FileMode.OpenOrCreate)) {
+                using (FileStream stream = File.Open(path, FileMode.Create)) {
                     IFormatter formatter = new BinaryFormatter();
                     formatter.Serialize(stream, info);
                     stream.Close();
@@ -42,7 +42,7 @@ namespace BelriZa {
                 if (File.Exists(path)) {
                     File.SetAttributes(path, FileAttributes.Normal);
                 }
-                using (FileStream stream = File.Open(path, FileMode.OpenOrCreate)) {
+                using (FileStream stream = File.Open(path, FileMode.Open)) {
                     IFormatter formatter = new BinaryFormatter();
                     info = (CTG_AcqSettingConfigurationInfo)formatter.Deserialize(stream);
                     stream.Close();
