@@ -161,6 +161,7 @@ namespace BelriZa
                 SendCommand(powerOffCommand);
                 if (!powerOffCommand.IsSuccess())
                 {
+                    isDisconnect = powerOffCommand.IsDisconnect;
                     return false;
                 }
             }
