@@ -169,13 +169,16 @@ namespace BelriZa
                 if (m_Cytometer.CytometerStatus == ECytometerStatus.PowerOff ||
                     m_Cytometer.CytometerStatus == ECytometerStatus.PowerOn)
                 {
-                    if (m_FluidStatus != EFluidStatus.FluidNormal)
+                    lock (m_Lock)
                     {
-                        m_FluidWarningTime = DateTime.MinValue;
-                        m_FluidStatus = EFluidStatus.FluidNormal;
-                        if (AlerterMuteEvent != null)
+                        if (m_FluidStatus != EFluidStatus.FluidNormal)
                         {
-                            AlerterMuteEvent();
+                            m_FluidWarningTime = DateTime.MinValue;
+                            m_FluidStatus = EFluidStatus.FluidNormal;
+                            if (AlerterMuteEvent != null)
+                            {
+                                AlerterMuteEvent();
+                            }
                         }
                     }
                     Thread.Sleep(m_SleepTime);
