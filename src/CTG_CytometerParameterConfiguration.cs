@@ -143,6 +143,7 @@ namespace BelriZa
         private void LoadAllExistWDMMapping(List<string> listDamagedFileName)
         {
             CTG_CytometerConfigDeployment.PrepareFolders();
+            m_ListAllWDMChannelRelationManage.Clear();
             string strConfigPath = CTG_CytometerConfigDeployment.WDMConfigFolderPath;
             string[] directories = Directory.GetDirectories(strConfigPath);
             for (int i = 0; i < directories.GetLength(0); ++i)
@@ -864,9 +865,9 @@ namespace BelriZa
         /// <returns>Serialize successful return true, otherwise return false.</returns>
         public bool Serialize(IFormatter formatter, Stream stream)
         {
+            bool saveDefaultWDMConfigFactoryForSerialize = CTG_CytometerParameterConfiguration.UseFactoryConfigAsDefault;
             try
             {
-                bool saveDefaultWDMConfigFactoryForSerialize = CTG_CytometerParameterConfiguration.UseFactoryConfigAsDefault;
                 CTG_CytometerParameterConfiguration.UseFactoryConfigAsDefault = false;
                 int objectVersion = 1;
                 formatter.Serialize(stream, objectVersion);
@@ -874,12 +875,14 @@ namespace BelriZa
                 formatter.Serialize(stream, DefaultWDMChannelRelationName);
                 formatter.Serialize(stream, FluorescenceManage.ListData);
                 formatter.Serialize(stream, FilterManage.ListData);
-
-                CTG_CytometerParameterConfiguration.UseFactoryConfigAsDefault = saveDefaultWDMConfigFactoryForSerialize;
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                CTG_CytometerParameterConfiguration.UseFactoryConfigAsDefault = saveDefaultWDMConfigFactoryForSerialize;
             }
             return true;
         }
@@ -1097,7 +1100,12 @@ namespace BelriZa
         public bool GetRecommendedGain(string channelName, ref int gain)
         {
             var dictWDMIDToWDM = this.CytometerInfo_Adaptor.HardWareSetup.GetWDMIDMapToWDM();
-            return this.DefaultWDMChannelRelationManage.GetRecommendedGain(channelName, ref gain, dictWDMIDToWDM);
+            var relationManage = this.DefaultWDMChannelRelationManage;
+            if (relationManage == null)
+            {
+                return false;
+            }
+            return relationManage.GetRecommendedGain(channelName, ref gain, dictWDMIDToWDM);
         }
     }
 }

@@ -349,6 +349,8 @@ namespace BelriZa.Tests
             Assert.Equal(new[] { "CfgBad" }, damaged);
             Assert.Equal(FileError.FileDataError, parameters.ListFileError.Single().FileError);
             Assert.Equal(count + 1, parameters.ListAllWDMChannelRelationManage.Count);
+            parameters.LoadAllConfig();
+            Assert.Equal(count + 1, parameters.ListAllWDMChannelRelationManage.Count);
             Assert.Equal(4, parameters.LoadWDMChannelRelationManage("CfgA").ListData_Setted.Count);
 
             parameters = new Parameters { DefaultWDMChannelRelationName = "CfgA" };
@@ -408,6 +410,7 @@ namespace BelriZa.Tests
             Assert.True(new Adaptor().SoftWareSetup.GetRecommendedGain("fsc", ref gain));
             Assert.Equal(77, gain);
             Assert.False(parameters.GetRecommendedGain("no such channel", ref gain));
+            Assert.False(new Parameters { CytometerInfo_Adaptor = adaptor, DefaultWDMChannelRelationName = "CfgNone" }.GetRecommendedGain("FSC", ref gain));
             Assert.Equal(77, adaptor.GetRecommendationGainByName("FSC"));
 
             // Default gains: saved ones first, else the recommendation; Clear forgets them.
