@@ -105,7 +105,7 @@ namespace BelriZa
                     File.SetAttributes(CTG_CytometerConfigDeployment.DefaultGainConfigFilePath, FileAttributes.Normal);
                 }
 
-                using (FileStream fs = File.Open(CTG_CytometerConfigDeployment.DefaultGainConfigFilePath, FileMode.OpenOrCreate))
+                using (FileStream fs = File.Open(CTG_CytometerConfigDeployment.DefaultGainConfigFilePath, FileMode.Create))
                 {
                     //Serialize          
                     var formatter = new BinaryFormatter();
@@ -115,6 +115,7 @@ namespace BelriZa
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
