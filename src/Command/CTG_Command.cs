@@ -19,8 +19,8 @@ namespace BelriZa.Command
     public class CTG_Command
     {
         /// <summary>
-        /// The only link to the command type that gets serialized; the CmdType setter and
-        /// OnSerializing keep it in step with m_CmdType.
+        /// The only link to the command type that gets serialized; the constructors, Copy, the
+        /// CmdType setter and OnSerializing keep it in step with m_CmdType.
         /// </summary>
         private ECommand m_CmdID;             //Command ID Enum
         [NonSerialized]
@@ -113,6 +113,7 @@ namespace BelriZa.Command
         public CTG_Command(CTG_Command command)
         {
             m_CmdType = command.m_CmdType;
+            m_CmdID = command.m_CmdID;
             m_CmdDelay = command.m_CmdDelay;
             m_bCmdWait = command.m_bCmdWait;
             m_CmdNote = command.m_CmdNote;
@@ -126,6 +127,7 @@ namespace BelriZa.Command
         public CTG_Command(CTG_CommandType cmdType)
         {
             m_CmdType = cmdType;
+            m_CmdID = cmdType.CmdID;
             m_CmdDelay = 0;
             m_bCmdWait = false;
             m_CmdNote = String.Empty;
@@ -144,6 +146,7 @@ namespace BelriZa.Command
         public void Copy(CTG_Command command)
         {
             this.m_CmdType = command.m_CmdType;
+            this.m_CmdID = command.m_CmdID;
             this.m_CmdDelay = command.m_CmdDelay;
             this.m_bCmdWait = command.m_bCmdWait;
             this.m_CmdNote = command.m_CmdNote;
@@ -330,7 +333,6 @@ namespace BelriZa.Command
         {
             get
             {
-                // Reflects only what the CmdType setter or serialization last stored.
                 return (int)m_CmdID;
             }
         }

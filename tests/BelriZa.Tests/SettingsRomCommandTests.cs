@@ -293,6 +293,8 @@ namespace BelriZa.Tests
             var type = CTG_Command_Factory.CommandTypeManage.GetCommandType(ECommand.Cmd_SamplerType_Get);
             var byType = CTG_Command_Factory.CreateCommand(type);
             Assert.Same(type, byType.CmdType);
+            Assert.Equal(332, byType.CmdID);
+            Assert.Equal(332, new CTG_Command(byType).CmdID);
             Assert.Null(CTG_Command_Factory.CreateCommand(ECommand.Cmd_BtnPower));
             Assert.Null(CTG_Command_Factory.CreateCommand((CTG_CommandType)null));
 
