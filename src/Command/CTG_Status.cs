@@ -1376,7 +1376,9 @@ namespace BelriZa.Command
                         {
                             listStatusType.Add(EPartment.Part_SheathDP);
 
-                            // Off predicts Stop and DefaultOn predicts Run for the sheath pump.
+                            // Off predicts Stop and DefaultOn predicts Run for the sheath pump; any
+                            // other value predicts nothing, as CommandStatus then leaves the pump
+                            // as it was.
                             if (cmd.ListPara[0] == (int)EPPStatus.Off)
                             {
                                 listStatus.Add(EStatus.Status_SheathDP_Stop);
@@ -1384,6 +1386,10 @@ namespace BelriZa.Command
                             else if (cmd.ListPara[0] == (int)EPPStatus.DefaultOn)
                             {
                                 listStatus.Add(EStatus.Status_SheathDP_Run);
+                            }
+                            else
+                            {
+                                listStatusType.RemoveAt(listStatusType.Count - 1);
                             }
                         }
                         else
