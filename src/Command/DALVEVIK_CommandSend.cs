@@ -640,19 +640,23 @@ namespace BelriZa.Command
                     // is treated like an exit, so the lookup below runs again.
                     if (m_ProcessCytCtrl.HasExited)
                     {
+                        m_ProcessCytCtrl.Dispose();
                         m_ProcessCytCtrl = null;
                     }
                 }
                 catch (InvalidOperationException)
                 {
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
                 catch (NotSupportedException)
                 {
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
             }
@@ -684,6 +688,8 @@ namespace BelriZa.Command
                     else
                     {
                         m_ProcessCytCtrl = processes[0];
+                        for (int i = 1; i < processes.Length; i++)
+                            processes[i].Dispose();
                     }
 
                     lock (m_cytCtrlNewProcessStartFlagSyncObj)

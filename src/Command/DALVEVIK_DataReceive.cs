@@ -113,8 +113,10 @@ namespace BelriZa.Command
             {
                 try
                 {
+                    m_ProcessCytCtrl.Refresh();
                     if (m_ProcessCytCtrl.HasExited)
                     {
+                        m_ProcessCytCtrl.Dispose();
                         m_ProcessCytCtrl = null;
                         return false;
                     }
@@ -128,17 +130,20 @@ namespace BelriZa.Command
                 {
                     //PID information not obtained。
                     //process is not open
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
                     //handle information not obtained
                     //process is closing
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
                 catch (NotSupportedException)
                 {
                     //Not a local process
+                    m_ProcessCytCtrl.Dispose();
                     m_ProcessCytCtrl = null;
                 }
             }
@@ -152,6 +157,8 @@ namespace BelriZa.Command
                         // process is not open
                         return false;
                     m_ProcessCytCtrl = processs[0];
+                    for (int i = 1; i < processs.Length; i++)
+                        processs[i].Dispose();
                     if (m_ProcessCytCtrl.Threads.Count >= 4)
                     {
                         return true;
