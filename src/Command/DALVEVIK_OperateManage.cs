@@ -108,54 +108,62 @@ namespace BelriZa.Command {
                 FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms = fluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms;
                 FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms = fluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms;
                 IsFluidicModuleSelfCheckingEnabled = isFluidicModuleSelfCheckingEnabled;
-                switch (nVer) {
-                    case 1:
-                        foreach (CTG_Operate operateInDefaultList in m_listOperate) {
-                            //清空指令列表
-                            operateInDefaultList.CmdList.ListCommand.Clear();
-                            foreach (CTG_Operate operateInCfg in listOperateCfg) {
-                                if (operateInDefaultList.OperateID == GetECommandFromVer1((ECommand_Ver1)operateInCfg.OperateID)) {
-                                    //将旧版本里所有命令复制到新版本中
-                                    for (int j = 0; j < operateInCfg.CmdList.ListCommand.Count; ++j) {
-                                        CTG_Command cmo = operateInCfg.CmdList.ListCommand[j];
-                                        ECommand ecmd = GetECommandFromVer1((ECommand_Ver1)cmo.CmdID);
-                                        CTG_Command cmd = new CTG_Command(CTG_Command_Factory.CommandTypeManage.GetCommandType(ecmd));
-                                        if (cmd != null) {
-                                            cmd.ListPara = new List<int>(cmo.ListPara);
-                                            cmd.CmdDelay = cmo.CmdDelay;
-                                            cmd.CmdWait = cmo.CmdWait;
-                                            cmd.CmdNote = cmo.CmdNote;
-                                            cmd.Result = cmo.Result;
-                                            operateInDefaultList.CmdList.Add(cmd);
-                                        }
-                                    }
-                                    //执行完后开始搜索基础列表中的下一个
-                                    break;
-                                }
-                            }
-                        }
-                        break;
-                    case 2:
-                    case 3:
-                    case 4:
-                        //需要把新添加的指令拷贝过去
-                        foreach (CTG_Operate operateInDefaultList in m_listOperate) {
-                            foreach (CTG_Operate operateInCfg in listOperateCfg) {
-                                if (operateInDefaultList.OperateID == operateInCfg.OperateID) {
-                                    operateInDefaultList.CmdList.Copy(operateInCfg.CmdList);
-                                    break;
-                                }
-                            }
-                        }
-                        break;
-                    default:
-                        throw new SerializationException("Unreadable data version.");
-                }
+                ApplyOperateCfg(nVer, listOperateCfg);
             } else {
                 //读取默认设置
                 foreach (CTG_Operate it in m_listOperate) {
                     it.CmdList.Copy(it.CmdListDefault);
                 }
+            }
+        }
+
+        /*!
+         * Fills the registered operates from a loaded list: version 1 ids are converted by name,
+         * later versions copied by id, so operates missing from the file keep their own lists.
+         */
+        private void ApplyOperateCfg(int nVer, List<CTG_Operate> listOperateCfg) {
+            switch (nVer) {
+                case 1:
+                    foreach (CTG_Operate operateInDefaultList in m_listOperate) {
+                        //清空指令列表
+                        operateInDefaultList.CmdList.ListCommand.Clear();
+                        foreach (CTG_Operate operateInCfg in listOperateCfg) {
+                            if (operateInDefaultList.OperateID == GetECommandFromVer1((ECommand_Ver1)operateInCfg.OperateID)) {
+                                //将旧版本里所有命令复制到新版本中
+                                for (int j = 0; j < operateInCfg.CmdList.ListCommand.Count; ++j) {
+                                    CTG_Command cmo = operateInCfg.CmdList.ListCommand[j];
+                                    ECommand ecmd = GetECommandFromVer1((ECommand_Ver1)cmo.CmdID);
+                                    CTG_Command cmd = new CTG_Command(CTG_Command_Factory.CommandTypeManage.GetCommandType(ecmd));
+                                    if (cmd != null) {
+                                        cmd.ListPara = new List<int>(cmo.ListPara);
+                                        cmd.CmdDelay = cmo.CmdDelay;
+                                        cmd.CmdWait = cmo.CmdWait;
+                                        cmd.CmdNote = cmo.CmdNote;
+                                        cmd.Result = cmo.Result;
+                                        operateInDefaultList.CmdList.Add(cmd);
+                                    }
+                                }
+                                //执行完后开始搜索基础列表中的下一个
+                                break;
+                            }
+                        }
+                    }
+                    break;
+                case 2:
+                case 3:
+                case 4:
+                    //需要把新添加的指令拷贝过去
+                    foreach (CTG_Operate operateInDefaultList in m_listOperate) {
+                        foreach (CTG_Operate operateInCfg in listOperateCfg) {
+                            if (operateInDefaultList.OperateID == operateInCfg.OperateID) {
+                                operateInDefaultList.CmdList.Copy(operateInCfg.CmdList);
+                                break;
+                            }
+                        }
+                    }
+                    break;
+                default:
+                    throw new SerializationException("Unreadable data version.");
             }
         }
 
@@ -182,7 +190,7 @@ namespace BelriZa.Command {
         }
 
         private void SaveData(String path) {
-            using (Stream stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write)) {
+            using (Stream stream = new FileStream(path, FileMode.Create, FileAccess.Write)) {
                 IFormatter formater = new BinaryFormatter();
                 int nVer = 4;   //version 4: append IsFluidicModuleSelfCheckingEnabled boolean value
                 formater.Serialize(stream, nVer);
@@ -465,6 +473,8 @@ namespace BelriZa.Command {
                     case 1:
                     case 2:
                     case 3:
+                        ApplyOperateCfg(nVer, listOperateCfg);
+                        break;
                     case 4:
                         m_listOperate = listOperateCfg;
                         break;

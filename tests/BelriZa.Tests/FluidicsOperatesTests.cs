@@ -347,6 +347,13 @@ public class FluidicsOperatesTests
                 om.GetOperate(Cmd_SoftOperate4).CmdList.ListCommand.Clear();
                 om.Load(path);
                 Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
+
+                // an older file of one operate fills that one; the others keep their lists
+                var old = new CTG_Operate(Cmd_SoftOperate3, EnumOperateSampler.Common, EnumOperateLaser.Common, "Operate3", "") { CmdList = ListOf(Instrument.Command(Cmd_Alarm, 3)) };
+                WriteFile(path, 3, new CTG_OperateManagerVersion(), new List<CTG_Operate> { old });
+                om.Load(path);
+                Assert.Equal(new[] { "111[3]" }, Shown(Cmd_SoftOperate3));
+                Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
             }
             finally { File.Delete(path); }
 
