@@ -379,7 +379,7 @@ namespace BelriZa
                 // requested, and raises the handler if it does not.
                 if (enumSamplerMode != newModel && m_DeviceSamplerModeChangedHandle != null)
                 {
-                    m_DeviceSamplerModeChangedHandle((EnumSamplerMode)iSamplerMode);
+                    m_DeviceSamplerModeChangedHandle(enumSamplerMode);
                 }
             }
 
