@@ -212,7 +212,7 @@ namespace BelriZa
             {
                 if (m_log.IsDebugEnabled && this.m_CytometerStatus != cmdList.CytometerStatus)
                 {
-                    string sLog = string.Format("Switching status from {0} to {1}.", this.GetStatusName_CN(this.m_CytometerStatus), this.GetStatusName_CN(ECytometerStatus.StandBy));
+                    string sLog = string.Format("Switching status from {0} to {1}.", this.GetStatusName_CN(this.m_CytometerStatus), this.GetStatusName_CN(cmdList.CytometerStatus));
                     m_log.Debug(sLog);
                 }
 
