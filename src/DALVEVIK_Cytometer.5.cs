@@ -87,6 +87,10 @@ namespace BelriZa
                             bSuccess = true;
 
                         }
+                        else
+                        {
+                            bSuccess = false;
+                        }
                     }
                     else
                     {
