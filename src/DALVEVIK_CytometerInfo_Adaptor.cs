@@ -568,9 +568,13 @@ namespace BelriZa
                         signal2.Label = string.Empty;
                     }
                     signal2.ChannelSignalType = EnumChannelSignalType.Channel_Type_A;
-                    // The area minimum is the device minimum divided by AScaling, truncated to
-                    // int.
-                    signal2.RangeDeviceMin = (int)(CytometerRangeDevice.RangeDeviceMin_A / channel.AScaling);
+                    // The area minimum is the device minimum divided by AScaling when nonzero,
+                    // truncated to int; with AScaling 0 the raw device minimum is kept.
+                    signal2.RangeDeviceMin = (int)CytometerRangeDevice.RangeDeviceMin_A;
+                    if (channel.AScaling != 0)
+                    {
+                        signal2.RangeDeviceMin = (int)(CytometerRangeDevice.RangeDeviceMin_A / channel.AScaling);
+                    }
                     signal2.RangeDeviceMax = CytometerRangeDevice.RangeSoftWareMax_A;
 
                     // Every accepted channel is listed, but its H and A signals are added only
