@@ -28,7 +28,7 @@ namespace BelriZa
                     File.SetAttributes(filePath, FileAttributes.Normal);
                 }
 
-                using (FileStream stream = File.Open(filePath, FileMode.OpenOrCreate))
+                using (FileStream stream = File.Open(filePath, FileMode.Create))
                 {
                     IFormatter formatter = new BinaryFormatter();
                     this.Serialize(formatter, stream);
