@@ -186,7 +186,7 @@ namespace BelriZa
                 }
                 // True when IsAutoSampleMode is false. Most ring, mute and alarm-enable actions
                 // below run only in that case.
-                bool isAutoSample = !m_Cytometer.IsAutoSampleMode;
+                bool isNotAutoSampleMode = !m_Cytometer.IsAutoSampleMode;
 
                 // Refreshes m_AutoMuteAfterAlarm for this poll before the auto-mute check uses it.
                 CalcAlerterMuteTimeout();
@@ -210,7 +210,7 @@ namespace BelriZa
                             {
                                 m_FluidWarningTime = DateTime.MinValue;
                                 m_FluidStatus = EFluidStatus.FluidNormal;
-                                if (isAutoSample && AlerterMuteEvent != null)
+                                if (isNotAutoSampleMode && AlerterMuteEvent != null)
                                 {
                                     AlerterMuteEvent();
                                 }
@@ -221,13 +221,13 @@ namespace BelriZa
                         {
                             // On connect, the instrument alarm is re-enabled. A warning already
                             // present starts a fresh countdown and rings at once.
-                            if (isAutoSample)
+                            if (isNotAutoSampleMode)
                             { SetAlerterEnable(true); }
                             if (m_Cytometer.FluidStatus == EFluidStatus.FluidWarning)
                             {
                                 m_FluidWarningTime = DateTime.Now;
                                 m_FluidStatus = EFluidStatus.FluidWarning;
-                                if (isAutoSample && AlerterRingEvent != null)
+                                if (isNotAutoSampleMode && AlerterRingEvent != null)
                                 {
                                     AlerterRingEvent();
                                 }
@@ -248,7 +248,7 @@ namespace BelriZa
                             if (status == EFluidStatus.FluidWarning)
                             {
                                 m_FluidWarningTime = DateTime.Now;
-                                if (isAutoSample && AlerterRingEvent != null)
+                                if (isNotAutoSampleMode && AlerterRingEvent != null)
                                 {
                                     SetAlerterEnable(true);
                                     AlerterRingEvent();
@@ -261,7 +261,7 @@ namespace BelriZa
                                 // Any status other than warning clears the marker. It also
                                 // re-enables the instrument alarm, which undoes an earlier
                                 // auto-mute disable, before the mute event is raised.
-                                if (isAutoSample)
+                                if (isNotAutoSampleMode)
                                 {
                                     SetAlerterEnable(true);
                                     if (AlerterMuteEvent != null)
@@ -272,7 +272,7 @@ namespace BelriZa
                             }
                         }
                         //auto mute                        
-                        else if (isAutoSample && m_FluidWarningTime != DateTime.MinValue)
+                        else if (isNotAutoSampleMode && m_FluidWarningTime != DateTime.MinValue)
                         {
                             // Example: with the 30 s default and a warning at time t, polls come
                             // 0.5 s apart. The first poll with more than 30 s elapsed, about

@@ -42,7 +42,7 @@ namespace BelriZa
         /// <returns></returns>
         public static int FindGainByChannelName(string channelName)
         {
-            int power = 0;
+            int gain = 0;
 
             lock (m_LockObj)
             {
@@ -52,15 +52,15 @@ namespace BelriZa
                 {
                     if (string.Equals(gainItem.ChannelName, channelName, StringComparison.OrdinalIgnoreCase))
                     {
-                        power = gainItem.Gain;
-                        return power;
+                        gain = gainItem.Gain;
+                        return gain;
                     }
                 }
 
-                power = GetRecommendationGainByChannelName(channelName);
+                gain = GetRecommendationGainByChannelName(channelName);
             }
 
-            return power;
+            return gain;
         }
 
         /// <summary>

@@ -266,19 +266,19 @@ namespace BelriZa
                 }
             }
 
-            // m_LastOperateResult and m_LaserOperateType still hold the previous list's values at
+            // m_LastOperateResult and m_LastOperateType still hold the previous list's values at
             // this point. A failed previous reset-sampler or switch-laser-begin operation
             // therefore mutes the failure alert for this laser switch list.
             if (cmdList.OperateType == EnumOperateType.Switch_Laser && !this.m_LastOperateResult)
             {
-                if (m_LaserOperateType == EnumOperateType.Reset_Sampler || m_LaserOperateType == EnumOperateType.Switch_Laser_Begin || m_LaserOperateType == EnumOperateType.Debug_Debug_SwitchLaser_Begin || m_LaserOperateType == EnumOperateType.Debug_Debug_SwitchLaser_Close_Begin)
+                if (m_LastOperateType == EnumOperateType.Reset_Sampler || m_LastOperateType == EnumOperateType.Switch_Laser_Begin || m_LastOperateType == EnumOperateType.Debug_Debug_SwitchLaser_Begin || m_LastOperateType == EnumOperateType.Debug_Debug_SwitchLaser_Close_Begin)
                 {
                     cmdList.NeedAlertFailedMessage = false;
                 }
             }
             // These must be updated after the check above so that the check compares against the
             // previous list, not the current one.
-            m_LaserOperateType = cmdList.OperateType;
+            m_LastOperateType = cmdList.OperateType;
             m_LastOperateResult = cmdList.CmdListSuccess;
 
             if (bIsOperate)
@@ -351,7 +351,7 @@ namespace BelriZa
             cmdList.BeginInfo = m_ResManager.GetString("STRING_ResettingSampler", m_Culture);
             cmdList.EndInfo = m_ResManager.GetString("STRING_ResetSamplerCompleted", m_Culture);
 
-            CTG_Operate operate3 = null;
+            CTG_Operate operate = null;
             // For the pressure pickup mode, the P2 reset variant is used when the instrument is in
             // StandBy, Disconnect or DeepClean, and the P0 variant otherwise. The chosen operate
             // is appended after the branches.
@@ -360,11 +360,11 @@ namespace BelriZa
                 // 单人份模式命令
                 if (m_CytometerStatus == ECytometerStatus.StandBy || m_CytometerStatus == ECytometerStatus.Disconnect || m_CytometerStatus == ECytometerStatus.DeepClean)
                 {
-                    operate3 = m_OperateManage.GetOperate(ECommand.Cmd_Reset_P2_SAS);
+                    operate = m_OperateManage.GetOperate(ECommand.Cmd_Reset_P2_SAS);
                 }
                 else
                 {
-                    operate3 = m_OperateManage.GetOperate(ECommand.Cmd_Reset_P0_SAS);
+                    operate = m_OperateManage.GetOperate(ECommand.Cmd_Reset_P0_SAS);
                 }
             }
             else if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
@@ -385,9 +385,9 @@ namespace BelriZa
                 CurrentSampleCarrier.GetResetAllCommands(cmdList);
             }
 
-            if (operate3 != null)
+            if (operate != null)
             {
-                cmdList.Append(operate3.CmdList);
+                cmdList.Append(operate.CmdList);
             }
             // The target status is the current status, so a successful reset leaves
             // m_CytometerStatus as it was when OperateFeedback adopts it.

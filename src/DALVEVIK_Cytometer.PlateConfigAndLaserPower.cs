@@ -31,11 +31,11 @@ namespace BelriZa
             this.SendCommand(cmd);
             if(cmd.IsSuccess())
             {
-                var m0Type = cmd.Result.ListResultPara[0];
-                if (type == EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL && m0Type == 1 ||
+                var bayType = cmd.Result.ListResultPara[0];
+                if (type == EnumSampleCarrierType.ENUM_SampleCarrierType_UNIVERSALLOADERCAROUSEL && bayType == 1 ||
                     (type == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE || type == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE ||
                      type == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE || type == EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE) &&
-                    m0Type == 2)
+                    bayType == 2)
                     return true;
             }
             return false;
@@ -661,11 +661,11 @@ namespace BelriZa
             {
                 Thread.Sleep(laser.StabilizationMilliseconds);
                 int lowVal, highVal;
-                int laserPare = 0;
-                result = ReadLaserPowerDirect(laser.ID, out laserPare, out lowVal,out highVal, ref disconnect);
+                int rawPower = 0;
+                result = ReadLaserPowerDirect(laser.ID, out rawPower, out highVal,out lowVal, ref disconnect);
                 if (result)
                 {
-                    laserPower = laser.GetRealPower(laserPare);
+                    laserPower = laser.GetRealPower(rawPower);
                     if (Math.Abs(laserPower - targetPower) < 5)
                     {
                         resultPower = AdaptLaserPowerSequence(laser, targetPower);
@@ -700,7 +700,7 @@ namespace BelriZa
             int lowVal, highVal;
             float laserPower = targetPower;
             bool disconnect = false;
-            var results = ReadLaserPowerDirect(laser.ID, out dig, out lowVal, out highVal, ref disconnect);
+            var results = ReadLaserPowerDirect(laser.ID, out dig, out highVal, out lowVal, ref disconnect);
             if (!results)
             {
                 return -1;
@@ -708,11 +708,11 @@ namespace BelriZa
             laserPower = laser.GetRealPower(dig);
             if (laserPower < targetPower)
             {
-                indexBegin = FindCurrentIndex(laser, highVal); 
+                indexBegin = FindCurrentIndex(laser, lowVal); 
             }
             else if (laserPower > targetPower)
             {
-                indexEnd = FindCurrentIndex(laser, highVal); 
+                indexEnd = FindCurrentIndex(laser, lowVal); 
             }
             else
             {
@@ -752,8 +752,8 @@ namespace BelriZa
             else
             {
                 int indexMid = (indexBegin + indexEnd) / 2;
-                highVal = laser.DigitalValues[indexMid];
-                laser.LowValue = highVal;
+                lowVal = laser.DigitalValues[indexMid];
+                laser.LowValue = lowVal;
                 if (false == SetLaserCurrent(laser, ref disconnect))
                 {
                     return -1;
@@ -776,7 +776,7 @@ namespace BelriZa
                 return false;
             }
             Thread.Sleep(laser.StabilizationMilliseconds);
-            var result = ReadLaserPowerDirect(laser.ID, out dig, out lowVal, out highVal, ref disconnect);
+            var result = ReadLaserPowerDirect(laser.ID, out dig, out highVal, out lowVal, ref disconnect);
             if (!result)
             {
                 return false;
@@ -816,7 +816,7 @@ namespace BelriZa
             int highVal;
             float digPower = -1f;
             int digCur = 0;
-            var resultReadPow = ReadLaserPowerDirect(laser.ID, out digCur, out lowVal, out highVal, ref disconnect);
+            var resultReadPow = ReadLaserPowerDirect(laser.ID, out digCur, out highVal, out lowVal, ref disconnect);
             if (resultReadPow)
             {
                 laserPower = laser.GetRealPower(digCur);
@@ -828,19 +828,19 @@ namespace BelriZa
                 {
                     while (laserPower < targetPower)
                     {
-                        highValMid = highVal;
-                        highVal = laser.GetHigherLowCurrent(highVal);
-                        if(highVal == -1 || laser.LowValue == highVal)
+                        lowValMid = lowVal;
+                        lowVal = laser.GetHigherLowCurrent(lowVal);
+                        if(lowVal == -1 || laser.LowValue == lowVal)
                         {
                             break;
                         }
-                        laser.LowValue = highVal;
+                        laser.LowValue = lowVal;
                         if (SetLaserCurrent(laser, ref disconnect))
                         {
                             Thread.Sleep(laser.StabilizationMilliseconds);
-                            lowValMid = lowVal;
+                            highValMid = highVal;
                             digPower = laserPower;
-                            var result = ReadLaserPowerDirect(laser.ID, out digCur, out lowVal, out highVal, ref disconnect);
+                            var result = ReadLaserPowerDirect(laser.ID, out digCur, out highVal, out lowVal, ref disconnect);
                             if (result)
                             {
                                 laserPower = laser.GetRealPower(digCur);
@@ -861,8 +861,8 @@ namespace BelriZa
                     if (targetPower - digPower < laserPower - targetPower)
                     {
                         laserPower = digPower;
-                        laser.LowValue = highVal = highValMid;
-                        lowVal = lowValMid;
+                        laser.LowValue = lowVal = lowValMid;
+                        highVal = highValMid;
                     }
                 }
                 //The current output power is greater than target power,begin to adapt power go to the target power
@@ -870,19 +870,19 @@ namespace BelriZa
                 {
                     while (laserPower > targetPower)
                     {
-                        highValMid = highVal;
-                        highVal = laser.GetLowerLowCurrent(highVal);
-                        if(highVal == -1 || laser.LowValue == highVal)
+                        lowValMid = lowVal;
+                        lowVal = laser.GetLowerLowCurrent(lowVal);
+                        if(lowVal == -1 || laser.LowValue == lowVal)
                         {
                             break;
                         }
-                        laser.LowValue = highVal;
+                        laser.LowValue = lowVal;
                         if (SetLaserCurrent(laser, ref disconnect))
                         {
                             Thread.Sleep(laser.StabilizationMilliseconds);
-                            lowValMid = lowVal;
+                            highValMid = highVal;
                             digPower = laserPower;
-                            var result = ReadLaserPowerDirect(laser.ID, out digCur, out lowVal, out highVal, ref disconnect);
+                            var result = ReadLaserPowerDirect(laser.ID, out digCur, out highVal, out lowVal, ref disconnect);
                             if (result)
                             {
                                 laserPower = laser.GetRealPower(digCur);
@@ -903,8 +903,8 @@ namespace BelriZa
                     if (digPower - targetPower < targetPower - laserPower)
                     {
                         laserPower = digPower;
-                        laser.LowValue = highVal = highValMid;
-                        lowVal = lowValMid;
+                        laser.LowValue = lowVal = lowValMid;
+                        highVal = highValMid;
                     }
                 }
             }

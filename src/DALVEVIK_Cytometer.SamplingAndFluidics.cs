@@ -342,10 +342,10 @@ namespace BelriZa
                 // well-plate case logs a warning.
                 if(CurrentSampleCarrier is CTG_WellPlate)
                 {
-                    CTG_WellPlate CTG_CurrentCarousel384 = CurrentSampleCarrier as CTG_WellPlate;
-                    if (CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE
-                        || CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE
-                        || CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE)
+                    CTG_WellPlate currentWellPlate = CurrentSampleCarrier as CTG_WellPlate;
+                    if (currentWellPlate.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_1_5_ML_TUBE
+                        || currentWellPlate.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_2_ML_TUBE
+                        || currentWellPlate.SampleCarrierSetting.SampleCarrierType == EnumSampleCarrierType.ENUM_SampleCarrierType_96_WELL_PLATE)
                     {
                         cmdNew.ListPara.Add(1);
                         newModel = EnumSamplerMode.WellPlate_96;
@@ -355,7 +355,7 @@ namespace BelriZa
                         bAdd = false;
                         if(m_log.IsWarnEnabled)
                         {
-                            m_log.WarnFormat("Failed to set sampling mode. {0} is not supported.", CTG_CurrentCarousel384.SampleCarrierSetting.SampleCarrierType.ToString());
+                            m_log.WarnFormat("Failed to set sampling mode. {0} is not supported.", currentWellPlate.SampleCarrierSetting.SampleCarrierType.ToString());
                         }
                     }
                 }

@@ -35,9 +35,9 @@ namespace BelriZa
         private bool m_SAS_Switch_Backflush = true;
 
         /// <summary>
-        /// Read-only view of m_LaserOperateType, even though the names differ.
+        /// Read-only view of m_LastOperateType.
         /// </summary>
-        public EnumOperateType LastOperateType => m_LaserOperateType;
+        public EnumOperateType LastOperateType => m_LastOperateType;
 
 
 
@@ -612,7 +612,7 @@ namespace BelriZa
             set { m_CytometerInfo.DelayMultiplier = value; }
         }
 
-        private EnumOperateType m_LaserOperateType;
+        private EnumOperateType m_LastOperateType;
 
         private bool m_LastOperateResult;
 

@@ -352,21 +352,21 @@ namespace BelriZa
 
         protected override void AddCommandList_OperateWastePump(CTG_CommandList cmdList, bool isTurnOn)
         {
-            CTG_Operate wasteDoor = null;
+            CTG_Operate wastePumpOperate = null;
             // Picks the on or off preset from isTurnOn; as with boost, nothing is added when that
             // preset is missing.
             if (true == isTurnOn)
             {
-                wasteDoor = m_operateManage.GetOperate(ECommand.Cmd_Automation_TurnOnWastePump);
+                wastePumpOperate = m_operateManage.GetOperate(ECommand.Cmd_Automation_TurnOnWastePump);
             }
             else
             {
-                wasteDoor = m_operateManage.GetOperate(ECommand.Cmd_Automation_TurnOffWastePump);
+                wastePumpOperate = m_operateManage.GetOperate(ECommand.Cmd_Automation_TurnOffWastePump);
             }
 
-            if (null != wasteDoor)
+            if (null != wastePumpOperate)
             {
-                cmdList.Append(wasteDoor.CmdList);
+                cmdList.Append(wastePumpOperate.CmdList);
             }
         }
 

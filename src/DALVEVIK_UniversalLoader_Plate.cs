@@ -396,8 +396,8 @@ namespace BelriZa
         {
             // Reads the depth of the well stored by the last MoveToPosition, or [0,0] if no well
             // has been chosen yet.
-            int iCurrentZIndex = (int)Math.Round(((double)m_probe_array[m_currentWell.X, m_currentWell.Y]));
-            AddCommandList_MoveZTo(cmdList, iCurrentZIndex);
+            int iCurrentZStep = (int)Math.Round(((double)m_probe_array[m_currentWell.X, m_currentWell.Y]));
+            AddCommandList_MoveZTo(cmdList, iCurrentZStep);
         }
 
         //Mix

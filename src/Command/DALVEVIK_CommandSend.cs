@@ -557,8 +557,8 @@ namespace BelriZa.Command
                 // Only one soft restart can be queued at a time.
                 case ECommand.Cmd_SoftRestart:
                     {
-                        CTG_Command setTriggerLogicConfigCmd = m_CmdListQueue.FindCommandType(cmd);
-                        if (setTriggerLogicConfigCmd == null)
+                        CTG_Command queuedRestartCmd = m_CmdListQueue.FindCommandType(cmd);
+                        if (queuedRestartCmd == null)
                         {
                             m_CmdListQueue.AddCommand(cmd);
                             bNeedSignal = true;
@@ -739,7 +739,7 @@ namespace BelriZa.Command
                     CheckOpenReceiveCommand();
 
                     CTG_CommandList cmdList = null;
-                    bool bIsSeniorCyt = false;
+                    bool bSendSetupList = false;
                     // When the flag is set, this pass sends the generated setup list and leaves
                     // the queue untouched. The queued list is still there, so the inner loop takes
                     // it on the next pass.
@@ -748,10 +748,10 @@ namespace BelriZa.Command
                         if (m_cytCtrlNewProcessStartFlag == true)
                         {
                             m_cytCtrlNewProcessStartFlag = false;
-                            bIsSeniorCyt = true;
+                            bSendSetupList = true;
                         }
                     }
-                    if (bIsSeniorCyt)
+                    if (bSendSetupList)
                     {
                         cmdList = GenerateSetDeviceTypeAndSetLaserTypeCmdList();
                     }
@@ -762,7 +762,7 @@ namespace BelriZa.Command
 
                     // Kept outside the try block so the catch can tell whether the current command
                     // or the list had a caller waiting.
-                    CTG_Command cmdFrea = null;
+                    CTG_Command cmdOriginal = null;
                     bool bFinishCmdWait = false;
                     try
                     {
@@ -783,17 +783,17 @@ namespace BelriZa.Command
                         // insert or append into this list are executed later in the same run.
                         for (int nIndex = 0; nIndex < cmdList.ListCommand.Count; ++nIndex)
                         {
-                            cmdFrea = cmdList.ListCommand[nIndex];
+                            cmdOriginal = cmdList.ListCommand[nIndex];
                             // A failed precondition is only reported; the command is still
                             // prepared and sent.
-                            if (!CheckCommandPreStatus(cmdFrea))
+                            if (!CheckCommandPreStatus(cmdOriginal))
                             {
-                                FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_NoPreStatus, 0, cmdFrea);
+                                FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_NoPreStatus, 0, cmdOriginal);
                             }
 
                             // The prepared command may be a different command built from current
                             // settings. A null result skips the slot without sending anything.
-                            CTG_Command cmd = PrepareCommand(cmdFrea, cmdList);
+                            CTG_Command cmd = PrepareCommand(cmdOriginal, cmdList);
                             if (cmd == null)
                             {
                                 continue;
@@ -818,20 +818,20 @@ namespace BelriZa.Command
                                 {
                                     // The reply is stored on the original command from the list,
                                     // not on the prepared one, so CmdResult, Result and the checks
-                                    // below refer to cmdFrea.
-                                    CTG_Result result = ReceiveCommandResult(cmdFrea);
+                                    // below refer to cmdOriginal.
+                                    CTG_Result result = ReceiveCommandResult(cmdOriginal);
                                     bCmdListSuccess = result.IsSuccess();
                                     bRunCommandSuccess = bCmdListSuccess;
                                     if (bCmdListSuccess)
                                     {
-                                        CommandLogInfo(cmdFrea, cmd, result);
+                                        CommandLogInfo(cmdOriginal, cmd, result);
                                     }
                                     else
                                     {
                                         // Failures of the connect commands are neither reported
                                         // nor logged as errors, but they still update status and
                                         // stop the list.
-                                        if (cmdFrea.CmdType.CmdID != ECommand.Cmd_SoftConnect && cmdFrea.CmdType.CmdID != ECommand.Cmd_Automation_Connect)
+                                        if (cmdOriginal.CmdType.CmdID != ECommand.Cmd_SoftConnect && cmdOriginal.CmdType.CmdID != ECommand.Cmd_Automation_Connect)
                                         {
                                             // Result code 5 flags a disconnect on the command. It
                                             // also sets the list's loader-disconnect flag for
@@ -839,8 +839,8 @@ namespace BelriZa.Command
                                             // flag otherwise.
                                             if (result.Result == 5)
                                             {
-                                                cmdFrea.IsDisconnect = true;
-                                                if (cmdFrea.CmdType.CommandType == EnumCommandType.Automation)
+                                                cmdOriginal.IsDisconnect = true;
+                                                if (cmdOriginal.CmdType.CommandType == EnumCommandType.Automation)
                                                 {
                                                     cmdList.IsLoaderDisconnect = true;
                                                 }
@@ -849,11 +849,11 @@ namespace BelriZa.Command
                                                     cmdList.IsDisconnect = true;
                                                 }
                                             }
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, result.Result, cmdFrea);
-                                            CommandLogError(cmdFrea, cmd, result);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, result.Result, cmdOriginal);
+                                            CommandLogError(cmdOriginal, cmd, result);
                                         }
                                     }
-                                    UpdateCommandStatus(cmdFrea, result);
+                                    UpdateCommandStatus(cmdOriginal, result);
                                 }
                                 else
                                 {
@@ -862,9 +862,9 @@ namespace BelriZa.Command
                                     // then stops because bWaitRecvCommand is false.
                                     if (nRetryCount >= 3)
                                     {
-                                        cmdFrea.CmdResult = CommandResult.Cmd_Timeout;
-                                        FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_TimeOut, 0, cmdFrea);
-                                        CommandLogTimeOut(cmdFrea, cmd);
+                                        cmdOriginal.CmdResult = CommandResult.Cmd_Timeout;
+                                        FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_TimeOut, 0, cmdOriginal);
+                                        CommandLogTimeOut(cmdOriginal, cmd);
                                     }
                                     else
                                     {
@@ -874,14 +874,14 @@ namespace BelriZa.Command
                                 }
                                 // Releases a caller blocked in the single-command SendCommand once
                                 // this command has a reply or has finally timed out.
-                                if (cmdFrea.CmdWait)
+                                if (cmdOriginal.CmdWait)
                                 {
                                     m_SemaphoreReturn.Release();
                                     bFinishCmdWait = true;
                                 }
 
                                 //执行失败就退出指令
-                                if (cmdFrea.CmdResult != CommandResult.Cmd_Success)
+                                if (cmdOriginal.CmdResult != CommandResult.Cmd_Success)
                                 {
                                     break;
                                 }
@@ -890,10 +890,10 @@ namespace BelriZa.Command
                                 /////////////////////////////
                                 //检查状态或等待的特殊处理
                                 ////////////////////////////
-                                if (cmdFrea.CmdType.CmdID == ECommand.Cmd_Sampler_Status)
+                                if (cmdOriginal.CmdType.CmdID == ECommand.Cmd_Sampler_Status)
                                 {
                                     //-1时只读取当前状态就返回
-                                    if (cmdFrea.ListPara[0] == -1)
+                                    if (cmdOriginal.ListPara[0] == -1)
                                     {
                                         break;
                                     }
@@ -906,9 +906,9 @@ namespace BelriZa.Command
                                     CTG_Command previousCommand = CTG_CommandFeedback.PreviousCommand;
                                     if (previousCommand != null && previousCommand.CmdType.CmdID == ECommand.Cmd_Sampler_MoveZ)
                                     {
-                                        isStatus = (0 == cmdFrea.Result.ListResultPara[1]);
+                                        isStatus = (0 == cmdOriginal.Result.ListResultPara[1]);
                                     }
-                                    else if (cmdFrea.ListPara[0] != cmdFrea.Result.ListResultPara[0])
+                                    else if (cmdOriginal.ListPara[0] != cmdOriginal.Result.ListResultPara[0])
                                     {
                                         isStatus = false;
                                     }
@@ -923,16 +923,16 @@ namespace BelriZa.Command
                                     // marked as faulted.
                                     if (!isStatus)
                                     {
-                                        cmdFrea.CmdDelay -= m_CheckStatusFrequency;
-                                        if (cmdFrea.CmdDelay > 0)
+                                        cmdOriginal.CmdDelay -= m_CheckStatusFrequency;
+                                        if (cmdOriginal.CmdDelay > 0)
                                         {
                                             Thread.Sleep(m_CheckStatusFrequency);
                                             continue;
                                         }
                                         else
                                         {
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdFrea);
-                                            UpdateSamplerStatus(cmdFrea, EStatus.Status_Sampler_Error);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdOriginal);
+                                            UpdateSamplerStatus(cmdOriginal, EStatus.Status_Sampler_Error);
                                             cmdList.IsSamplerError = true;
                                             bRunCommandSuccess = false;
                                             break;
@@ -942,25 +942,25 @@ namespace BelriZa.Command
                                     // ListPara[0] becomes -1, the read-only form handled above.
                                     // CmdDelay is zeroed so the post-command wait below is
                                     // skipped.
-                                    UpdateSamplerStatus(cmdFrea, EStatus.Status_Sampler_Normal);
-                                    cmdFrea.ListPara[0] = -1;
-                                    UpdateCommandStatus(cmdFrea, cmdFrea.Result);
-                                    cmdFrea.CmdDelay = 0;
+                                    UpdateSamplerStatus(cmdOriginal, EStatus.Status_Sampler_Normal);
+                                    cmdOriginal.ListPara[0] = -1;
+                                    UpdateCommandStatus(cmdOriginal, cmdOriginal.Result);
+                                    cmdOriginal.CmdDelay = 0;
                                     break;
                                 }
-                                else if (cmdFrea.CmdType.CmdID == ECommand.Cmd_FullAuto_Status_Exec)
+                                else if (cmdOriginal.CmdType.CmdID == ECommand.Cmd_FullAuto_Status_Exec)
                                 {
-                                    if (cmdFrea.Result.ListResultPara[0] == 1)
+                                    if (cmdOriginal.Result.ListResultPara[0] == 1)
                                     {
-                                        cmdFrea.CmdDelay -= m_CheckStatusFrequency;
-                                        if (cmdFrea.CmdDelay > 0)
+                                        cmdOriginal.CmdDelay -= m_CheckStatusFrequency;
+                                        if (cmdOriginal.CmdDelay > 0)
                                         {
                                             Thread.Sleep(m_CheckStatusFrequency);
                                             continue;
                                         }
                                         else
                                         {
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdFrea);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdOriginal);
                                             cmdList.IsSamplerError = true;
                                             bRunCommandSuccess = false;
                                             if (SampleCarrierOperateError != null)
@@ -972,14 +972,14 @@ namespace BelriZa.Command
                                     }
                                     else
                                     {
-                                        cmdFrea.CmdDelay = 0;
-                                        if (cmdFrea.Result.ListResultPara[1] == 0)
+                                        cmdOriginal.CmdDelay = 0;
+                                        if (cmdOriginal.Result.ListResultPara[1] == 0)
                                         {
                                             break;
                                         }
                                         else
                                         {
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, 1, cmdFrea);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, 1, cmdOriginal);
                                             cmdList.IsSamplerError = true;
                                             bRunCommandSuccess = false;
                                             if (SampleCarrierOperateError != null)
@@ -990,12 +990,12 @@ namespace BelriZa.Command
                                         }
                                     }
                                 }
-                                else if (cmdFrea.CmdType.CmdID == ECommand.Cmd_TubePlate_Status_Exec)
+                                else if (cmdOriginal.CmdType.CmdID == ECommand.Cmd_TubePlate_Status_Exec)
                                 {
-                                    if (cmdFrea.Result.ListResultPara[0] == 1)
+                                    if (cmdOriginal.Result.ListResultPara[0] == 1)
                                     {
-                                        cmdFrea.CmdDelay -= m_CheckStatusFrequency;
-                                        if (cmdFrea.CmdDelay > 0)
+                                        cmdOriginal.CmdDelay -= m_CheckStatusFrequency;
+                                        if (cmdOriginal.CmdDelay > 0)
                                         {
                                             Thread.Sleep(m_CheckStatusFrequency);
                                             continue;
@@ -1009,8 +1009,8 @@ namespace BelriZa.Command
                                     }
                                     else
                                     {
-                                        cmdFrea.CmdDelay = 0;
-                                        if (cmdFrea.Result.ListResultPara[1] == 0)
+                                        cmdOriginal.CmdDelay = 0;
+                                        if (cmdOriginal.Result.ListResultPara[1] == 0)
                                         {
                                             break;
                                         }   
@@ -1022,22 +1022,22 @@ namespace BelriZa.Command
                                         }
                                     }
                                 }
-                                else if (   cmdFrea.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusX ||
-                                            cmdFrea.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusY ||
-                                            cmdFrea.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusZ ||
-                                            cmdFrea.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusE)
+                                else if (   cmdOriginal.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusX ||
+                                            cmdOriginal.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusY ||
+                                            cmdOriginal.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusZ ||
+                                            cmdOriginal.CmdType.CmdID == ECommand.Cmd_Automation_MoveStatusE)
                                 {
-                                    if (cmdFrea.Result.ListResultPara[0] == 1)
+                                    if (cmdOriginal.Result.ListResultPara[0] == 1)
                                     {
-                                        cmdFrea.CmdDelay -= m_CheckStatusFrequency;
-                                        if (cmdFrea.CmdDelay > 0)
+                                        cmdOriginal.CmdDelay -= m_CheckStatusFrequency;
+                                        if (cmdOriginal.CmdDelay > 0)
                                         {
                                             Thread.Sleep(m_CheckStatusFrequency);
                                             continue;
                                         }
                                         else
                                         {
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdFrea);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, 0, cmdOriginal);
                                             cmdList.IsSamplerError = true;
                                             bRunCommandSuccess = false;
                                             break;
@@ -1045,18 +1045,18 @@ namespace BelriZa.Command
                                     }
                                     else
                                     {
-                                        cmdFrea.CmdDelay = 0;
-                                        if (cmdFrea.Result.ListResultPara[0] == 0)
+                                        cmdOriginal.CmdDelay = 0;
+                                        if (cmdOriginal.Result.ListResultPara[0] == 0)
                                         {
                                             break;
                                         }   
-                                        else if(cmdFrea.Result.ListResultPara[0] == 3)
+                                        else if(cmdOriginal.Result.ListResultPara[0] == 3)
                                         {
                                             cmdList.IsCapOpen = true;
                                             bRunCommandSuccess = false;
                                             break;
                                         }
-                                        else if (cmdFrea.Result.ListResultPara[0] == 5)
+                                        else if (cmdOriginal.Result.ListResultPara[0] == 5)
                                         {
                                             // For the two named recovery operations, code 5 counts
                                             // as a completed move, so the list continues.
@@ -1070,7 +1070,7 @@ namespace BelriZa.Command
                                         }
                                         else
                                         {
-                                            FuncCommandFeedback(cmdFrea.GetCmdDetail(), CommandFlag.Command_Error, 1, cmdFrea);
+                                            FuncCommandFeedback(cmdOriginal.GetCmdDetail(), CommandFlag.Command_Error, 1, cmdOriginal);
                                             cmdList.IsSamplerError = true;
                                             bRunCommandSuccess = false;
                                             break;
@@ -1083,7 +1083,7 @@ namespace BelriZa.Command
                                     // Only non-polling commands become PreviousCommand, which the
                                     // sampler-status branch checks for a preceding
                                     // Cmd_Sampler_MoveZ.
-                                    CTG_CommandFeedback.PreviousCommand = cmdFrea;
+                                    CTG_CommandFeedback.PreviousCommand = cmdOriginal;
                                 }
                                 #endregion
 
@@ -1094,13 +1094,13 @@ namespace BelriZa.Command
 
                             // Post-processing, meaning restart feedback and delay logging, runs
                             // only for successful commands.
-                            if (cmdFrea.CmdResult == CommandResult.Cmd_Success)
+                            if (cmdOriginal.CmdResult == CommandResult.Cmd_Success)
                             {
-                                PostCommand(cmdFrea);
+                                PostCommand(cmdOriginal);
                             }
 
                             //程序退出指令就退出指令
-                            if (cmdFrea.CmdType.CmdID == ECommand.Cmd_SoftExit)
+                            if (cmdOriginal.CmdType.CmdID == ECommand.Cmd_SoftExit)
                             {
                                 // The worker still finishes this list and drains the queue. The
                                 // outer loop stops at its next check of m_bRun.
@@ -1110,11 +1110,11 @@ namespace BelriZa.Command
                             // A positive CmdDelay left after success becomes a wait before the
                             // next command. Long waits probe the connection, and a failed probe
                             // marks the list as disconnected.
-                            if (cmdFrea.CmdDelay > 0)
+                            if (cmdOriginal.CmdDelay > 0)
                             {
                                 if (bWaitRecvCommand && bCmdListSuccess && bRunCommandSuccess)
                                 {
-                                    bRunCommandSuccess = CheckConnectionWhileWait(cmdFrea.CmdDelay);
+                                    bRunCommandSuccess = CheckConnectionWhileWait(cmdOriginal.CmdDelay);
                                     if (!bRunCommandSuccess)
                                     {
                                         cmdList.IsDisconnect = true; 
@@ -1169,7 +1169,7 @@ namespace BelriZa.Command
                         // Releases a waiting caller only if no release happened before the
                         // exception, so the caller is not left blocked and the semaphore is not
                         // released twice for the same wait.
-                        if (cmdFrea.CmdWait || cmdList.CmdListWait)
+                        if (cmdOriginal.CmdWait || cmdList.CmdListWait)
                         {
                             if (!bFinishCmdWait)
                             {
@@ -1942,18 +1942,18 @@ namespace BelriZa.Command
         private CTG_Command PrepareSetDeltaConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             int nDeltaCount = m_CytometerInfo.ListChannels.Count;
-            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltas);
+            CTG_Command cmdDeltaConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDeltas);
             if (m_CytometerInfo != null)
             {
-                cmdHVConfig.ListPara.Add(nDeltaCount * 2);
+                cmdDeltaConfig.ListPara.Add(nDeltaCount * 2);
                 for (int i = 0; i < nDeltaCount; ++i)
                 {
                     CytometerChannel channel = m_CytometerInfo.ListChannels[i];
-                    cmdHVConfig.ListPara.Add(channel.AD_ID);
-                    cmdHVConfig.ListPara.Add(channel.Delta);
+                    cmdDeltaConfig.ListPara.Add(channel.AD_ID);
+                    cmdDeltaConfig.ListPara.Add(channel.Delta);
                 }
             }
-            return cmdHVConfig;
+            return cmdDeltaConfig;
         }
 
         /// <summary>
@@ -1963,23 +1963,23 @@ namespace BelriZa.Command
         private CTG_Command PrepareSetDelayConfig(CTG_Command cmd, CTG_CommandList cmdList)
         {
             int nChannelCount = m_CytometerInfo.ListChannels.Count;
-            CTG_Command cmdHVConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelays);
+            CTG_Command cmdDelayConfig = CTG_Command_Factory.CreateCommand(ECommand.Cmd_SetDelays);
             if (m_CytometerInfo != null)
             {
                 float timeScale = m_CytometerInfo.TimeScale;
-                cmdHVConfig.ListPara.Add(nChannelCount * 2);
+                cmdDelayConfig.ListPara.Add(nChannelCount * 2);
 
                 int nDelay = 0;
                 for (int i = 0; i < nChannelCount; ++i)
                 {
                     CytometerChannel channel = m_CytometerInfo.ListChannels[i];
 
-                    cmdHVConfig.ListPara.Add(channel.AD_ID);
+                    cmdDelayConfig.ListPara.Add(channel.AD_ID);
                     nDelay = (int)System.Math.Round(channel.Delay / timeScale);
-                    cmdHVConfig.ListPara.Add(nDelay);
+                    cmdDelayConfig.ListPara.Add(nDelay);
                 }
             }
-            return cmdHVConfig;
+            return cmdDelayConfig;
         }
 
         /// <summary>

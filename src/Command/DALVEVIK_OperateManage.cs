@@ -87,14 +87,14 @@ namespace BelriZa.Command {
         */
         public void Load() {
             string strCurPath = System.IO.Directory.GetCurrentDirectory();
-            string strCintullFileName = string.Empty;
+            string strCfgFileName = string.Empty;
             //启动的文件名根据 UseTempCfgFile 的值
             if (!this.UseTempCfgFile) {
-                strCintullFileName = strOperCmdListFile;
+                strCfgFileName = strOperCmdListFile;
             } else {
-                strCintullFileName = this.strOperCmdListFileTemp;
+                strCfgFileName = this.strOperCmdListFileTemp;
             }
-            string path = strCurPath + "\\" + strCintullFileName;
+            string path = strCurPath + "\\" + strCfgFileName;
             m_fileName = path;
             if (System.IO.File.Exists(path)) {
                 //设置文件属性,用来解决Access Denied异常问题
@@ -174,14 +174,14 @@ namespace BelriZa.Command {
         */
         public void Save() {
             string strCurPath = System.IO.Directory.GetCurrentDirectory();
-            string strCintullFileName = string.Empty;
+            string strCfgFileName = string.Empty;
             //启动的文件名根据 UseTempCfgFile 的值
             if (!this.UseTempCfgFile) {
-                strCintullFileName = strOperCmdListFile;
+                strCfgFileName = strOperCmdListFile;
             } else {
-                strCintullFileName = this.strOperCmdListFileTemp;
+                strCfgFileName = this.strOperCmdListFileTemp;
             }
-            string path = strCurPath + "\\" + strCintullFileName;
+            string path = strCurPath + "\\" + strCfgFileName;
             if (System.IO.File.Exists(path)) {
                 //设置文件属性,用来解决Access Denied异常问题
                 File.SetAttributes(path, FileAttributes.Normal);

@@ -256,10 +256,10 @@ namespace BelriZa.HardWare
             List<CTG_APDGain> temp = m_APDGainManage.ListData;
             for (int i = 0; i < temp.Count; i++)
             {
-                int maxid = GetWDMIDByChannelID(temp[i].ID);
-                if (-1 != maxid)
+                int nId = GetWDMIDByChannelID(temp[i].ID);
+                if (-1 != nId)
                 {
-                    if (m_WDMManage.ListData[maxid].Use == true && m_WDMChannelManage.ListData[i].Use == true)
+                    if (m_WDMManage.ListData[nId].Use == true && m_WDMChannelManage.ListData[i].Use == true)
                     {
                         result.Add(temp[i]);
                     }
