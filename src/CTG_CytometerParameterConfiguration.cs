@@ -110,10 +110,9 @@ namespace BelriZa
         {
             if (this.CytometerInfo_Adaptor != null && this.CytometerInfo_Adaptor.HardWareSetup != null)
             {
-                var relationManage = wdmChannelRelationManage;
-                if (relationManage == null) return;
+                if (wdmChannelRelationManage == null) return;
 
-                var listWDMChannelReleation = relationManage.ListData_Setted;
+                var listWDMChannelReleation = wdmChannelRelationManage.ListData_Setted;
                 foreach (var wdmChannelReleation in listWDMChannelReleation)
                 {
                     var channel = this.CytometerInfo_Adaptor.HardWareSetup.ControlBoard.FindChannelByID(wdmChannelReleation.HID);

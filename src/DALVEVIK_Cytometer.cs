@@ -1051,7 +1051,7 @@ namespace BelriZa
                     sampleCarrierSetting.MoveToBayStatus_X = carouselSetting.OriginalPosition_X;
                     sampleCarrierSetting.MoveToBayStatus_Position =
                         carouselSetting.BarCodePosition_Carousel
-                        + (carouselSetting as CTG_UniversalLoaderCarouselSetting).CircleStep / 4;
+                        + carouselSetting.CircleStep / 4;
 
                     CTG_UniversalLoaderPlateSetting universalLoaderPlateCarrier =
                         sampleCarrierSetting as CTG_UniversalLoaderPlateSetting;

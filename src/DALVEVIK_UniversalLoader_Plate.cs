@@ -71,10 +71,9 @@ namespace BelriZa
         private void InitializePlateSetting(CTG_UniversalLoaderPlateSetting setting)
         {
             //提取四角坐标
-            var pcenter = setting.Center;
             // Corner X values are rotary steps and Y values linear steps; Center.Y is the linear
             // reference that the corner offsets are measured from.
-            PointD center = new PointD(pcenter.X, setting.Center.Y);
+            PointD center = new PointD(setting.Center.X, setting.Center.Y);
             PointD topLeft = new PointD(setting.TopLeft.X, setting.TopLeft.Y);
             PointD topRight = new PointD(setting.TopRight.X, setting.TopRight.Y);
             PointD bottomLeft = new PointD(setting.BottomLeft.X, setting.BottomLeft.Y);
@@ -396,7 +395,7 @@ namespace BelriZa
         {
             // Reads the depth of the well stored by the last MoveToPosition, or [0,0] if no well
             // has been chosen yet.
-            int iCurrentZStep = (int)Math.Round(((double)m_probe_array[m_currentWell.X, m_currentWell.Y]));
+            int iCurrentZStep = (int)Math.Round(m_probe_array[m_currentWell.X, m_currentWell.Y]);
             AddCommandList_MoveZTo(cmdList, iCurrentZStep);
         }
 

@@ -59,9 +59,8 @@ namespace BelriZa
         public void CopyTo( CTG_WDMChannelRelationManage dst )
         {
             dst.WDMChannelRelationName = this.WDMChannelRelationName;
-            List<CTG_WDMChannelReleation> listWDMChannelReleation = this.ListWDMChannelReleation;
             List<CTG_WDMChannelReleation> dstListWDMChannelReleation = null;
-            this.CopyListWDMChannelReleation(listWDMChannelReleation, out dstListWDMChannelReleation);
+            this.CopyListWDMChannelReleation(this.ListWDMChannelReleation, out dstListWDMChannelReleation);
             dst.ListWDMChannelReleation = dstListWDMChannelReleation;
         }
 

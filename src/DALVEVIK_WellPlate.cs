@@ -119,8 +119,7 @@ namespace BelriZa
             {
                 for (int j = 0; j < Col; j++)
                 {
-                    CTG_WellSetting setting = new CTG_WellSetting();
-                    m_WellSettingArray[i, j] = setting;
+                    m_WellSettingArray[i, j] = new CTG_WellSetting();
                     m_WellSettingArray[i, j].Location = PointXY_Present[i, j];
                     m_WellSettingArray[i, j].SamplingPosition_Z = PointZ_Present[i, j];
                 }

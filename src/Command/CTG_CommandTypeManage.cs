@@ -88,15 +88,11 @@ namespace BelriZa.Command
             // underneath it throws InvalidOperationException.
             lock (m_syncObj)
             {
-                // This is only a second reference to the shared field, not a copy. The loop still
-                // walks the live catalogue, which is why it has to stay inside the lock.
-                List<CTG_CommandType> listCommand = m_listCommandType;
-
                 // Linear scan in insertion order; the first entry whose CmdID equals cmdID wins.
                 // Looking up Cmd_Alarm, the first General entry, takes one comparison.
                 // Cmd_Automation_LockMotor, the last Automation entry, is reached only after all
                 // 215 entries have been compared.
-                foreach (CTG_CommandType Type in listCommand)
+                foreach (CTG_CommandType Type in m_listCommandType)
                 {
                     if (Type.CmdID == cmdID)
                     {

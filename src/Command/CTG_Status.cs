@@ -793,7 +793,7 @@ namespace BelriZa.Command
                         // power state. These are read from cmd.Result, not from the result
                         // argument, so cmd.Result must already carry the reply.
                         UpdateCommandStatus(EPartment.Part_Connect, EStatus.Status_Connect, listStatusChange);
-                        int iCytometerType = (int)(cmd.Result.ListResultPara[0]);
+                        int iCytometerType = cmd.Result.ListResultPara[0];
                         // Any type value other than FlowVision is recorded as a plain cytometer.
                         // The type goes into the shared CTG_CytometerBaseInfo, not into this
                         // object's status list, so it is not reported as a change.
@@ -805,7 +805,7 @@ namespace BelriZa.Command
                         {
                             CTG_CytometerBaseInfo.CytometerType = CytometerType.Cytometer;
                         }
-                        int iPower = (int)(cmd.Result.ListResultPara[1]);
+                        int iPower = cmd.Result.ListResultPara[1];
                         // A power value of zero records power off; any other value records power
                         // on.
                         if (iPower == 0)
@@ -866,15 +866,15 @@ namespace BelriZa.Command
                         // one after it.
                         int iIndex = 0;
 
-                        CTG_CytometerBaseInfo.DAQ_MajorVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.DAQ_MinorVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.DAQ_InnerVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.DAQ_CompileVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.DAQ_MinorBoardVer = (int)(cmd.Result.ListResultPara[iIndex++]);
+                        CTG_CytometerBaseInfo.DAQ_MajorVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.DAQ_MinorVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.DAQ_InnerVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.DAQ_CompileVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.DAQ_MinorBoardVer = cmd.Result.ListResultPara[iIndex++];
 
-                        CTG_CytometerBaseInfo.SPI_MajorVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.SPI_MinorVer = (int)(cmd.Result.ListResultPara[iIndex++]);
-                        CTG_CytometerBaseInfo.SPI_ThirdVer = (int)(cmd.Result.ListResultPara[iIndex++]);
+                        CTG_CytometerBaseInfo.SPI_MajorVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.SPI_MinorVer = cmd.Result.ListResultPara[iIndex++];
+                        CTG_CytometerBaseInfo.SPI_ThirdVer = cmd.Result.ListResultPara[iIndex++];
 
                         // The serial number arrives packed four characters per int.
                         // GetStringFromIntArray unpacks the three ints into at most twelve
@@ -882,7 +882,7 @@ namespace BelriZa.Command
                         int[] intArray = new int[3];
                         for (int i = 0; i < 3; i++)
                         {
-                            intArray[i] = (int)(cmd.Result.ListResultPara[iIndex++]);
+                            intArray[i] = cmd.Result.ListResultPara[iIndex++];
 
                         }
                         CTG_CytometerBaseInfo.SerialNo = GetStringFromIntArray(intArray, 3);
@@ -892,12 +892,12 @@ namespace BelriZa.Command
                         intArray = new int[7];
                         for (int i = 0; i < 7; i++)
                         {
-                            intArray[i] = (int)(cmd.Result.ListResultPara[iIndex++]);
+                            intArray[i] = cmd.Result.ListResultPara[iIndex++];
 
                         }
                         CTG_CytometerBaseInfo.Model = GetStringFromIntArray(intArray, 7);
 
-                        int iFlow = (int)(cmd.Result.ListResultPara[iIndex++]);
+                        int iFlow = cmd.Result.ListResultPara[iIndex++];
                         // Uses the same type rule as the connect command: FlowVision or else a
                         // plain cytometer. The value read here overwrites whatever the connect
                         // command stored.
@@ -912,7 +912,7 @@ namespace BelriZa.Command
 
                         // The last field read; it sits after the type value, so it is the
                         // twentieth reply value.
-                        CTG_CytometerBaseInfo.DAQ_MinorBoardBVer = (int)(cmd.Result.ListResultPara[iIndex++]);
+                        CTG_CytometerBaseInfo.DAQ_MinorBoardBVer = cmd.Result.ListResultPara[iIndex++];
 
                         // The report is built only when debug logging is on, so the string
                         // concatenation costs nothing otherwise. Model and SerialNo were just set
@@ -962,7 +962,7 @@ namespace BelriZa.Command
                         // The first command parameter, not the reply, selects the sampler mode.
                         // EAutomationMode.None maps to Unknown, and values with no case keep the
                         // previous mode.
-                        int iMode = (int)(cmd.ListPara[0]);
+                        int iMode = cmd.ListPara[0];
                         switch (iMode)
                         {
                             case (int)EAutomationMode.None:
@@ -1069,7 +1069,7 @@ namespace BelriZa.Command
                     m_bayStatus = EUniversalLoaderBayStatus.None;
                     if (result.IsSuccess())
                     {
-                        int iBayType = (int)(cmd.Result.ListResultPara[0]);
+                        int iBayType = cmd.Result.ListResultPara[0];
 
                         if (iBayType == 1) //Carousel
                         {

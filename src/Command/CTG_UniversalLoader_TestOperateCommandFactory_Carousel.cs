@@ -77,8 +77,7 @@ namespace BelriZa.Command
             CTG_UniversalLoaderCarouselSetting setting = UniversalLoaderSetting as CTG_UniversalLoaderCarouselSetting;
             if (setting != null)
             {
-                int stepsToMove = setting.OriginalPosition_X;
-                AddCommandList_MoveXTo(cmdList, stepsToMove);
+                AddCommandList_MoveXTo(cmdList, setting.OriginalPosition_X);
             }
         }
 

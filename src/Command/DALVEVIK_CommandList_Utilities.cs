@@ -55,21 +55,20 @@ namespace BelriZa.Command
             cmdT2 = null;
             cmdT3 = null;
 
-            List<CTG_Command> listCmd = listCommand;
             int nOffset = 0;
-            for (int i = nOffset; i < listCmd.Count; ++i)
+            for (int i = nOffset; i < listCommand.Count; ++i)
             {
                 // ListPara[0] holds the direction, so every wash step must carry at least one
                 // parameter. The first forward wash becomes cmdT1 and the second becomes cmdT2.
-                if (listCmd[i].CmdType.CmdID == ECommand.Cmd_WashPP && listCmd[i].ListPara[0] == (int)EnumWashSwitch.Forward)
+                if (listCommand[i].CmdType.CmdID == ECommand.Cmd_WashPP && listCommand[i].ListPara[0] == (int)EnumWashSwitch.Forward)
                 {
                     if (cmdT1 == null)
                     {
-                        cmdT1 = listCmd[i];
+                        cmdT1 = listCommand[i];
                     }
                     else if (cmdT2 == null)
                     {
-                        cmdT2 = listCmd[i];
+                        cmdT2 = listCommand[i];
                     }
                     if (cmdT1 != null && cmdT2 != null)
                     {
@@ -82,11 +81,11 @@ namespace BelriZa.Command
             }
             // If fewer than two forward washes exist, nOffset is still 0 and the reverse search
             // scans from the start.
-            for (int i = nOffset; i < listCmd.Count; ++i)
+            for (int i = nOffset; i < listCommand.Count; ++i)
             {
-                if (listCmd[i].CmdType.CmdID == ECommand.Cmd_WashPP && listCmd[i].ListPara[0] == (int)EnumWashSwitch.Reverse)
+                if (listCommand[i].CmdType.CmdID == ECommand.Cmd_WashPP && listCommand[i].ListPara[0] == (int)EnumWashSwitch.Reverse)
                 {
-                    cmdT3 = listCmd[i];
+                    cmdT3 = listCommand[i];
                     break;
                 }
             }

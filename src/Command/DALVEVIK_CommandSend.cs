@@ -1245,7 +1245,7 @@ namespace BelriZa.Command
         private bool CheckConnectionWhileWait(int cmdDelay)
         {
             int eachTime = 1000;
-            int times = (int)(cmdDelay / eachTime);
+            int times = cmdDelay / eachTime;
             if (times < 2)
             {
                 Thread.Sleep(cmdDelay);
@@ -1299,7 +1299,7 @@ namespace BelriZa.Command
             {
                 // The remainder is slept only when every probe passed; for example, 3500 % 1000
                 // gives a final 500 ms sleep.
-                int lastTime = (int)(cmdDelay % eachTime);
+                int lastTime = cmdDelay % eachTime;
                 if(lastTime>0)
                 {
                     Thread.Sleep(lastTime);

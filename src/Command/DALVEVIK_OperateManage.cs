@@ -457,15 +457,14 @@ namespace BelriZa.Command {
         private static String strOperCmdListFile = "OperCmdList.ocl"; //< 目录下的操作清单文件名
 
         public void Load(String path) {
-            string strPath = path;
-            if (File.Exists(strPath)) {
+            if (File.Exists(path)) {
                 //设置文件属性,用来解决Access Denied异常问题
-				File.SetAttributes(strPath, FileAttributes.Normal);
+				File.SetAttributes(path, FileAttributes.Normal);
                 int nVer;
                 bool isFluidicModuleSelfCheckingEnabled = false;
                 int fluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms = 0;
                 int fluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms = 0;
-                List<CTG_Operate> listOperateCfg = LoadData(strPath, out nVer, out m_Version, out isFluidicModuleSelfCheckingEnabled, out fluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, out fluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms);
+                List<CTG_Operate> listOperateCfg = LoadData(path, out nVer, out m_Version, out isFluidicModuleSelfCheckingEnabled, out fluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms, out fluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms);
                 FluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms = fluidicModuleSelfChecking_WashPPRunDelta_Prime_And_DeepClean_ms;
                 FluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms = fluidicModuleSelfChecking_WashPPReverseDelta_Prime_ms;
                 IsFluidicModuleSelfCheckingEnabled = isFluidicModuleSelfCheckingEnabled;
@@ -490,12 +489,11 @@ namespace BelriZa.Command {
         }
 
         public void Save(String path) {
-            string strPath = path;
-            if (System.IO.File.Exists(strPath)) {
+            if (System.IO.File.Exists(path)) {
                 //设置文件属性,用来解决Access Denied异常问题
-                File.SetAttributes(strPath, FileAttributes.Normal);
+                File.SetAttributes(path, FileAttributes.Normal);
             }
-            SaveData(strPath);
+            SaveData(path);
         }
 
         public bool DeleteTempCfgFile() {

@@ -1106,10 +1106,10 @@ namespace BelriZa.HardWare
             newLaser.SerialNo = 0;
             newLaser.PD = (EnumPD_ID)(i);
             newLaser.Use = true;
-            newLaser.HighValue = (int)(0);
+            newLaser.HighValue = 0;
             // 16 * 7 = 112; SetDefaultFrequency_32 reads this value back as a current before
             // replacing the tables.
-            newLaser.LowValue = (int)(CONST_INT_CurrentRanks_32 * 7);
+            newLaser.LowValue = CONST_INT_CurrentRanks_32 * 7;
             newLaser.Name = newLaser.ID.ToString();
             return newLaser;
         }
@@ -1336,7 +1336,7 @@ namespace BelriZa.HardWare
         /// </summary>
         private int GetChannelID(int _WDMID, int _Seq)
         {
-            return ((int)ChannelNumExcludeWDM + m_WDMManage.ListData[_WDMID].ChannelCount * _WDMID + _Seq);
+            return (ChannelNumExcludeWDM + m_WDMManage.ListData[_WDMID].ChannelCount * _WDMID + _Seq);
         }
 
         /// <summary>
