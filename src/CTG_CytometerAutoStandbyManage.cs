@@ -17,8 +17,8 @@ namespace BelriZa
         /// <summary>
         /// Positions of the sheath flag and the waste flag inside the cytometer's ListStatus.
         /// </summary>
-        private const int SheathStatusIndex = 20;
-        private const int WasteStatusIndex = 19;
+        private const int SheathStatusIndex = (int)EPartment.Part_Sheath;
+        private const int WasteStatusIndex = (int)EPartment.Part_Waste;
 
         /// <summary>
         /// Skips a tick while the previous one is still running, because the timer fires on pool

@@ -583,8 +583,8 @@ namespace BelriZa
             }
             var mode = GetSamplerType();
             var modeShow = GetSamplerTypeUsing();
-            if (mode == 0 ||
-                modeShow == 0 ||
+            if (mode == EnumSamplerMode.Unknown ||
+                modeShow == EnumSamplerMode.Unknown ||
                 mode != modeShow)
                 return true;
             return false;

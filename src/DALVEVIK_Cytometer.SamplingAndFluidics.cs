@@ -186,23 +186,23 @@ namespace BelriZa
                     // becomes Status_Sampler_UniversalLoader_Carousel.
                     if (m_UsedSamplingMode == EnumSamplingMode.Manual)
                     {
-                        ListStatus[24] = EStatus.Status_Sampler_Manual;
+                        ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_Manual;
                     }
                     else if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)
                     {
-                        ListStatus[24] = EStatus.Status_Sampler_SemiAutomatic;
+                        ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_SemiAutomatic;
                     }
                     else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_1)
                     {
-                        ListStatus[24] = EStatus.Status_Sampler_UniversalLoader_Single;
+                        ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_UniversalLoader_Single;
                     }
                     else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_15)
                     {
-                        ListStatus[24] = EStatus.Status_Sampler_UniversalLoader_Carousel;
+                        ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_UniversalLoader_Carousel;
                     }
                     else if (m_UsedSamplingMode == EnumSamplingMode.SipperTube_50)
                     {
-                        ListStatus[24] = EStatus.Status_Sampler_UniversalLoader_Plate;
+                        ListStatus[(int)EPartment.Part_SamplerMode] = EStatus.Status_Sampler_UniversalLoader_Plate;
                     }
                 }
                 
@@ -294,7 +294,7 @@ namespace BelriZa
                 // Example: the device answers 4 while the software mode is Manual, so no set
                 // command is sent; the same answer with SIPPER_CARRIER_TUBES falls through and a
                 // set is sent.
-                if (iSamplerMode == 4)
+                if (iSamplerMode == (int)EnumSamplerMode.Semi_Automatic)
                 {
                     //全采模式或者半自动模式工作。不需要切换。
                     if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic || m_UsedSamplingMode == EnumSamplingMode.Manual)
@@ -302,7 +302,7 @@ namespace BelriZa
                         bSet = false;
                     }
                 }
-                else if (iSamplerMode == 2 || iSamplerMode == 1 || iSamplerMode == 3)
+                else if (iSamplerMode == (int)EnumSamplerMode.TubePlate_36 || iSamplerMode == (int)EnumSamplerMode.WellPlate_96 || iSamplerMode == (int)EnumSamplerMode.Single)
                 {
                     if (m_UsedSamplingMode == EnumSamplingMode.SIPPER_CARRIER_TUBES)
                     {

@@ -52,7 +52,7 @@ namespace BelriZa
                 {
                     m_CytometerConnect = ECytometerConnect.Disconnect;
                     m_automationConnect = ECytometerConnect.None;
-                    ListStatus[29] = EStatus.Status_Automation_Unknown;//取消对上次仪器自动上样设备的状态跟踪
+                    ListStatus[(int)EPartment.Part_AutomationConnect] = EStatus.Status_Automation_Unknown;//取消对上次仪器自动上样设备的状态跟踪
                     change = true;
                 }
 
@@ -88,7 +88,7 @@ namespace BelriZa
                     // Slot 27 of m_Status.ListStatus holds the power state. On a new connection,
                     // Connected() runs only when that slot reports power on, so reconnecting to a
                     // powered-off instrument does not push the connect sequence from here.
-                    if (m_Status.ListStatus[27] == EStatus.Status_Power_On)
+                    if (m_Status.ListStatus[(int)EPartment.Part_Power] == EStatus.Status_Power_On)
                     {
                         // 如果是仪器开机，则通知MessageBox进行仪器检验组参数配置一致性检查。 
                         Connected();
@@ -99,7 +99,7 @@ namespace BelriZa
                 // instrument is never marked DeepClean.
                 if (m_CytometerStatus == ECytometerStatus.Disconnect)
                 {
-                    if (m_Status.ListStatus[27] == EStatus.Status_Power_Off)
+                    if (m_Status.ListStatus[(int)EPartment.Part_Power] == EStatus.Status_Power_Off)
                     {
                         m_CytometerStatus = ECytometerStatus.PowerOff;
                     }

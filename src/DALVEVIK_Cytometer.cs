@@ -683,7 +683,7 @@ namespace BelriZa
                 //Automation Cmd Status Error, to not display Alert.
                 if (command.CmdType.CmdID == ECommand.Cmd_Automation_CapStatus)
                 {
-                    if (command.Result.Result == 5)
+                    if (command.Result.Result == (int)ResultStatus.ERR_AUTOMATION_DISCONNECT)
                     {
                         return;
                     }

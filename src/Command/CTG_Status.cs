@@ -199,10 +199,9 @@ namespace BelriZa.Command
         /// </summary>
         private void InitStatus()
         {
-            // Thirty slots are added first so that the assignments below can index by part number.
-            // Every EPartment value used anywhere in this class must be below 30, or the indexer
-            // throws.
-            for (int i = 0; i < 30; i++)
+            // One slot per part is added first so that the assignments below can index by part
+            // number.
+            for (int i = 0; i < (int)EPartment.Part_End; i++)
             {
                 m_ListStatus.Add(EStatus.Status_None);
             }
@@ -522,7 +521,7 @@ namespace BelriZa.Command
                     {
                         // For the lasers the first parameter is compared with zero: zero records
                         // off and any other value records on.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_RedLaser, EStatus.Status_RedLaser_OFF, listStatusChange);
                         }
@@ -535,7 +534,7 @@ namespace BelriZa.Command
                 case ECommand.Cmd_BlueLaser: //ブルーレーザの駆動状態制御コマンド
                     if (result.IsSuccess())
                     {
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_BlueLaser, EStatus.Status_BlueLaser_OFF, listStatusChange);
                         }
@@ -670,11 +669,11 @@ namespace BelriZa.Command
                     {
                         // The alarm accepts only 0 and 1 as the first parameter; any other value
                         // leaves the alarm state unchanged.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)SwitchStatus.OFF)
                         {
                             UpdateCommandStatus(EPartment.Part_Alarm, EStatus.Status_Alarm_OFF, listStatusChange);
                         }
-                        else if (cmd.ListPara[0] == 1)
+                        else if (cmd.ListPara[0] == (int)SwitchStatus.ON)
                         {
                             UpdateCommandStatus(EPartment.Part_Alarm, EStatus.Status_Alarm_ON, listStatusChange);
                         }
@@ -684,11 +683,11 @@ namespace BelriZa.Command
                     if (result.IsSuccess())
                     {
                         // The indicator uses the same 0 and 1 rule as the alarm.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)SwitchStatus.OFF)
                         {
                             UpdateCommandStatus(EPartment.Part_Indicator, EStatus.Status_Indicator_OFF, listStatusChange);
                         }
-                        else if (cmd.ListPara[0] == 1)
+                        else if (cmd.ListPara[0] == (int)SwitchStatus.ON)
                         {
                             UpdateCommandStatus(EPartment.Part_Indicator, EStatus.Status_Indicator_ON, listStatusChange);
                         }
@@ -699,7 +698,7 @@ namespace BelriZa.Command
                     {
                         // Unlike the red, blue and UV lasers, the violet laser changes only for
                         // exactly 0 or 1; other values keep its previous state.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_VioletLaser, EStatus.Status_VioletLaser_OFF, listStatusChange);
                         }
@@ -714,7 +713,7 @@ namespace BelriZa.Command
                     {
                         // The UV laser records off for zero and on for every other parameter
                         // value.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_UVLaser, EStatus.Status_UVLaser_OFF, listStatusChange);
                         }
@@ -728,7 +727,7 @@ namespace BelriZa.Command
                     // Only a query, marked by a first parameter of -1, updates the stored
                     // position. A successful sampler status command with any other parameter
                     // changes nothing here.
-                    if (cmd.ListPara[0] == -1 && result.IsSuccess())
+                    if (cmd.ListPara[0] == (int)EnumSamplerCmd.SAMPLER_ALL_STATUS_SEND && result.IsSuccess())
                     {
                         // The first reply value is the reported position. A value matching none of
                         // the SAS_Pos cases falls to the default branch and keeps the previous
@@ -990,7 +989,7 @@ namespace BelriZa.Command
                     {
                         // Power control records off for a parameter of zero and on for any other
                         // value, the same mapping the connect reply uses.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)ECytometerDevicePara.DevicePara_Off)
                         {
                             UpdateCommandStatus(EPartment.Part_Power, EStatus.Status_Power_Off, listStatusChange);
                         }
@@ -1005,7 +1004,7 @@ namespace BelriZa.Command
                     {
                         // The ultraviolet and infrared lasers use the zero-is-off rule of the red
                         // laser.
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_UltravioletLaser, EStatus.Status_UltravioletLaser_OFF, listStatusChange);
                         }
@@ -1018,7 +1017,7 @@ namespace BelriZa.Command
                 case ECommand.Cmd_InfraredLaser://赤外レーザーの制御
                     if (result.IsSuccess())
                     {
-                        if (cmd.ListPara[0] == 0)
+                        if (cmd.ListPara[0] == (int)EPowerStatus.LOW)
                         {
                             UpdateCommandStatus(EPartment.Part_InfraredLaser, EStatus.Status_InfraredLaser_OFF, listStatusChange);
                         }
@@ -1071,11 +1070,11 @@ namespace BelriZa.Command
                     {
                         int iBayType = cmd.Result.ListResultPara[0];
 
-                        if (iBayType == 1) //Carousel
+                        if (iBayType == (int)EUniversalLoaderBayStatus.Carousel)
                         {
                             m_bayStatus = EUniversalLoaderBayStatus.Carousel;
                         }
-                        else if (iBayType == 2)//plate
+                        else if (iBayType == (int)EUniversalLoaderBayStatus.Plate)
                         {
                             m_bayStatus = EUniversalLoaderBayStatus.Plate;
                         }

@@ -893,7 +893,7 @@ namespace BelriZa.Command
                                 if (cmdOriginal.CmdType.CmdID == ECommand.Cmd_Sampler_Status)
                                 {
                                     //-1时只读取当前状态就返回
-                                    if (cmdOriginal.ListPara[0] == -1)
+                                    if (cmdOriginal.ListPara[0] == (int)EnumSamplerCmd.SAMPLER_ALL_STATUS_SEND)
                                     {
                                         break;
                                     }
@@ -943,7 +943,7 @@ namespace BelriZa.Command
                                     // CmdDelay is zeroed so the post-command wait below is
                                     // skipped.
                                     UpdateSamplerStatus(cmdOriginal, EStatus.Status_Sampler_Normal);
-                                    cmdOriginal.ListPara[0] = -1;
+                                    cmdOriginal.ListPara[0] = (int)EnumSamplerCmd.SAMPLER_ALL_STATUS_SEND;
                                     UpdateCommandStatus(cmdOriginal, cmdOriginal.Result);
                                     cmdOriginal.CmdDelay = 0;
                                     break;
@@ -1226,7 +1226,7 @@ namespace BelriZa.Command
         /// </summary>
         private bool IsSampleCarrierCmdList(string cmdListName)
         {
-            for (int i = 1; i < 58; ++i)
+            for (int i = (int)EnumSampleCarrierOperate.Begin + 1; i < (int)EnumSampleCarrierOperate.End; ++i)
             {
                 if (String.Equals(((EnumSampleCarrierOperate)i).ToString(), cmdListName, StringComparison.Ordinal))
                 {

@@ -402,7 +402,7 @@ namespace BelriZa.HardWare
                     return data.ID;
                 }
             }
-            return (EnumWDM_ID)(-1);
+            return EnumWDM_ID.NullWDM;
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace BelriZa.HardWare
         {
             float _hValue = laser.GetHighValue_mA(laser.HighValue);
             float _lValue = laser.GetLowValue_mA(laser.LowValue);
-            int nLength = 16;
+            int nLength = CONST_INT_CurrentRanks_32;
 
             // The digital values come from CTG_Laser's shared 16-rank array, and both current
             // tables below must have the same 16 entries to match it.
@@ -1240,7 +1240,7 @@ namespace BelriZa.HardWare
             CTG_WDMChannel wdmChannel1 = new CTG_WDMChannel
             {
                 ID = nIndex++,
-                WDM_ID = (EnumWDM_ID)(-1),
+                WDM_ID = EnumWDM_ID.NullWDM,
                 ADID = 0,
                 DAID = 0,
                 Use = true,
@@ -1257,7 +1257,7 @@ namespace BelriZa.HardWare
             CTG_WDMChannel wdmChannel2 = new CTG_WDMChannel
             {
                 ID = nIndex++,
-                WDM_ID = (EnumWDM_ID)(-1),
+                WDM_ID = EnumWDM_ID.NullWDM,
                 ADID = 0,
                 DAID = 0,
                 Use = false,

@@ -89,13 +89,13 @@ namespace BelriZa.HardWare
                 {
                     return singleWDM.Laser;
                 }
-                else if (singleWDM.Use && (int)id == -1 && singleWDM.ReferenceFSC == true) //专门为获取参考FSC的LaserID做的适配
+                else if (singleWDM.Use && id == EnumWDM_ID.NullWDM && singleWDM.ReferenceFSC == true) //专门为获取参考FSC的LaserID做的适配
                 {
                     return singleWDM.Laser;
                 }
             }
 
-            return (EnumLaser_ID)(-1);
+            return EnumLaser_ID.NullLaser;
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace BelriZa.HardWare
                 }
             }
 
-            return (EnumWDM_ID)(-1);
+            return EnumWDM_ID.NullWDM;
         }
 
         /// <summary>
