@@ -341,7 +341,7 @@ namespace BelriZa
 
         /// <summary>
         /// Builds a reset list by sampling mode and sends it. It always returns 0, whatever the
-        /// outcome. In Pickup mode no branch matches, so an empty list is sent that carries only
+        /// outcome. In Manual mode no branch matches, so an empty list is sent that carries only
         /// the current status.
         /// </summary>
         public int ResetSampler()
@@ -352,7 +352,7 @@ namespace BelriZa
             cmdList.EndInfo = m_ResManager.GetString("STRING_ResetSamplerCompleted", m_Culture);
 
             CTG_Operate operate = null;
-            // For the pressure pickup mode, the P2 reset variant is used when the instrument is in
+            // For the semi-automatic mode, the P2 reset variant is used when the instrument is in
             // StandBy, Disconnect or DeepClean, and the P0 variant otherwise. The chosen operate
             // is appended after the branches.
             if (m_UsedSamplingMode == EnumSamplingMode.SemiAutomatic)

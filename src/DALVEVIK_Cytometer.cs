@@ -733,7 +733,7 @@ namespace BelriZa
             bool isCalcSamplerChange = CalcSamplerChange(cmd, listStatusChange);
             bool isCalcSamplerModeStatus = CalcSamplerModeStatus(listStatusChange);
             // After a sampler mode recalculation, a carousel status is rewritten to Single when
-            // the sampling mode in use is VELDALIA_UniversalLoader_Customized_1. ListStatus is
+            // the sampling mode in use is SipperTube_1. ListStatus is
             // indexed by the enum value of each status.
             if (isCalcSamplerModeStatus)
             {

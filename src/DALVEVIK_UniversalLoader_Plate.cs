@@ -48,7 +48,7 @@ namespace BelriZa
             this.m_SampleCarrierSetting.SampleCarrierType = ((CTG_UniversalLoaderSetting)setting).SampleCarrierType;
             //深拷贝构造区分（配合前者）
             m_setting.Copy(setting);
-            // An s96_Tube carrier selects a 16×24 grid and every other type 8×12; both arrays use
+            // A 384-well plate carrier selects a 16×24 grid and every other type 8×12; both arrays use
             // this size, and the even division needs at least two rows and two columns.
             if (CTG_Cytometer_RDC.EnumSampleCarrierType.ENUM_SampleCarrierType_384_WELL_PLATE == ((CTG_UniversalLoaderSetting)m_setting).SampleCarrierType)
             {
