@@ -44,6 +44,7 @@ namespace BelriZa {
                 }
                 using (FileStream stream = File.Open(path, FileMode.Open)) {
                     IFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new CTG_SettingFileBinder();
                     info = (CTG_AcqSettingConfigurationInfo)formatter.Deserialize(stream);
                     stream.Close();
                 }

@@ -423,6 +423,7 @@ namespace BelriZa.Command {
             try {
                 using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read)) {
                     IFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new CTG_SettingFileBinder();
                     //过滤掉版本
                     nVer = (int)formatter.Deserialize(stream);
                     switch (nVer) {

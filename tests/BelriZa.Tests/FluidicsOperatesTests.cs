@@ -354,6 +354,11 @@ public class FluidicsOperatesTests
                 om.Load(path);
                 Assert.Equal(new[] { "111[3]" }, Shown(Cmd_SoftOperate3));
                 Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
+
+                // a file that names a type the operates do not hold is not read
+                WriteFile(path, 4, new CTG_OperateManagerVersion(), new System.Collections.ArrayList());
+                Assert.Throws<SerializationException>(() => om.Load(path));
+                Assert.Equal(new[] { "111[4]" }, Shown(Cmd_SoftOperate4));
             }
             finally { File.Delete(path); }
 
