@@ -17,7 +17,7 @@ namespace BelriZa.HardWare
 
         public Boolean IsEqual(CTG_APDGainManage apdGainManage)
         {
-            if (ListData.Count != apdGainManage.ListData.Count)
+            if (ListData.Count != apdGainManage.ListData.Count || DigitalGain != apdGainManage.DigitalGain)
             {
                 return false;
             }

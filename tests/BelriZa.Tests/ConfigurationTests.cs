@@ -154,6 +154,8 @@ namespace BelriZa.Tests
             Assert.False(defaults.IsLoadSuccessed);
             Assert.Equal(6, defaults.ControlBoard.GetListLasers(false).Count);
             Assert.True(LoadDevice().IsEqual(defaults));
+            defaults.ControlBoard.APDGainManage.DigitalGain++;
+            Assert.False(LoadDevice().IsEqual(defaults));
         }
 
         [Fact]
