@@ -1139,7 +1139,7 @@ namespace BelriZa.Command
             c2.Cmd = c2cmd;
             c2.ListPreStatus.Add(EStatus.Status_LiquidDischargePP_Run);
             CTG_Command c21 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
-            c2cmd.ListPara.Add(1);
+            c21.ListPara.Add(1);
             c2.ListPreCmd.Add(c21);
             m_listCommandRule.Add(c2);
 
@@ -1149,7 +1149,7 @@ namespace BelriZa.Command
             c3.Cmd = c3Cmd;
             c3.ListPreStatus.Add(EStatus.Status_LiquidDischargePP_Run);
             CTG_Command c31 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
-            c3Cmd.ListPara.Add(1);
+            c31.ListPara.Add(1);
             c3.ListPreCmd.Add(c31);
             m_listCommandRule.Add(c3);
 
@@ -1184,13 +1184,13 @@ namespace BelriZa.Command
             sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
             sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_LiquidDischargePP);
-            spCmd.ListPara.Add(1);
+            sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
             sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_RedLaser);
-            spCmd.ListPara.Add(1);
+            sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
             sp2 = CTG_Command_Factory.CreateCommand(ECommand.Cmd_BlueLaser);
-            spCmd.ListPara.Add(1);
+            sp2.ListPara.Add(1);
             sp.ListPreCmd.Add(sp2);
             // SamplePP is added last, so it is the last rule in the list.
             m_listCommandRule.Add(sp);

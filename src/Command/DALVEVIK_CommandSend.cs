@@ -874,7 +874,7 @@ namespace BelriZa.Command
                                 }
                                 // Releases a caller blocked in the single-command SendCommand once
                                 // this command has a reply or has finally timed out.
-                                if (cmdOriginal.CmdWait)
+                                if (cmdOriginal.CmdWait && !bFinishCmdWait)
                                 {
                                     m_SemaphoreReturn.Release();
                                     bFinishCmdWait = true;
@@ -1169,7 +1169,7 @@ namespace BelriZa.Command
                         // Releases a waiting caller only if no release happened before the
                         // exception, so the caller is not left blocked and the semaphore is not
                         // released twice for the same wait.
-                        if (cmdOriginal.CmdWait || cmdList.CmdListWait)
+                        if ((cmdOriginal != null && cmdOriginal.CmdWait) || cmdList.CmdListWait)
                         {
                             if (!bFinishCmdWait)
                             {

@@ -322,6 +322,49 @@ namespace BelriZa.Tests
             });
             Assert.Equal(CommandResult.Cmd_None, operate.CmdList.ListCommand[1].CmdResult);
             Assert.Equal(new[] { "360[]", "332[]" }, Ids(sent));
+
+            // A waited status poll releases its sender once, so a waited command after it waits for its own reply.
+            int motion = Instrument.StandIn.MotionMs, position = Instrument.SendWaited(ECommand.Cmd_Sampler_Status, -1).Result.ListResultPara[0];
+            Instrument.StandIn.MotionMs = 500;
+            try
+            {
+                var poll = Instrument.Waited(ECommand.Cmd_Sampler_Status, position == 1 ? 2 : 1);
+                poll.CmdDelay = 3000;
+                var next = Instrument.Waited(ECommand.Cmd_SoftIsConnect);
+                cytometer.SendCommand(poll);
+                cytometer.SendCommand(next);
+                Assert.Equal(CommandResult.Cmd_Success, next.CmdResult);
+            }
+            finally { Instrument.StandIn.MotionMs = motion; cytometer.SendCommand(Instrument.Waited(ECommand.Cmd_Sampler_Status, position)); }
+
+            // An observer that throws at a list's start costs that list, not the worker.
+            var throwing = new ThrowingObserver();
+            var begun = new CTG_CommandList { CytometerStatus = ECytometerStatus.Ready, BeginInfo = "begin" };
+            begun.Add(Instrument.Command(ECommand.Cmd_SamplerType_Get));
+            cytometer.Attach(throwing);
+            sent = Instrument.Sent(() =>
+            {
+                cytometer.SendCommandList(begun);
+                cytometer.SendCommand(Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus));
+                for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 360); i++) Thread.Sleep(20);
+            });
+            cytometer.Detach(throwing);
+            Assert.Equal(new[] { "360[]" }, Ids(sent));
+
+            // The rules give each target and prerequisite command its one parameter.
+            var rules = new CTG_CommandRuleManage { CommandTypeManage = (CTG_CommandTypeManage)CTG_Command_Factory.CommandTypeManage };
+            rules.InitRule();
+            Assert.All(new[] { ECommand.Cmd_RedLaser, ECommand.Cmd_BlueLaser, ECommand.Cmd_SamplePP }, id => Assert.NotNull(rules.GetCommandRule(Instrument.Command(id, 1))));
+            Assert.Equal(new[] { 101, 102, 103 }, rules.GetDependCommand(Instrument.Command(ECommand.Cmd_LiquidDischargePP, 1)).Select(c => c.CmdID));
+            Assert.Equal(new[] { 103 }, rules.GetDependCommand(Instrument.Command(ECommand.Cmd_BlueLaser, 1)).Select(c => c.CmdID));
+        }
+
+        private sealed class ThrowingObserver : CMN_Patterns.Observer.IObserver
+        {
+            public void Update(CMN_Patterns.Observer.ISubject subject, int message)
+            {
+                if (message == 2406) throw new InvalidOperationException("observer failed");
+            }
         }
 
         [Fact]
