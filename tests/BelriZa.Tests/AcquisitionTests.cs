@@ -24,17 +24,6 @@ namespace BelriZa.Tests
 
         public static int[] Ids(IEnumerable<ReceivedCommand> commands) => commands.Select(c => c.Id).ToArray();
 
-        public static void WaitUntil(Func<bool> condition)
-        {
-            for (int i = 0; i < 60 && !condition(); i++) Thread.Sleep(50);
-        }
-
-        public static void WaitFor(int id)
-        {
-            WaitUntil(() => StandIn.GetReceivedCommands().Any(c => c.Id == id));
-            Assert.Contains(StandIn.GetReceivedCommands(), c => c.Id == id);
-        }
-
         // each operate holds one marker, SetSimCell[operate id], during the body
         public static void WithMarkers(Action body, params ECommand[] operates) =>
             Instrument.WithOperates(body, operates.Select(id => (id, new[] { Instrument.Command(ECommand.Cmd_SetSimCell, (int)id) })).ToArray());

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using BelriZa.Command;
 using BelriZa.Example;
 using CMN_Patterns.Observer;
@@ -62,6 +63,18 @@ namespace BelriZa.Tests
             CTG_Command command = CTG_Command_Factory.CreateCommand(id);
             command.ListPara.AddRange(parameters);
             return command;
+        }
+
+        public static void WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 60 && !condition(); i++) Thread.Sleep(50);
+        }
+
+        /// <summary>Waits until the stand-in has received a command of this id, and checks that it has.</summary>
+        public static void WaitFor(int id)
+        {
+            WaitUntil(() => StandIn.GetReceivedCommands().Any(c => c.Id == id));
+            Assert.Contains(StandIn.GetReceivedCommands(), c => c.Id == id);
         }
 
         /// <summary>A waited command queued after everything else returns once all before it ran.</summary>

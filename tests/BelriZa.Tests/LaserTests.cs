@@ -298,7 +298,7 @@ namespace BelriZa.Tests
                 var sent = Instrument.Sent(() =>
                 {
                     trigger.Do();
-                    for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 47); i++) Thread.Sleep(20);
+                    Instrument.WaitFor(47);
                 });
                 var cmd = sent.First(c => c.Id == (int)ECommand.Cmd_SetTriggerLogic);
                 Assert.Equal(new[] { trigger.PrimaryChannel.AD_ID, trigger.SecondaryChannel?.AD_ID ?? -1, (int)logic.TriggerLogic }, cmd.Params);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using BelriZa.Command;
 using CTG_Cytometer_RDC;
 using CytCtrl_StandIn;
@@ -318,7 +317,7 @@ namespace BelriZa.Tests
             sent = Instrument.Sent(() =>
             {
                 Assert.Equal(new[] { 0, 0 }, new[] { cytometer.SendOperate(operate), cytometer.SendOperate(null) });
-                for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 332); i++) Thread.Sleep(20);
+                Instrument.WaitFor(332);
             });
             Assert.Equal(CommandResult.Cmd_None, operate.CmdList.ListCommand[1].CmdResult);
             Assert.Equal(new[] { "360[]", "332[]" }, Ids(sent));
@@ -346,7 +345,7 @@ namespace BelriZa.Tests
             {
                 cytometer.SendCommandList(begun);
                 cytometer.SendCommand(Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus));
-                for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 360); i++) Thread.Sleep(20);
+                Instrument.WaitFor(360);
             });
             cytometer.Detach(throwing);
             Assert.Equal(new[] { "360[]" }, Ids(sent));
@@ -379,7 +378,7 @@ namespace BelriZa.Tests
                 var busy = Instrument.Command(ECommand.Cmd_Cytometer_PowerStatus);
                 busy.CmdDelay = 800;
                 cytometer.SendCommand(busy);
-                for (int i = 0; i < 100 && !Instrument.StandIn.GetReceivedCommands().Any(c => c.Id == 360); i++) Thread.Sleep(10);
+                Instrument.WaitFor(360);
                 cytometer.SendCommand(Instrument.Command(ECommand.Cmd_Laser_Input, 1, 1));
                 cytometer.SendCommand(duplicate);
                 Assert.Equal(CommandResult.Cmd_None, duplicate.CmdResult);
